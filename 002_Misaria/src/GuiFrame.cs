@@ -5,6 +5,12 @@ using System.IO;
 
 public class GuiFrame
 {
+	// Indexes into the custom styles of App.m_SkinCustUC.
+	public enum EnCustStyle
+	{
+		generic_overlay_msg = 0,
+	}
+
 	private bool m_bShowStateDetails = false;
 	private bool m_bShowInfo = false;
 	private bool m_bShowOpMenu = false;
@@ -312,7 +318,7 @@ public class GuiFrame
         SceneImporter.EnStatus state = App.Instance.Importer.State;
         // The open button appears only while no scene is loaded or loading, or after an error. It
         // is centred and 256 px square.
-        if (state == SceneImporter.EnStatus.READY || state == SceneImporter.EnStatus.ERR) {
+        if (state == SceneImporter.EnStatus.NONE || state == SceneImporter.EnStatus.ERR) {
             float x = (MainScreen.width - 256) * 0.5f;
             float y = (MainScreen.height - 256) * 0.5f;
             if (GUI.Button(new Rect(x, y, 256, 256), string.Empty, GUI.skin.customStyles[9])) {
@@ -667,7 +673,7 @@ public class GuiFrame
                 return Loca.GetStr(Loca.Id.MSG_ERR_DEFAULT);
             }
         }
-        if (state == SceneImporter.EnStatus.READY) {
+        if (state == SceneImporter.EnStatus.NONE) {
             return Loca.GetStr(Loca.Id.MSG_NO_PLAY_FILE_SET);
         }
         if(state == SceneImporter.EnStatus.DOWNLOAD) {

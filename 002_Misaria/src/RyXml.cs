@@ -29,7 +29,7 @@ public static class RyXml
     /// <summary>
     /// Returns the first child whose name matches exactly; later duplicates are never seen.
     /// </summary>
-    public static RyXmlNode FindNode(List<RyXmlNode> list, string strName, bool bLog)
+    public static RyXmlNode FindNode(List<RyXmlNode> list, string strName, bool bLog = true)
     {
         for (int i = 0; i < list.Count; i++) {
             if (list[i].Name != strName) {
