@@ -1,0 +1,81 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests.Helpers
+{
+	/// <summary>Starts the viewer through the example host, in this process or as Viewer.exe under mono.</summary>
+	public static class ViewerHost
+	{
+		public static string Dir { get { return AppDomain.CurrentDomain.BaseDirectory; } }
+
+		/// <summary>A fresh engine with the host's scene; returns the App.</summary>
+		public static App Start()
+		{
+			Engine.Reset();
+			return Program.BuildScene();
+		}
+
+		public static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++)
+				Engine.RunFrame();
+		}
+
+		/// <summary>Runs frames until the condition holds; false when maxFrames pass first.</summary>
+		public static bool RunUntil(Func<bool> condition, int maxFrames = 600)
+		{
+			for (int i = 0; i < maxFrames; i++)
+			{
+				if (condition())
+					return true;
+				Engine.RunFrame();
+			}
+			return condition();
+		}
+
+		/// <summary>Starts the viewer and runs frames until App.Init has run.</summary>
+		public static App StartInitialized()
+		{
+			App app = Start();
+			Assert.True(RunUntil(() => app.IsAppInit, 20), "App.Init did not run");
+			return app;
+		}
+
+		/// <summary>Runs Viewer.exe under mono with the given options; returns its exit code and output.</summary>
+		public static int RunProcess(out string output, int timeoutMs, params string[] args)
+		{
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "Viewer.exe " + string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\"")))
+			{
+				WorkingDirectory = Dir,
+				UseShellExecute = false,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+			};
+			using (Process p = Process.Start(psi))
+			{
+				System.Threading.Tasks.Task<string> err = p.StandardError.ReadToEndAsync();
+				output = p.StandardOutput.ReadToEnd();
+				if (!p.WaitForExit(timeoutMs))
+				{
+					p.Kill();
+					return -1;
+				}
+				output += err.Result;
+				return p.ExitCode;
+			}
+		}
+
+		/// <summary>A new empty folder for a test's files.</summary>
+		public static string TempDir()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "viewer-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+	}
+}

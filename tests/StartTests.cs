@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using Tests.Helpers;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class StartTests
+	{
+		static string CaptureLog(Action run)
+		{
+			TextWriter old = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try { run(); }
+			finally { Console.SetOut(old); }
+			return log.ToString();
+		}
+
+		[Fact]
+		public void StartReadsAppXmlAndLocaThenInitialisesAppAndGui()
+		{
+			App app = null;
+			string log = CaptureLog(() => app = ViewerHost.StartInitialized());
+			Assert.Contains("App init...", log);
+			Assert.Contains("GUI Initialized", log);
+			Assert.True(RyLocaManager.Instance.IsLoaded);
+			Assert.Equal(SceneImporter.EnStatus.NONE, app.Importer.State);
+		}
+
+		[Fact]
+		public void BrokenLocaXmlIsReportedAndInitWaits()
+		{
+			string dir = ViewerHost.TempDir();
+			File.Copy(Path.Combine(ViewerHost.Dir, "app.xml"), Path.Combine(dir, "app.xml"));
+			File.WriteAllText(Path.Combine(dir, "loca.xml"), "<Loca><Language code=\"de-DE\">");
+			Application.dataPath = dir + "/Viewer_Data";
+			try
+			{
+				App app = null;
+				string log = CaptureLog(() => { app = ViewerHost.Start(); ViewerHost.Frames(30); });
+				Assert.False(app.IsAppInit);
+				Assert.DoesNotContain("App init...", log);
+				Assert.Contains("failed to parse loca.xml!", log);
+			}
+			finally { Application.dataPath = null; }
+		}
+	}
+}
