@@ -57,6 +57,13 @@ public static class Program
 		RyGUImanager gui = Add<RyGUImanager>("RyGUImanager");
 		gui.m_Skin = Skin("WND_Outline", "BTN_Default", "Tooltip", "WND_ContextMenu");
 		gui.gameObject.SetActive(true);
+		// The themer's serialized data: it themes the GUI skin, each custom style by app.xml's theme style of that name.
+		gui.Themer.Skins.Add(gui.m_Skin);
+		foreach (string style in new[] { "WND_Outline", "BTN_Default", "Tooltip", "WND_ContextMenu" })
+		{
+			gui.Themer.Mapper.AddConnector(style);
+			gui.Themer.Mapper.ConnectorDict[style].AddCustomStyle(style);
+		}
 		Add<GuiHelper>("GuiHelper").gameObject.SetActive(true);
 
 		RyDialogManager dialogs = Add<RyDialogManager>("RyDialogManager");
