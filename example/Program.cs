@@ -152,6 +152,7 @@ public static class Program
 		App app = Add<App>("App");
 		SceneImporter importer = app.gameObject.AddComponent<SceneImporter>();
 		importer.m_ClothFxTurnover = cloth.gameObject;
+		importer.DEFAULT_CUBMAP = new Cubemap(32, TextureFormat.RGB24, false);  // the scene's default cubemap asset, blank
 		SceneController controller = app.gameObject.AddComponent<SceneController>();
 		controller.m_CaptureCamera = capture.gameObject;
 		app.m_Skin = Skin();

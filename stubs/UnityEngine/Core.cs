@@ -820,6 +820,7 @@ namespace UnityEngine
                     Assembly entry = Assembly.GetEntryAssembly();
                     string exe = entry != null ? Path.GetFileNameWithoutExtension(entry.Location) : "Viewer";
                     s_DataPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe + "_Data").Replace('\\', '/');
+                    Directory.CreateDirectory(s_DataPath);  // a player's data folder is there from the start
                 }
                 return s_DataPath;
             }

@@ -59,14 +59,12 @@ namespace Tests.Helpers
 			using (Process p = Process.Start(psi))
 			{
 				System.Threading.Tasks.Task<string> err = p.StandardError.ReadToEndAsync();
-				output = p.StandardOutput.ReadToEnd();
-				if (!p.WaitForExit(timeoutMs))
-				{
+				System.Threading.Tasks.Task<string> outp = p.StandardOutput.ReadToEndAsync();
+				bool bExited = p.WaitForExit(timeoutMs);
+				if (!bExited)
 					p.Kill();
-					return -1;
-				}
-				output += err.Result;
-				return p.ExitCode;
+				output = outp.Result + err.Result;
+				return bExited ? p.ExitCode : -1;
 			}
 		}
 
