@@ -645,6 +645,7 @@ public class SceneImporter : MonoBehaviour {
             if (iReserved5 != 111) {
                 this.Err(EnError.INVALID_FILE,
                     string.Format("invalid bytesequence encountered! (111)"));
+                return false;
             }
             this.m_SceneInfo.strMetaDataStr = this.m_MemFile.ReadMbStr();
         }
@@ -1631,6 +1632,7 @@ public class SceneImporter : MonoBehaviour {
                 if (!this.m_dcMaterials.TryGetValue(iMatId, out mat)) {
                     this.Err(EnError.CORRUPT_FILE,
                         string.Format("could not resolve material id ({0})", iMatId));
+                    return false;
                 }
                 string strMatOriginalName = mat.name;
                 if (eTag == SceneImporter.EnTag.TAG_HAS_PLANAR_MESH) {

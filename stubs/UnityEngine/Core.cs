@@ -324,7 +324,7 @@ namespace UnityEngine
                     GameObject go = o as GameObject;
                     if (go != null && !go.m_Destroyed && go.name == parts[0] && go.transform.parent == null)
                     {
-                        Transform t = go.transform.Find(parts[1]);
+                        Transform t = parts.Length > 1 ? go.transform.Find(parts[1]) : go.transform;
                         if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
                     }
                 }

@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using Tests.Helpers;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class SceneLoadTests
+	{
+		static string CaptureLog(Action run)
+		{
+			TextWriter old = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try { run(); }
+			finally { Console.SetOut(old); }
+			return log.ToString();
+		}
+
+		static string WriteScene(PlaySceneSpec spec)
+		{
+			string path = Path.Combine(ViewerHost.TempDir(), "scene.play");
+			PlayWriter.Write(path, spec);
+			return path;
+		}
+
+		/// <summary>Starts the viewer, loads the file through App.LoadPlayScene and runs frames until the import ends.</summary>
+		static App Load(string path, out string log)
+		{
+			App app = ViewerHost.StartInitialized();
+			log = CaptureLog(() =>
+			{
+				app.LoadPlayScene(path);
+				Assert.True(ViewerHost.RunUntil(() => app.Importer.State == SceneImporter.EnStatus.LOADED || app.Importer.State == SceneImporter.EnStatus.ERR));
+			});
+			return app;
+		}
+
+		static GameObject Node(string name)
+		{
+			return GameObject.Find("/root/" + name);
+		}
+
+		[Fact]
+		public void StartLoadsPlaySceneWithItsObjectsAndCallsPrepareAndReady()
+		{
+			PlaySceneSpec spec = new PlaySceneSpec();
+			spec.Textures[0].Linear = true;          // a raw texture that is not linear is made unreadable by Apply
+			string log;
+			App app = Load(WriteScene(spec), out log);
+			SceneImporter imp = app.Importer;
+			Assert.Equal(SceneImporter.EnError.NONE, imp.Error);
+			Assert.Equal(SceneImporter.EnStatus.LOADED, imp.State);
+
+			GameObject cube = Node("cube_(nid_2)");
+			Assert.Equal(24, cube.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+			Assert.Equal(36, cube.GetComponent<MeshFilter>().sharedMesh.triangles.Length);
+			Material mat = cube.renderer.sharedMaterial;
+			Assert.StartsWith("cube_mat_cpy", mat.name);
+			Texture2D raw = (Texture2D)mat.GetTexture("_MainTex");
+			Assert.Equal(Color.red, raw.GetPixel(0, 1));        // first pixel in the file is the top left one
+			Assert.Equal(Color.white, raw.GetPixel(0, 0));
+			Texture2D png = (Texture2D)Node("floor_(nid_3)").renderer.sharedMaterial.GetTexture("_MainTex");
+			Assert.Equal(new Color32(0, 128, 0, 255), (Color32)png.GetPixel(0, 1));
+			Assert.Equal(-0.5f, Node("floor_(nid_3)").transform.position.y);
+			Light light = Node("light_(nid_4)").GetComponent<Light>();
+			Assert.Equal(LightType.Point, light.type);
+			Assert.Equal(new Vector3(2f, 3f, -2f), light.transform.position);
+
+			// the camera node is taken into CamList and, having no children, removed
+			Assert.Single(imp.CamList);
+			Assert.Equal(new Vector3(0f, 1f, -5f), imp.CamList[0].pos);
+			Assert.Null(Node("camera_(nid_5)"));
+			// OnScenePrepare put the user camera on the file's camera, OnSceneReady coloured the theme
+			Assert.Equal(new Vector3(0f, 1f, -5f), Camera.main.transform.position);
+			Assert.Contains("OnSceneReady", log);
+			Assert.Equal(imp.ColGuiBg, RyGUImanager.Instance.Themer.ThemeColor_Background);
+			Assert.Equal(new Color(0.9f, 0.8f, 0.7f, 1f), RyGUImanager.Instance.Themer.ThemeColor_Foreground);
+		}
+
+		[Fact]
+		public void SecondFileReplacesFirstAndWebLoadRefusesOtherPaths()
+		{
+			string log;
+			App app = Load(WriteScene(new PlaySceneSpec()), out log);
+			PlaySceneSpec second = new PlaySceneSpec { SceneName = "second" };
+			second.Nodes.RemoveAt(2);
+			string path = WriteScene(second);
+
+			app.Web_LoadPaletteScene(Path.ChangeExtension(path, ".txt"));
+			Assert.Equal(SceneImporter.EnStatus.LOADED, app.Importer.State);
+			Assert.Equal("test scene", app.Importer.SceneInfo.strSceneName);
+
+			app.Web_LoadPaletteScene(path);
+			Assert.True(ViewerHost.RunUntil(() => app.Importer.State == SceneImporter.EnStatus.LOADED));
+			Assert.Equal("second", app.Importer.SceneInfo.strSceneName);
+			Assert.Single(((GameObject[])UnityEngine.Object.FindObjectsOfType(typeof(GameObject))), go => go.name == "root");
+			Assert.NotNull(Node("cube_(nid_2)"));
+			Assert.Null(Node("floor_(nid_3)"));
+		}
+
+		/// <summary>Deflate (method 1) is unpacked on a worker thread; before 1017 nodes are read recursively.</summary>
+		[Theory]
+		[InlineData(1, 1026)]
+		[InlineData(0, 1016)]
+		public void CompressionAndVersionBranchesLoadTheSameScene(int compression, int version)
+		{
+			string log;
+			App app = Load(WriteScene(new PlaySceneSpec { Compression = compression, Version = version }), out log);
+			Assert.Equal(SceneImporter.EnStatus.LOADED, app.Importer.State);
+			Assert.Equal(version, app.Importer.SceneInfo.iFileVersion);
+			Assert.Equal(compression == 1, log.Contains("decompressing"));
+			Assert.Equal(3, GameObject.Find("/root").transform.childCount);
+			Assert.Equal(4, Node("floor_(nid_3)").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+			Assert.Single(app.Importer.CamList);
+		}
+
+		public static TheoryData<string, SceneImporter.EnError> Broken = new TheoryData<string, SceneImporter.EnError>
+		{
+			{ "missing", SceneImporter.EnError.FILE_NOT_FOUND },
+			{ "footprint", SceneImporter.EnError.INVALID_FILE },
+			{ "version", SceneImporter.EnError.NONCOMPATIBLE_VERSION },
+			{ "marker111", SceneImporter.EnError.INVALID_FILE },
+			{ "checkmark", SceneImporter.EnError.CORRUPT_FILE },
+			{ "truncated", SceneImporter.EnError.CORRUPT_FILE },
+			{ "truncatedDeflate", SceneImporter.EnError.CORRUPT_FILE },
+			{ "material", SceneImporter.EnError.CORRUPT_FILE },
+		};
+
+		[Theory]
+		[MemberData(nameof(Broken))]
+		public void BrokenFileEndsInErrWithTheImportersErrorAndALoggedReason(string kind, SceneImporter.EnError expected)
+		{
+			PlaySceneSpec spec = new PlaySceneSpec();
+			switch (kind)
+			{
+				case "footprint": spec.Footprint = 0x12345678; break;
+				case "version": spec.Version = SceneImporter.WEBPACKAGE_COMP_VERSION_MAX + 1; break;
+				case "marker111": spec.Marker111 = 112; break;
+				case "checkmark": spec.CorruptCheckMark = PlaySection.Meshes; break;
+				case "truncatedDeflate": spec.Compression = 1; break;
+				case "material": spec.Nodes[1].MaterialId = 9; break;
+			}
+			string path = WriteScene(spec);
+			if (kind == "missing")
+				File.Delete(path);
+			if (kind.StartsWith("truncated"))
+				PlayWriter.TruncateFile(path, (int)new FileInfo(path).Length - 16);
+
+			string log;
+			App app = Load(path, out log);
+			Assert.Equal(SceneImporter.EnStatus.ERR, app.Importer.State);
+			Assert.Equal(expected, app.Importer.Error);
+			Assert.Contains(app.Importer.ErrorDetail, log);
+		}
+	}
+}
