@@ -48,6 +48,16 @@ public static class Program
 		return logic;
 	}
 
+	/// <summary>A camera of a VR rig, with the image effects that App.SetGfxQuality switches on every main camera.</summary>
+	static GameObject RigCam(string name, Transform parent)
+	{
+		Camera cam = Add<Camera>(name, parent);
+		cam.gameObject.AddComponent<AntialiasingAsPostEffect>();
+		cam.gameObject.AddComponent<SSAOEffect>();
+		cam.gameObject.SetActive(true);
+		return cam.gameObject;
+	}
+
 	/// <summary>The scene: singletons, camera rig, default lights, GUI logic and the App object.</summary>
 	public static App BuildScene()
 	{
@@ -119,6 +129,7 @@ public static class Program
 		settings.m_ShowLogo_Button = Elem<RyGUIbutton>("ShowLogo", settings.m_Popup);
 		settings.m_SetWindowMode_Button = Elem<RyGUIbutton>("WindowMode", settings.m_Popup);
 		Popup_DebugWindow_Logic debug = Popup<Popup_DebugWindow_Logic>("Popup_DebugWindow", Elem<RyGUIbutton>("DebugWindow", tool.m_ToolGroup));
+		debug.m_DebugInfo_Scrollview = Elem<RySceneInfoWnd>("DebugInfo", debug.GetComponent<RyGUIpopup>());
 		tool.m_PopUp_CameraSettings_Logic = camSettings;
 		tool.m_Popup_Settings_Logic = settings;
 		tool.m_Popup_DebugWindow_Logic = debug;
@@ -148,6 +159,30 @@ public static class Program
 		main.STATUSBAR = Elem<RyGUIstyledElement>("STATUSBAR").gameObject;
 		main.gameObject.SetActive(true);
 
+		// IMS projector rig (-ims): inactive until App.InitIMS; IMSManager reads ims_config.xml into the
+		// three cameras below origin/head/ctrl and switches the key/mouse controllers and IS_camera_control.
+		GameObject imsRoot = new GameObject("IMS_ROOT");
+		imsRoot.SetActive(false);
+		IMSManager ims = imsRoot.AddComponent<IMSManager>();
+		Transform origin = Add<SimpleKeyMouseCtrl>("origin", imsRoot.transform).transform;
+		Transform head = new GameObject("head").transform;
+		head.parent = origin;
+		Transform ctrl = Add<SimpleKeyMouseCtrl>("ctrl", head).transform;
+		ctrl.gameObject.AddComponent<IS_camera_control>();
+		ims.GBJ_CAM_MAIN = RigCam("CamMain", ctrl);
+		ims.GBJ_CAM_LEFT = RigCam("CamLeft", ctrl);
+		ims.GBJ_CAM_RIGHT = RigCam("CamRight", ctrl);
+		origin.gameObject.SetActive(true);
+		ctrl.gameObject.SetActive(true);
+
+		// OVR rig (-ovr): inactive until App.InitOVR; the player controller, switched on when a scene is
+		// ready, carries the collision capsule and the eye cameras.
+		GameObject ovrRoot = new GameObject("OVR_ROOT");
+		ovrRoot.SetActive(false);
+		CharacterController player = Add<CharacterController>("OVRPlayerController", ovrRoot.transform);
+		RigCam("CameraLeft", player.transform);
+		RigCam("CameraRight", player.transform);
+
 		// The viewer object: App finds its importer and controller on the same GameObject.
 		App app = Add<App>("App");
 		SceneImporter importer = app.gameObject.AddComponent<SceneImporter>();
@@ -159,6 +194,8 @@ public static class Program
 		app.m_SkinUC = Skin();
 		app.m_SkinCustUC = Skin();
 		app.m_RyGUI_Logic = main;
+		app.IMS_ROOT = imsRoot;
+		app.OVR_ROOT = ovrRoot;
 		app.gameObject.SetActive(true);
 		return app;
 	}

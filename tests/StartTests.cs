@@ -8,7 +8,7 @@ namespace Tests
 {
 	public class StartTests
 	{
-		static string CaptureLog(Action run)
+		internal static string CaptureLog(Action run)
 		{
 			TextWriter old = Console.Out;
 			StringWriter log = new StringWriter();

@@ -162,7 +162,7 @@ namespace UnityEngine
         // drawn); Depth and Nothing keep the colour buffer.
         bool ClearsColour { get { return clearFlags == CameraClearFlags.SolidColor || clearFlags == CameraClearFlags.Skybox; } }
 
-        /// <summary>Renders into targetTexture, or the screen: clears its viewport (no geometry is drawn).</summary>
+        /// <summary>Renders into targetTexture, or the screen: clears its viewport (no geometry is drawn), then sends OnPostRender.</summary>
         public void Render()
         {
             Camera prev = current;
@@ -174,6 +174,9 @@ namespace UnityEngine
                     Surface s = targetTexture != null ? targetTexture.Surface : RenderTexture.ScreenSurface;
                     s.Fill(pixelRect, backgroundColor);
                 }
+                // As in Unity, the scripts on the camera get OnPostRender once it has rendered.
+                foreach (MonoBehaviour b in GetComponents<MonoBehaviour>())
+                    if (b.isActiveAndEnabled) Engine.Send(b, "OnPostRender");
             }
             finally { current = prev; }
         }

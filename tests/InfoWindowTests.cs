@@ -1,0 +1,119 @@
+using System.IO;
+using System.Reflection;
+using Tests.Helpers;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class InfoWindowTests
+	{
+		/// <summary>The started viewer with the small test scene loaded.</summary>
+		static App StartWithScene()
+		{
+			string play = Path.Combine(ViewerHost.TempDir(), "s.play");
+			PlayWriter.Write(play, new PlaySceneSpec());
+			App app = ViewerHost.StartInitialized();
+			app.LoadPlayScene(play);
+			Assert.True(ViewerHost.RunUntil(() => app.Importer.State == SceneImporter.EnStatus.LOADED));
+			return app;
+		}
+
+		static void PressKey(KeyCode key)
+		{
+			Input.SetKey(key, true);
+			ViewerHost.Frames(1);
+			Input.SetKey(key, false);
+		}
+
+		[Fact]
+		public void InfoWindowsShowTheLoadedScenesFigures()
+		{
+			App app = StartWithScene();
+			// SceneInfoWnd and InfoWndGui are attached in the scene; RySceneInfoWnd is the debug popup's scroll view.
+			GameObject go = new GameObject("InfoWindows");
+			go.SetActive(false);
+			go.AddComponent<SceneInfoWnd>().m_Skin = app.m_DbgLayout;
+			go.AddComponent<InfoWndGui>().m_Skin = app.m_DbgLayout;
+			go.SetActive(true);
+			app.m_RyGUI_Logic.m_ToolGUI_Logic.m_Popup_DebugWindow_Logic.OpenPopup();
+			string log = StartTests.CaptureLog(() => ViewerHost.Frames(3));
+			Assert.DoesNotContain("Exception", log);
+			SceneImporter.SceneInf info = app.Importer.SceneInfo;
+			Assert.Equal("test scene", info.strSceneName);
+			Assert.Equal(1026, info.iFileVersion);
+			Assert.Equal(2, info.iTextureCount);
+			Assert.Equal(2, info.iMaterialCount);
+			Assert.Equal(1, info.iCameraCount);
+			Assert.Equal(1, info.iLightSrcCount);
+		}
+
+		[Fact]
+		public void F12InADevBuildShowsTheLastLogLines()
+		{
+			App.DEV_BUILD = true;
+			Application.persistentDataPath = ViewerHost.TempDir();
+			try
+			{
+				App app = ViewerHost.StartInitialized();
+				for (int i = 0; i < 25; i++)
+					Debug.Log("line " + i);
+				string log = StartTests.CaptureLog(() => { PressKey(KeyCode.F12); ViewerHost.Frames(2); });
+				Assert.True(app.ShowLog);
+				Assert.DoesNotContain("Exception", log);
+				RingBuffer<string> lines = (RingBuffer<string>)typeof(App).GetField("LOG", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app);
+				Assert.Equal(20, lines.Used);
+				Assert.Equal("line 6", lines.GetAt(0));
+				Assert.Equal("bShowLog: True", lines.GetAt(19));
+			}
+			finally
+			{
+				App.DEV_BUILD = false;
+				Application.persistentDataPath = null;
+			}
+		}
+
+		[Fact]
+		public void DebugAndScreenRenderersTakeLinesRectsAndText()
+		{
+			App.DEV_BUILD = true;
+			Application.persistentDataPath = ViewerHost.TempDir();
+			try
+			{
+				App app = StartWithScene();
+				// Both renderers sit on a camera in the scene, with their materials assigned.
+				GameObject go = new GameObject("OverlayCamera");
+				go.SetActive(false);
+				Camera cam = go.AddComponent<Camera>();
+				Material mat = new Material(Shader.Find("Diffuse"));
+				Renderer2d r2d = go.AddComponent<Renderer2d>();
+				r2d.m_matTx = r2d.m_matLine = mat;
+				go.AddComponent<DebugRenderer>();
+				go.SetActive(true);
+				BitmapFont font = new BitmapFont { m_fSize = 16f, m_fBase = 12f, m_Mat = mat, m_TX = new Texture2D(64, 16) };
+				font.m_aChars = new[] {
+					new BitmapFont.CharInfo { id = 'A', rect = new Rect(0, 0, 10, 14), xadvance = 11 },
+					new BitmapFont.CharInfo { id = 'B', rect = new Rect(10, 0, 9, 14), xadvance = 10 } };
+				string log = StartTests.CaptureLog(() =>
+				{
+					PressKey(KeyCode.F11);	// debug mode: the scene controller queues the scene's bounding box
+					r2d.DrawRect(new Vector3(10, 10), new Vector3(100, 50), Color.red);
+					r2d.DrawRect(new Vector3(10, 10), new Vector3(100, 50), Color.red, 3);
+					r2d.DrawCircle(new Vector3(200, 200), 50, Color.green, 2);
+					r2d.DrawText(font, "AB?", 32, new Vector3(20, 300), Color.white, true);
+					cam.Render();
+				});
+				Assert.True(app.IsDebugMode);
+				Assert.Contains("debug mode: True", log);
+				Assert.DoesNotContain("Exception", log);
+				// Glyphs advance by their xadvance, a missing one by the font size, all scaled 32/16.
+				Assert.Equal(new Vector2(22 + 20 + 32, 28), r2d.GetTextBounds(font, "AB?", 32));
+			}
+			finally
+			{
+				App.DEV_BUILD = false;
+				Application.persistentDataPath = null;
+			}
+		}
+	}
+}
