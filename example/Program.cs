@@ -43,6 +43,7 @@ public static class Program
 		RyGUIpopup popup = Elem<RyGUIpopup>(name);
 		popup.gameObject.SetActive(false);
 		T logic = popup.gameObject.AddComponent<T>();
+		logic.m_Popup = popup;
 		logic.m_ControlingButton = controlingButton;
 		popup.gameObject.AddComponent<Popup_TweenInOut>();
 		return logic;
