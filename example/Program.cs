@@ -118,6 +118,7 @@ public static class Program
 		settings.m_GUIscale_ButtonApply = Elem<RyGUIbutton>("GUIscaleApply", settings.m_Popup);
 		settings.m_ShowLogo_Button = Elem<RyGUIbutton>("ShowLogo", settings.m_Popup);
 		settings.m_SetWindowMode_Button = Elem<RyGUIbutton>("WindowMode", settings.m_Popup);
+		settings.m_AssociatePlayFiles_Button = Elem<RyGUIbutton>("AssociatePlayFiles", settings.m_Popup);
 		Popup_DebugWindow_Logic debug = Popup<Popup_DebugWindow_Logic>("Popup_DebugWindow", Elem<RyGUIbutton>("DebugWindow", tool.m_ToolGroup));
 		tool.m_PopUp_CameraSettings_Logic = camSettings;
 		tool.m_Popup_Settings_Logic = settings;

@@ -19,6 +19,8 @@ public class Popup_Settings_Logic : Popup_Logic
 	
 	public RyGUIbutton				m_SetWindowMode_Button		= null;
 
+	public RyGUIbutton				m_AssociatePlayFiles_Button	= null;
+
 	public override void Init()
 	{
 		base.Init();
@@ -42,6 +44,7 @@ public class Popup_Settings_Logic : Popup_Logic
 		m_ShowLogo_Button.OverrideToggleState(App.Instance.GuiFrame.ShowLogo);
 
 		m_SetWindowMode_Button.ButtonClicked											+= OnSetWindowModeButton_Clicked;
+		m_AssociatePlayFiles_Button.ButtonClicked										+= OnAssociatePlayFiles_ButtonClicked;
 
 		m_IsInitialized	= true;
 

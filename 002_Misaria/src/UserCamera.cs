@@ -496,17 +496,14 @@ public class UserCamera : MonoBehaviour
 
         if (bAllowInput)
         {
-            // These axis names differ from the ones used in the other modes ("MouseScrollWheel" vs
-            // "Mouse ScrollWheel"); they must exist in the input settings or the calls fail at
-            // runtime.
-            m_distance += Input.GetAxis("MouseScrollWheel") * fTimeDelta * m_zoomFactor * -100.0f;
+            m_distance += Input.GetAxis("Mouse ScrollWheel") * fTimeDelta * m_zoomFactor * -100.0f;
             m_distance = Mathf.Clamp(m_distance, m_minDistance, m_maxDistance);
 
         }
         if (bAllowInput && Input.GetMouseButton(1))
         {
-            float fVertical = Input.GetAxis("MouseY");
-            float fHorizontal = Input.GetAxis("MouseX");
+            float fVertical = Input.GetAxis("Mouse Y");
+            float fHorizontal = Input.GetAxis("Mouse X");
             m_rotX += fVertical * m_verticalSpeed * fTimeDelta;
             m_rotY += fHorizontal * m_horizontalSpeed * fTimeDelta;
             m_rotX = Mathf.Clamp(m_rotX, m_maxIncl, m_minIncl);

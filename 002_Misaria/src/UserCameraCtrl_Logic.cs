@@ -91,12 +91,12 @@ public class UserCameraCtrl_Logic : MonoBehaviour
   
   void OnBtnCamRotateLeft( RyGUIbutton button )
   {
-    m_UserCamera.MoveTrigger |= UserCamera.MVTR_YAW_RIGHT;
+    m_UserCamera.MoveTrigger |= UserCamera.MVTR_YAW_LEFT;
   }
   
   void OnBtnCamRotateRight( RyGUIbutton button )
   {
-    m_UserCamera.MoveTrigger |= UserCamera.MVTR_YAW_LEFT;
+    m_UserCamera.MoveTrigger |= UserCamera.MVTR_YAW_RIGHT;
   }
   
   void OnBtnCamRotateDown( RyGUIbutton button )

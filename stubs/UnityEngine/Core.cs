@@ -695,7 +695,7 @@ namespace UnityEngine
         public static void RunFrame()
         {
             FrameCount++;
-            Time.Advance(FrameTime);
+            Time.Advance(Time.deltaTime);
             foreach (Behaviour b in LiveBehaviours())
             {
                 if (b.m_bStarted) continue;
@@ -771,11 +771,13 @@ namespace UnityEngine
         static readonly Stopwatch s_Clock = Stopwatch.StartNew();
         static float s_Time;
         public static float time { get { return s_Time; } }
-        public static float deltaTime { get { return Engine.FrameTime; } }
+        /// <summary>When above 0, each frame advances time by 1/captureFramerate instead of the fixed step.</summary>
+        public static int captureFramerate { get; set; }
+        public static float deltaTime { get { return captureFramerate > 0 ? 1f / captureFramerate : Engine.FrameTime; } }
         public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
         public static int frameCount { get { return Engine.FrameCount; } }
         internal static void Advance(float dt) { s_Time += dt; }
-        internal static void Reset() { s_Time = 0f; }
+        internal static void Reset() { s_Time = 0f; captureFramerate = 0; }
     }
 
     public static class Debug
