@@ -324,7 +324,7 @@ namespace UnityEngine
                     GameObject go = o as GameObject;
                     if (go != null && !go.m_Destroyed && go.name == parts[0] && go.transform.parent == null)
                     {
-                        Transform t = go.transform.Find(parts[1]);
+                        Transform t = parts.Length > 1 ? go.transform.Find(parts[1]) : go.transform;
                         if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
                     }
                 }
@@ -822,6 +822,7 @@ namespace UnityEngine
                     Assembly entry = Assembly.GetEntryAssembly();
                     string exe = entry != null ? Path.GetFileNameWithoutExtension(entry.Location) : "Viewer";
                     s_DataPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe + "_Data").Replace('\\', '/');
+                    Directory.CreateDirectory(s_DataPath);  // a player's data folder is there from the start
                 }
                 return s_DataPath;
             }
