@@ -136,6 +136,7 @@ public static class Program
 		settings.m_GUIscale_ButtonApply = Elem<RyGUIbutton>("GUIscaleApply", settings.m_Popup);
 		settings.m_ShowLogo_Button = Elem<RyGUIbutton>("ShowLogo", settings.m_Popup);
 		settings.m_SetWindowMode_Button = Elem<RyGUIbutton>("WindowMode", settings.m_Popup);
+		settings.m_AssociatePlayFiles_Button = Elem<RyGUIbutton>("AssociatePlayFiles", settings.m_Popup);
 		Popup_DebugWindow_Logic debug = Popup<Popup_DebugWindow_Logic>("Popup_DebugWindow", Elem<RyGUIbutton>("DebugWindow", tool.m_ToolGroup));
 		debug.m_DebugInfo_Scrollview = Elem<RySceneInfoWnd>("DebugInfo", debug.GetComponent<RyGUIpopup>());
 		tool.m_PopUp_CameraSettings_Logic = camSettings;
