@@ -40,10 +40,10 @@ namespace Algebra
         public static bool IntersectionByMySelf(Box obb1, Box obb2)
         {
             //첫 번째 bounding sphere 체크
-            float r1 = Mathf.Max(obb1.AxesHalfLength.x, Mathf.Max(obb1.AxesHalfLength.y, obb1.AxesHalfLength.z));
+            float r1 = obb1.AxesHalfLength.magnitude;
 
             //두 번째 bounding sphere 체크
-            float r2 = Mathf.Max(obb2.AxesHalfLength.x, Mathf.Max(obb2.AxesHalfLength.y, obb2.AxesHalfLength.z));
+            float r2 = obb2.AxesHalfLength.magnitude;
 
             // Squared distances avoid a square root. Example: radii 2 and 3 give a limit of 25, so
             // centers 6 apart (36) are rejected without the axis tests.
