@@ -72,6 +72,7 @@ public static class Program
 		question.m_Message = Elem<RyGUIstyledElement>("Message", question.m_Popup);
 		question.gameObject.SetActive(true);
 		dialogs.m_GenericQuestion = question;
+		dialogs.m_TouchScreenKeyboardHelper = dialogs.gameObject.AddComponent<TouchScreenKeyboardHelper>();
 		dialogs.gameObject.SetActive(true);
 
 		// Camera rig: the user camera sits below a parent with the on-foot CharacterController.

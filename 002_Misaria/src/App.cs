@@ -875,7 +875,7 @@ public class App : MonoBehaviour
             GUI.enabled = (m_DevLogger == null || m_DevLogger.CanUpload);
             if (GUI.Button(new Rect(Screen.width - 5 - 40, Screen.height - 290, 40, 40), "SND"))
             {
-
+                if (m_DevLogger != null) m_DevLogger.SendLogFiles();
             }
             GUI.enabled = true;
 
