@@ -36,6 +36,7 @@ public override void OnRelease()
     MonoSingleton<RyDialogManager>.Instance.GenericQuestion.SetQuestionText(questionText);
 
     MonoSingleton<RyDialogManager>.Instance.GenericQuestion.dgOnYes += OnBtnQuitApp;
+    MonoSingleton<RyDialogManager>.Instance.GenericQuestion.dgOnNo += MonoSingleton<RyDialogManager>.Instance.GenericQuestion.Close;
 
     MonoSingleton<RyDialogManager>.Instance.GenericQuestion.Open(false);
 

@@ -53,7 +53,7 @@ public override void OnRelease()
 
     if (m_TextInput != null)
     {
-        m_TextInput.Focus();
+        m_TextInput.SetKeyboardFocus();
     }
     
     m_button.Hide();
