@@ -348,6 +348,7 @@ namespace Tests
 			Assert.False(tip.Visible);
 			Send(EventType.MouseUp);
 
+			Move(new Vector2(900, 300));
 			Move(new Vector2(1010, 15));
 			ViewerHost.Frames(20);
 			Assert.True(tip.Visible && tip.LocaText == "a direct tooltip");

@@ -762,6 +762,7 @@ namespace UnityEngine
             FrameCount = 0;
             Time.Reset();
             Input.Reset();
+            GUIUtility.Reset();
             Event.TakeQueue();
         }
     }

@@ -691,6 +691,9 @@ namespace UnityEngine
 
         internal static void ResetIds() { s_LastId = 0; }
 
+        // A fresh engine (Engine.Reset): no control holds the keyboard or the mouse, no state objects.
+        internal static void Reset() { hotControl = keyboardControl = 0; s_States.Clear(); }
+
         // Ids count up from 1 within one OnGUI pass, so the same control gets the same id every event.
         public static int GetControlID(FocusType focus) { return ++s_LastId; }
 
