@@ -85,6 +85,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ImsRigControllerMovesWithTheKeys()
+		{
+			string log;
+			IMSManager ims = InitIms(null, out log);
+			Transform ctrl = Helper.FindChild(ims.gameObject, "origin/head/ctrl").transform;
+			Vector3 start = ctrl.position;
+			Input.SetKey(KeyCode.W, true);
+			ViewerHost.Frames(60);		// one second at 6 * 0.7 units per second
+			Input.SetKey(KeyCode.W, false);
+			Assert.Equal(4.2f, Vector3.Distance(start, ctrl.position), 2);
+			Input.SetKey(KeyCode.RightArrow, true);
+			ViewerHost.Frames(60);		// 90 * 0.7 degrees per second
+			Input.SetKey(KeyCode.RightArrow, false);
+			Assert.Equal(63f, Vector3.Angle(ims.transform.forward, ctrl.forward), 1);
+		}
+
+		[Fact]
 		public void BlitLeftEyeRendersTheLeftEyeToATextureAndTurnsTheMainCameraOff()
 		{
 			string log;
