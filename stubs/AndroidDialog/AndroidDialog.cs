@@ -1,6 +1,6 @@
 // Stand-in for the Android native dialog plug-in: a yes/no dialog that reports its answer with a
 // "complete" event whose data is an AndroidDialogResult. No Android here, so nothing is shown and
-// no answer comes unless dispatch is called.
+// no answer comes.
 using System;
 using System.Collections.Generic;
 
@@ -14,12 +14,6 @@ public class CEvent
 {
     public readonly object dispatcher;
     public readonly object data;
-
-    public CEvent(object dispatcher, object data)
-    {
-        this.dispatcher = dispatcher;
-        this.data = data;
-    }
 }
 
 public class AndroidDialog
@@ -47,20 +41,6 @@ public class AndroidDialog
         if (m_Listeners.TryGetValue(eventName, out list))
         {
             list.Remove(listener);
-        }
-    }
-
-    // Calls the listeners registered when the event starts; they may remove themselves.
-    public void dispatch(string eventName, object data)
-    {
-        List<Action<CEvent>> list;
-        if (m_Listeners.TryGetValue(eventName, out list))
-        {
-            CEvent e = new CEvent(this, data);
-            foreach (Action<CEvent> listener in list.ToArray())
-            {
-                listener(e);
-            }
         }
     }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine
         public float farClipPlane = 1000f;
         public bool orthographic;
         public float orthographicSize = 5f;
-        public float depth;
-        public int cullingMask = -1;
         public Color backgroundColor = new Color(49 / 255f, 77 / 255f, 121 / 255f, 5 / 255f);
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
@@ -81,7 +79,6 @@ namespace UnityEngine
             }
             set { m_Aspect = value; }
         }
-        public void ResetAspect() { m_Aspect = -1f; }
 
         public Matrix4x4 projectionMatrix
         {
@@ -94,7 +91,6 @@ namespace UnityEngine
             }
             set { m_Projection = value; m_bCustomProjection = true; }
         }
-        public void ResetProjectionMatrix() { m_bCustomProjection = false; }
 
         /// <summary>World to view space: the transform's position and rotation (no scale), Z flipped.</summary>
         public Matrix4x4 worldToCameraMatrix
@@ -143,8 +139,6 @@ namespace UnityEngine
             float t = Mathf.Abs(dz) < 1e-20f ? 0f : (-position.z - a.z) / dz;
             return cameraToWorldMatrix.MultiplyPoint3x4(a + (b - a) * t);
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewport(position)); }
 
         /// <summary>Starts on the near plane.</summary>
         public Ray ViewportPointToRay(Vector3 position)

@@ -11,9 +11,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum Space { World, Self }
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
     public enum RuntimePlatform
     {
@@ -78,17 +76,9 @@ namespace UnityEngine
             else Engine.After(t, () => { if (!IsNull(o)) o.DestroyNow(); });
         }
         public static void DestroyImmediate(Object o) { if (!IsNull(o)) o.DestroyNow(); }
-        public static void DestroyImmediate(Object o, bool allowAssets) { DestroyImmediate(o); }
         public static void DontDestroyOnLoad(Object o) { }
 
         public static Object Instantiate(Object original) { return original.CloneObject(); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object o = original.CloneObject();
-            Transform t = o is GameObject ? ((GameObject)o).transform : o is Component ? ((Component)o).transform : null;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return o;
-        }
 
         internal virtual Object CloneObject() { return ShallowCopy(); }
         internal Object ShallowCopy()
@@ -137,21 +127,13 @@ namespace UnityEngine
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Light light { get { return GetComponent<Light>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type t) { return m_GameObject.GetComponent(t); }
-        public Component GetComponent(string t) { return m_GameObject.GetComponent(t); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-        public Component[] GetComponents(Type t) { return m_GameObject.GetComponents(t); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string method) { m_GameObject.SendMessage(method); }
-        public void SendMessage(string method, object value) { m_GameObject.SendMessage(method, value); }
-        public void SendMessage(string method, object value, SendMessageOptions options) { m_GameObject.SendMessage(method, value, options); }
 
         internal override void DestroyNow()
         {
@@ -197,16 +179,6 @@ namespace UnityEngine
         public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string method)
-        {
-            MethodInfo m = Engine.FindMessage(GetType(), method);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-        public void StopCoroutine(string method) { Engine.StopCoroutines(this, method); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, routine); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-        public void Invoke(string method, float time) { Engine.After(time, () => { if (this) Engine.Send(this, method); }); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -218,7 +190,6 @@ namespace UnityEngine
             Engine.Send(o, "OnEnable");
             return o;
         }
-        public static ScriptableObject CreateInstance(string className) { return CreateInstance(Engine.FindType(className)); }
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
     }
 
@@ -232,11 +203,10 @@ namespace UnityEngine
         public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             m_Transform = (Transform)AddComponent(typeof(Transform));
-            foreach (Type t in components) AddComponent(t);
         }
 
         public Transform transform { get { return m_Transform; } }
@@ -244,11 +214,7 @@ namespace UnityEngine
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Light light { get { return GetComponent<Light>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
-        public bool activeSelf { get { return m_bActiveSelf; } }
         public bool activeInHierarchy
         {
             get { return m_bActiveSelf && !m_Destroyed && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); }
@@ -264,7 +230,6 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
         public Component AddComponent(Type t)
         {
             GameObject prev = Component.s_Pending;
@@ -281,9 +246,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type t) { return m_Components.Find(c => t.IsInstanceOfType(c) && !c.m_Destroyed); }
-        public Component GetComponent(string t) { return m_Components.Find(c => c.GetType().Name == t && !c.m_Destroyed); }
         public T[] GetComponents<T>() { return m_Components.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray(); }
-        public Component[] GetComponents(Type t) { return m_Components.FindAll(c => t.IsInstanceOfType(c)).ToArray(); }
         public T GetComponentInChildren<T>()
         {
             T[] all = GetComponentsInChildren<T>(false);
@@ -301,17 +264,6 @@ namespace UnityEngine
             if (!includeInactive && !activeInHierarchy) return;
             foreach (Component c in m_Components) if (c is T) list.Add((T)(object)c);
             foreach (Transform child in m_Transform.m_Children.ToArray()) child.gameObject.CollectInChildren(list, includeInactive);
-        }
-
-        public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string method, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (Component c in m_Components.ToArray())
-                if (c is MonoBehaviour) received |= Engine.Send(c, method, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + method + " has no receiver!");
         }
 
         public static GameObject Find(string name)
@@ -336,17 +288,6 @@ namespace UnityEngine
                 if (go != null && go.name == name && go.activeInHierarchy) return go;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return ((GameObject[])FindObjectsOfType(typeof(GameObject))).Where(go => go.tag == tag);
         }
 
         internal override void DestroyNow()
@@ -391,11 +332,6 @@ namespace UnityEngine
         }
     }
 
-    static class ArrayExt
-    {
-        public static T[] Where<T>(this T[] arr, Predicate<T> p) { return Array.FindAll(arr, p); }
-    }
-
     public class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> m_Children = new List<Transform>();
@@ -429,12 +365,8 @@ namespace UnityEngine
             if (before != gameObject.activeInHierarchy) Engine.ActivationChanged(gameObject, !before);
         }
 
-        public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
         public int childCount { get { return m_Children.Count; } }
-        public Transform GetChild(int i) { return m_Children[i]; }
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
-        public bool IsChildOf(Transform p) { return this == p || (m_Parent != null && m_Parent.IsChildOf(p)); }
-        public void DetachChildren() { foreach (Transform c in m_Children.ToArray()) c.parent = null; }
 
         public Transform Find(string path)
         {
@@ -473,47 +405,12 @@ namespace UnityEngine
             get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-        public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-        public void Translate(Vector3 v) { Translate(v, Space.Self); }
-        public void Translate(Vector3 v, Space space) { position += space == Space.Self ? TransformDirection(v) : v; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(Vector3 euler, Space space)
-        {
-            Quaternion q = Quaternion.Euler(euler);
-            if (space == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-        public void Rotate(Vector3 axis, float angle, Space space)
-        {
-            if (space == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }
-        public void LookAt(Vector3 target, Vector3 worldUp)
-        {
-            Vector3 dir = target - position;
-            if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, worldUp);
-        }
     }
 
     public class YieldInstruction { }
@@ -544,18 +441,8 @@ namespace UnityEngine
         public static bool IsRunning { get; private set; }
         public static int FrameCount { get; private set; }
 
-        /// <summary>Called when the loop ends through Application.Quit.</summary>
+        /// <summary>True once Application.Quit was called (the loop then ends after the frame).</summary>
         public static bool QuitRequested { get { return s_bQuitRequested; } }
-
-        internal static Type FindType(string name)
-        {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = a.GetType(name, false);
-                if (t != null) return t;
-            }
-            return null;
-        }
 
         internal static MethodInfo FindMessage(Type type, string name)
         {
@@ -569,14 +456,13 @@ namespace UnityEngine
             return m;
         }
 
-        internal static bool Send(Object target, string name) { return Send(target, name, null); }
-        internal static bool Send(Object target, string name, object arg)
+        internal static bool Send(Object target, string name)
         {
             MethodInfo m = FindMessage(target.GetType(), name);
             if (m == null) return false;
             try
             {
-                object r = m.Invoke(target, m.GetParameters().Length == 1 ? new[] { arg } : null);
+                object r = m.Invoke(target, new object[m.GetParameters().Length]);
                 if (r is IEnumerator && target is MonoBehaviour) StartCoroutine((MonoBehaviour)target, (IEnumerator)r);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
@@ -601,7 +487,7 @@ namespace UnityEngine
                 else if (!nowActive && b.m_bAwoken && b.enabled)
                 {
                     Send(b, "OnDisable");
-                    StopCoroutines((b as MonoBehaviour), null);
+                    StopCoroutines(b as MonoBehaviour);
                 }
             }
         }
@@ -617,10 +503,10 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, object which)
+        static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in s_Coroutines.ToArray())
-                if (c.m_Owner == (object)owner && (which == null || (which is string ? c.m_Stack.ToArray()[c.m_Stack.Count - 1].GetType().Name.Contains("<" + which + ">") : c.m_Stack.Contains((IEnumerator)which))))
+                if (c.m_Owner == (object)owner)
                 {
                     c.m_bDone = true;
                     s_Coroutines.Remove(c);
@@ -776,14 +662,12 @@ namespace UnityEngine
         public static int captureFramerate { get; set; }
         public static float deltaTime { get { return captureFramerate > 0 ? 1f / captureFramerate : Engine.FrameTime; } }
         public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
         internal static void Advance(float dt) { s_Time += dt; }
         internal static void Reset() { s_Time = 0f; captureFramerate = 0; }
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
         static bool s_bInCallback;
 
         static void Write(LogType type, object message)
@@ -804,8 +688,6 @@ namespace UnityEngine
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogException(Exception e) { Write(LogType.Exception, e); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
     }
 
     public static class Application
@@ -879,34 +761,21 @@ namespace UnityEngine
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
     }
 
-    public class TextAsset : Object
-    {
-        public string text { get; internal set; }
-        public byte[] bytes { get; internal set; }
-    }
-
-    /// <summary>Resources.Load finds placeholder files in the Resources folder beside the program.</summary>
+    /// <summary>Resources.Load finds the placeholder images in the Resources folder beside the program.</summary>
     public static class Resources
     {
-        public static string Folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
+        static readonly string s_Folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static Object Load(string path, Type type)
+        public static Object Load(string path)
         {
-            foreach (string ext in new[] { ".png", ".jpg", ".txt", ".xml", ".bytes" })
+            foreach (string ext in new[] { ".png", ".jpg" })
             {
-                string file = Path.Combine(Folder, path + ext);
+                string file = Path.Combine(s_Folder, path + ext);
                 if (!File.Exists(file)) continue;
-                byte[] data = File.ReadAllBytes(file);
-                if ((ext == ".png" || ext == ".jpg") && type.IsAssignableFrom(typeof(Texture2D)))
-                {
-                    Texture2D tex = new Texture2D(2, 2);
-                    tex.LoadImage(data);
-                    tex.name = Path.GetFileName(path);
-                    return tex;
-                }
-                if (type.IsAssignableFrom(typeof(TextAsset)))
-                    return new TextAsset { name = Path.GetFileName(path), bytes = data, text = System.Text.Encoding.UTF8.GetString(data) };
+                Texture2D tex = new Texture2D(2, 2);
+                tex.LoadImage(File.ReadAllBytes(file));
+                tex.name = Path.GetFileName(path);
+                return tex;
             }
             return null;
         }

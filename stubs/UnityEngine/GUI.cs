@@ -42,7 +42,6 @@ namespace UnityEngine
 
     public class Font : Object
     {
-        public Font() { }
         public Font(string name) { this.name = name; }
 
         // A Unicode font: every printable character is there.
@@ -271,20 +270,6 @@ namespace UnityEngine
                 Apply();
             }
             return e;
-        }
-
-        // Start of one OnGUI call: GUI state back to its defaults, as Unity does.
-        internal static void Begin()
-        {
-            Current();
-            ResetStacks();
-            s_Matrix = Matrix4x4.identity;
-            s_Skin = null;
-            color = Color.white;
-            contentColor = Color.white;
-            enabled = true;
-            changed = false;
-            Apply();
         }
 
         static void ResetStacks()
@@ -552,8 +537,6 @@ namespace UnityEngine
 
         public static void Space(float pixels) { Top().cursor += pixels; }
 
-        public static void Label(string text, params GUILayoutOption[] options) { Label(text, GUI.skin.label, options); }
-
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GetRect(new GUIContent(text), style, options); }
 
         public static void Box(string text, params GUILayoutOption[] options) { GetRect(new GUIContent(text), GUI.skin.box, options); }
@@ -685,9 +668,6 @@ namespace UnityEngine
 
         public static int hotControl { get; set; }
         public static int keyboardControl { get; set; }
-
-        // Stand-in only: the frame loop calls this before each OnGUI call (resets GUI state and ids).
-        public static void BeginGUI() { GUI.Begin(); }
 
         internal static void ResetIds() { s_LastId = 0; }
 

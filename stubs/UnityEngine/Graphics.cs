@@ -17,8 +17,6 @@ namespace UnityEngine
         int[] m_Triangles = new int[0];
         public Bounds bounds;
 
-        public int vertexCount { get { return m_Vertices.Length; } }
-
         // As in Unity, the getters return copies.
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
         public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { Assign(ref m_Normals, value, "normals"); } }
@@ -149,7 +147,6 @@ namespace UnityEngine
         public void SetColor(string propertyName, Color value) { m_Props[propertyName] = (Vector4)value; }
         public Color GetColor(string propertyName) { return Get(propertyName, Vector4.zero); }
         public void SetVector(string propertyName, Vector4 value) { m_Props[propertyName] = value; }
-        public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
         public void SetMatrix(string propertyName, Matrix4x4 value) { m_Props[propertyName] = value; }
         public Matrix4x4 GetMatrix(string propertyName) { return Get(propertyName, Matrix4x4.identity); }
         public void SetTexture(string propertyName, Texture value) { m_Props[propertyName] = new TextureRef(value); }
@@ -236,7 +233,6 @@ namespace UnityEngine
         public float range = 10f;
         public float spotAngle = 30f;
         public LightShadows shadows = LightShadows.None;
-        public float shadowStrength = 1f;
         public int cullingMask = -1;
     }
 
@@ -273,7 +269,6 @@ namespace UnityEngine
         static readonly int[] s_VSync = { 0, 0, 0, 1, 1, 1 };
         static int s_Level = 5;
 
-        public static string[] names { get { return (string[])s_Names.Clone(); } }
         public static int GetQualityLevel() { return s_Level; }
         public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Mathf.Clamp(index, 0, s_Names.Length - 1); }
@@ -288,23 +283,18 @@ namespace UnityEngine
         public static void End() { }
         public static void Color(Color c) { }
         public static void Vertex3(float x, float y, float z) { }
-        public static void Vertex(Vector3 v) { }
-        public static void TexCoord2(float x, float y) { }
         public static void MultiTexCoord2(int unit, float x, float y) { }
         public static void PushMatrix() { }
         public static void PopMatrix() { }
         public static void LoadPixelMatrix() { }
         public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
-        public static void LoadOrtho() { }
         public static void Viewport(Rect pixelRect) { }
     }
 
     /// <summary>Drawing calls do nothing.</summary>
     public static class Graphics
     {
-        public static void DrawTexture(Rect screenRect, Texture texture) { }
         public static void DrawTexture(Rect screenRect, Texture texture, Material mat) { }
-        public static void DrawTexture(Rect screenRect, Texture texture, int leftBorder, int rightBorder, int topBorder, int bottomBorder) { }
         public static void DrawTexture(Rect screenRect, Texture texture, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Material mat) { }
     }
 }

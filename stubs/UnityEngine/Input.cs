@@ -49,7 +49,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>();
         static readonly HashSet<string> s_ButtonsUp = new HashSet<string>();
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         static Touch[] s_Touches = new Touch[0];
@@ -67,7 +67,7 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool down)
         {
             if (down && s_Held.Add(key)) s_Down.Add(key);
-            else if (!down && s_Held.Remove(key)) s_Up.Add(key);
+            else if (!down) s_Held.Remove(key);
         }
         public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
         public static void SetAxis(string name, float value) { s_Axes[name] = value; }
@@ -77,7 +77,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             s_Down.Clear();
-            s_Up.Clear();
             s_ButtonsUp.Clear();
         }
         internal static void Reset()
@@ -90,29 +89,13 @@ namespace UnityEngine
             compositionString = string.Empty;
         }
 
-        static KeyCode Parse(string name)
-        {
-            switch (name)
-            {
-                case "up": return KeyCode.UpArrow;
-                case "down": return KeyCode.DownArrow;
-                case "left": return KeyCode.LeftArrow;
-                case "right": return KeyCode.RightArrow;
-                case "enter": case "return": return KeyCode.Return;
-                case "space": return KeyCode.Space;
-                case "escape": return KeyCode.Escape;
-            }
-            return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
-        }
+        static KeyCode Parse(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
 
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKey(string name) { return GetKey(Parse(name)); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
-        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static bool GetButtonUp(string name) { return s_ButtonsUp.Contains(name); }
         public static float GetAxis(string name)
         {
@@ -159,11 +142,8 @@ namespace UnityEngine
         public bool shift { get { return (modifiers & EventModifiers.Shift) != 0; } }
         public bool control { get { return (modifiers & EventModifiers.Control) != 0; } }
         public bool alt { get { return (modifiers & EventModifiers.Alt) != 0; } }
-        public bool command { get { return (modifiers & EventModifiers.Command) != 0; } }
         public bool isMouse { get { return type <= EventType.MouseDrag || type == EventType.ScrollWheel; } }
-        public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
 
-        public EventType GetTypeForControl(int controlID) { return type; }
         public void Use() { type = EventType.Used; }
 
         /// <summary>Queues an input event for the OnGUI calls of the next frame (stand-in only).</summary>
@@ -180,7 +160,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
     }
 
     public static class Screen
@@ -189,17 +168,16 @@ namespace UnityEngine
         public static int height { get; private set; } = 768;
         public static bool fullScreen { get; set; }
         public static float dpi { get { return 96f; } }
-        public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080, refreshRate = 60 }; } }
+        public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080 }; } }
         public static Resolution[] resolutions
         {
             get
             {
-                return new[] { new Resolution { width = 1024, height = 768, refreshRate = 60 }, new Resolution { width = 1280, height = 720, refreshRate = 60 },
-                    new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
+                return new[] { new Resolution { width = 1024, height = 768 }, new Resolution { width = 1280, height = 720 },
+                    new Resolution { width = 1920, height = 1080 } };
             }
         }
-        public static void SetResolution(int w, int h, bool full) { SetResolution(w, h, full, 0); }
-        public static void SetResolution(int w, int h, bool full, int refreshRate)
+        public static void SetResolution(int w, int h, bool full)
         {
             width = w;
             height = h;

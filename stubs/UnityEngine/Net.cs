@@ -136,7 +136,6 @@ namespace UnityEngine
         }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {

@@ -9,9 +9,6 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;
-        public float distance;
-        public Collider collider;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics
@@ -36,23 +33,7 @@ namespace UnityEngine
         public bool enabled = true;
     }
 
-    public class MeshCollider : Collider
-    {
-        Mesh m_Mesh;
-        bool m_bSet;
-
-        /// <summary>Unless set, the mesh of the GameObject's MeshFilter (Unity takes it when the collider is added).</summary>
-        public Mesh sharedMesh
-        {
-            get
-            {
-                if (m_bSet) return m_Mesh;
-                MeshFilter mf = GetComponent<MeshFilter>();
-                return mf != null ? mf.sharedMesh : null;
-            }
-            set { m_Mesh = value; m_bSet = true; }
-        }
-    }
+    public class MeshCollider : Collider { }
 
     public class CharacterController : Collider
     {
@@ -93,9 +74,6 @@ namespace UnityEngine
     {
         public bool playOnAwake = true;
         public bool loop;
-        public float volume = 1f;
-        public AudioClip clip;
-        public bool isPlaying { get { return false; } }
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
