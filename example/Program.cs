@@ -49,7 +49,7 @@ public static class Program
 		return logic;
 	}
 
-	/// <summary>A camera of a VR rig, with the image effects that App.SetGfxQuality switches on every main camera.</summary>
+	/// <summary>A camera with the image effects that App.SetGfxQuality switches on every main camera.</summary>
 	static GameObject RigCam(string name, Transform parent)
 	{
 		Camera cam = Add<Camera>(name, parent);
@@ -66,11 +66,12 @@ public static class Program
 		input.gameObject.SetActive(true);
 		Add<RyLocaManager>("RyLocaManager").gameObject.SetActive(true);
 		RyGUImanager gui = Add<RyGUImanager>("RyGUImanager");
-		gui.m_Skin = Skin("WND_Outline", "BTN_Default", "Tooltip", "WND_ContextMenu");
+		string[] guiStyles = { "WND_Outline", "BTN_Default", "Tooltip", "WND_ContextMenu" };
+		gui.m_Skin = Skin(guiStyles);
 		gui.gameObject.SetActive(true);
 		// The themer's serialized data: it themes the GUI skin, each custom style by app.xml's theme style of that name.
 		gui.Themer.Skins.Add(gui.m_Skin);
-		foreach (string style in new[] { "WND_Outline", "BTN_Default", "Tooltip", "WND_ContextMenu" })
+		foreach (string style in guiStyles)
 		{
 			gui.Themer.Mapper.AddConnector(style);
 			gui.Themer.Mapper.ConnectorDict[style].AddCustomStyle(style);
@@ -95,13 +96,10 @@ public static class Program
 
 		// Camera rig: the user camera sits below a parent with the on-foot CharacterController.
 		CharacterController ego = Add<CharacterController>("Player");
-		Camera cam = Add<Camera>("Main Camera", ego.transform);
+		GameObject cam = RigCam("Main Camera", ego.transform);
 		cam.tag = "MainCamera";
-		cam.gameObject.AddComponent<UserCamera>();
-		cam.gameObject.AddComponent<AntialiasingAsPostEffect>();
-		cam.gameObject.AddComponent<SSAOEffect>();
+		cam.AddComponent<UserCamera>();
 		ego.gameObject.SetActive(true);
-		cam.gameObject.SetActive(true);
 
 		Transform lights = new GameObject("_defaultLights").transform;
 		foreach (string name in new[] { "default_sun_light_a", "default_sun_light_b", "default_sun_light_c", "default_sun_light_shadow" })
@@ -139,7 +137,7 @@ public static class Program
 		settings.m_SetWindowMode_Button = Elem<RyGUIbutton>("WindowMode", settings.m_Popup);
 		settings.m_AssociatePlayFiles_Button = Elem<RyGUIbutton>("AssociatePlayFiles", settings.m_Popup);
 		Popup_DebugWindow_Logic debug = Popup<Popup_DebugWindow_Logic>("Popup_DebugWindow", Elem<RyGUIbutton>("DebugWindow", tool.m_ToolGroup));
-		debug.m_DebugInfo_Scrollview = Elem<RySceneInfoWnd>("DebugInfo", debug.GetComponent<RyGUIpopup>());
+		debug.m_DebugInfo_Scrollview = Elem<RySceneInfoWnd>("DebugInfo", debug.m_Popup);
 		tool.m_PopUp_CameraSettings_Logic = camSettings;
 		tool.m_Popup_Settings_Logic = settings;
 		tool.m_Popup_DebugWindow_Logic = debug;
