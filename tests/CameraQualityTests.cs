@@ -14,11 +14,7 @@ namespace Tests
 		/// <summary>Starts the viewer, loads the scene and waits out the camera's 1 s standby after loading.</summary>
 		static App Load(PlaySceneSpec spec)
 		{
-			string file = Path.Combine(ViewerHost.TempDir(), "scene.play");
-			PlayWriter.Write(file, spec);
-			App app = ViewerHost.StartInitialized();
-			app.LoadPlayScene(file);
-			Assert.True(ViewerHost.RunUntil(() => app.Importer.State == SceneImporter.EnStatus.LOADED), "scene not loaded");
+			App app = ViewerHost.StartWithScene(spec);
 			ViewerHost.Frames(61);
 			return app;
 		}

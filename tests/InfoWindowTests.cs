@@ -8,17 +8,6 @@ namespace Tests
 {
 	public class InfoWindowTests
 	{
-		/// <summary>The started viewer with the small test scene loaded.</summary>
-		static App StartWithScene()
-		{
-			string play = Path.Combine(ViewerHost.TempDir(), "s.play");
-			PlayWriter.Write(play, new PlaySceneSpec());
-			App app = ViewerHost.StartInitialized();
-			app.LoadPlayScene(play);
-			Assert.True(ViewerHost.RunUntil(() => app.Importer.State == SceneImporter.EnStatus.LOADED));
-			return app;
-		}
-
 		static void PressKey(KeyCode key)
 		{
 			Input.SetKey(key, true);
@@ -29,7 +18,7 @@ namespace Tests
 		[Fact]
 		public void InfoWindowsShowTheLoadedScenesFigures()
 		{
-			App app = StartWithScene();
+			App app = ViewerHost.StartWithScene(new PlaySceneSpec());
 			// SceneInfoWnd and InfoWndGui are attached in the scene; RySceneInfoWnd is the debug popup's scroll view.
 			GameObject go = new GameObject("InfoWindows");
 			go.SetActive(false);
@@ -37,7 +26,7 @@ namespace Tests
 			go.AddComponent<InfoWndGui>().m_Skin = app.m_DbgLayout;
 			go.SetActive(true);
 			app.m_RyGUI_Logic.m_ToolGUI_Logic.m_Popup_DebugWindow_Logic.OpenPopup();
-			string log = StartTests.CaptureLog(() => ViewerHost.Frames(3));
+			string log = ViewerHost.CaptureLog(() => ViewerHost.Frames(3));
 			Assert.DoesNotContain("Exception", log);
 			SceneImporter.SceneInf info = app.Importer.SceneInfo;
 			Assert.Equal("test scene", info.strSceneName);
@@ -58,7 +47,7 @@ namespace Tests
 				App app = ViewerHost.StartInitialized();
 				for (int i = 0; i < 25; i++)
 					Debug.Log("line " + i);
-				string log = StartTests.CaptureLog(() => { PressKey(KeyCode.F12); ViewerHost.Frames(2); });
+				string log = ViewerHost.CaptureLog(() => { PressKey(KeyCode.F12); ViewerHost.Frames(2); });
 				Assert.True(app.ShowLog);
 				Assert.DoesNotContain("Exception", log);
 				RingBuffer<string> lines = (RingBuffer<string>)typeof(App).GetField("LOG", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app);
@@ -80,7 +69,7 @@ namespace Tests
 			Application.persistentDataPath = ViewerHost.TempDir();
 			try
 			{
-				App app = StartWithScene();
+				App app = ViewerHost.StartWithScene(new PlaySceneSpec());
 				// Both renderers sit on a camera in the scene, with their materials assigned.
 				GameObject go = new GameObject("OverlayCamera");
 				go.SetActive(false);
@@ -94,7 +83,7 @@ namespace Tests
 				font.m_aChars = new[] {
 					new BitmapFont.CharInfo { id = 'A', rect = new Rect(0, 0, 10, 14), xadvance = 11 },
 					new BitmapFont.CharInfo { id = 'B', rect = new Rect(10, 0, 9, 14), xadvance = 10 } };
-				string log = StartTests.CaptureLog(() =>
+				string log = ViewerHost.CaptureLog(() =>
 				{
 					PressKey(KeyCode.F11);	// debug mode: the scene controller queues the scene's bounding box
 					r2d.DrawRect(new Vector3(10, 10), new Vector3(100, 50), Color.red);

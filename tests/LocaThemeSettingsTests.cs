@@ -59,11 +59,7 @@ namespace Tests
 		public void SceneGuiColoursThemeTheSkinStylesAndTheElements()
 		{
 			Color fg = new Color(0.9f, 0.6f, 0.3f, 1f), bg = new Color(0.2f, 0.4f, 0.6f, 0.8f), txt = new Color(0.1f, 0.7f, 0.5f, 1f);
-			string file = Path.Combine(ViewerHost.TempDir(), "gui.play");
-			PlayWriter.Write(file, new PlaySceneSpec { ColGuiMain = new[] { fg.r, fg.g, fg.b, fg.a }, ColGuiBg = new[] { bg.r, bg.g, bg.b, bg.a }, ColGuiOutlFnt = new[] { txt.r, txt.g, txt.b, txt.a } });
-			App app = ViewerHost.StartInitialized();
-			app.LoadPlayScene(file);
-			Assert.True(ViewerHost.RunUntil(() => app.Importer.State == SceneImporter.EnStatus.LOADED, 300));
+			App app = ViewerHost.StartWithScene(new PlaySceneSpec { ColGuiMain = new[] { fg.r, fg.g, fg.b, fg.a }, ColGuiBg = new[] { bg.r, bg.g, bg.b, bg.a }, ColGuiOutlFnt = new[] { txt.r, txt.g, txt.b, txt.a } }, 300);
 
 			// app.xml's BTN_Default: normal ~T, hover ~F, active FFFFFFFF, toggled ~B, toggled_hover ~F
 			GUIStyle style = RyGUImanager.Instance.m_Skin.FindStyle("BTN_Default");

@@ -8,28 +8,11 @@ namespace Tests
 {
 	public class SceneLoadTests
 	{
-		static string CaptureLog(Action run)
-		{
-			TextWriter old = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try { run(); }
-			finally { Console.SetOut(old); }
-			return log.ToString();
-		}
-
-		static string WriteScene(PlaySceneSpec spec)
-		{
-			string path = Path.Combine(ViewerHost.TempDir(), "scene.play");
-			PlayWriter.Write(path, spec);
-			return path;
-		}
-
 		/// <summary>Starts the viewer, loads the file through App.LoadPlayScene and runs frames until the import ends.</summary>
 		static App Load(string path, out string log)
 		{
 			App app = ViewerHost.StartInitialized();
-			log = CaptureLog(() =>
+			log = ViewerHost.CaptureLog(() =>
 			{
 				app.LoadPlayScene(path);
 				Assert.True(ViewerHost.RunUntil(() => app.Importer.State == SceneImporter.EnStatus.LOADED || app.Importer.State == SceneImporter.EnStatus.ERR));
@@ -48,7 +31,7 @@ namespace Tests
 			PlaySceneSpec spec = new PlaySceneSpec();
 			spec.Textures[0].Linear = true;          // a raw texture that is not linear is made unreadable by Apply
 			string log;
-			App app = Load(WriteScene(spec), out log);
+			App app = Load(ViewerHost.WriteScene(spec), out log);
 			SceneImporter imp = app.Importer;
 			Assert.Equal(SceneImporter.EnError.NONE, imp.Error);
 			Assert.Equal(SceneImporter.EnStatus.LOADED, imp.State);
@@ -83,10 +66,10 @@ namespace Tests
 		public void SecondFileReplacesFirstAndWebLoadRefusesOtherPaths()
 		{
 			string log;
-			App app = Load(WriteScene(new PlaySceneSpec()), out log);
+			App app = Load(ViewerHost.WriteScene(new PlaySceneSpec()), out log);
 			PlaySceneSpec second = new PlaySceneSpec { SceneName = "second" };
 			second.Nodes.RemoveAt(2);
-			string path = WriteScene(second);
+			string path = ViewerHost.WriteScene(second);
 
 			app.Web_LoadPaletteScene(Path.ChangeExtension(path, ".txt"));
 			Assert.Equal(SceneImporter.EnStatus.LOADED, app.Importer.State);
@@ -107,7 +90,7 @@ namespace Tests
 		public void CompressionAndVersionBranchesLoadTheSameScene(int compression, int version)
 		{
 			string log;
-			App app = Load(WriteScene(new PlaySceneSpec { Compression = compression, Version = version }), out log);
+			App app = Load(ViewerHost.WriteScene(new PlaySceneSpec { Compression = compression, Version = version }), out log);
 			Assert.Equal(SceneImporter.EnStatus.LOADED, app.Importer.State);
 			Assert.Equal(version, app.Importer.SceneInfo.iFileVersion);
 			Assert.Equal(compression == 1, log.Contains("decompressing"));
@@ -142,7 +125,7 @@ namespace Tests
 				case "truncatedDeflate": spec.Compression = 1; break;
 				case "material": spec.Nodes[1].MaterialId = 9; break;
 			}
-			string path = WriteScene(spec);
+			string path = ViewerHost.WriteScene(spec);
 			if (kind == "missing")
 				File.Delete(path);
 			if (kind.StartsWith("truncated"))

@@ -8,21 +8,11 @@ namespace Tests
 {
 	public class StartTests
 	{
-		internal static string CaptureLog(Action run)
-		{
-			TextWriter old = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try { run(); }
-			finally { Console.SetOut(old); }
-			return log.ToString();
-		}
-
 		[Fact]
 		public void StartReadsAppXmlAndLocaThenInitialisesAppAndGui()
 		{
 			App app = null;
-			string log = CaptureLog(() => app = ViewerHost.StartInitialized());
+			string log = ViewerHost.CaptureLog(() => app = ViewerHost.StartInitialized());
 			Assert.Contains("App init...", log);
 			Assert.Contains("GUI Initialized", log);
 			Assert.True(RyLocaManager.Instance.IsLoaded);
@@ -39,7 +29,7 @@ namespace Tests
 			try
 			{
 				App app = null;
-				string log = CaptureLog(() => { app = ViewerHost.Start(); ViewerHost.Frames(30); });
+				string log = ViewerHost.CaptureLog(() => { app = ViewerHost.Start(); ViewerHost.Frames(30); });
 				Assert.False(app.IsAppInit);
 				Assert.DoesNotContain("App init...", log);
 				Assert.Contains("failed to parse loca.xml!", log);

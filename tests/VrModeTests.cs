@@ -55,7 +55,7 @@ namespace Tests
 					File.WriteAllText(Path.Combine(dir, "ims_config.xml"), config);
 				Application.dataPath = dir + "/Viewer_Data";
 			}
-			try { log = StartTests.CaptureLog(() => { app.IMS_ROOT.SetActive(true); ims.Init(); }); }
+			try { log = ViewerHost.CaptureLog(() => { app.IMS_ROOT.SetActive(true); ims.Init(); }); }
 			finally { Application.dataPath = null; }
 			return ims;
 		}

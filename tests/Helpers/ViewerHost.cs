@@ -46,6 +46,35 @@ namespace Tests.Helpers
 			return app;
 		}
 
+		/// <summary>Writes the scene into a new temporary folder; returns the file's path.</summary>
+		public static string WriteScene(PlaySceneSpec spec)
+		{
+			string path = Path.Combine(TempDir(), "scene.play");
+			PlayWriter.Write(path, spec);
+			return path;
+		}
+
+		/// <summary>Starts the viewer and loads the scene through App.LoadPlayScene until it is LOADED.</summary>
+		public static App StartWithScene(PlaySceneSpec spec, int maxFrames = 600)
+		{
+			string path = WriteScene(spec);
+			App app = StartInitialized();
+			app.LoadPlayScene(path);
+			Assert.True(RunUntil(() => app.Importer.State == SceneImporter.EnStatus.LOADED, maxFrames), "scene not loaded");
+			return app;
+		}
+
+		/// <summary>What the run prints (the stand-in's Debug.Log writes to the console).</summary>
+		public static string CaptureLog(Action run)
+		{
+			TextWriter old = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try { run(); }
+			finally { Console.SetOut(old); }
+			return log.ToString();
+		}
+
 		/// <summary>Runs Viewer.exe under mono with the given options; returns its exit code and output.</summary>
 		public static int RunProcess(out string output, int timeoutMs, params string[] args)
 		{
