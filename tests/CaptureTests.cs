@@ -98,7 +98,7 @@ namespace Tests
 			float[] expected = { 7f, 2.5f, 4f, 1.5f, 0.75f, 0f };
 			string[] names = { "size_x", "size_y", "size_z", "center_x", "center_y", "center_z" };
 			for (int i = 0; i < names.Length; i++)
-				Assert.Equal(expected[i], float.Parse(bounds.GetAttribute(names[i]), CultureInfo.CurrentCulture), 4);
+				Assert.Equal(expected[i], float.Parse(bounds.GetAttribute(names[i]), CultureInfo.InvariantCulture), 4);
 
 			using (BinaryReader info = new BinaryReader(File.OpenRead(Path.Combine(dir, "cubemapInfo.bin"))))
 			{

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using Tests.Helpers;
 using UnityEngine;
@@ -99,6 +100,25 @@ namespace Tests
 
 			Assert.False(settings.ReadAppUserSettings(string.Empty));
 			Assert.Equal(1f, settings.GUISCALE_FACTOR);
+		}
+
+		[Fact]
+		public void XmlNumbersKeepTheirDotUnderAGermanLocale()
+		{
+			PlaySceneSpec spec = new PlaySceneSpec();
+			spec.Nodes[1].Position = new[] { 0f, 0.25f, 0f };	// the cube's top at 0.75 over the floor at -0.5
+			App app = ViewerHost.StartWithScene(spec);
+			CultureInfo old = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.True(app.AppUserSettings.ReadAppUserSettings("<root version=\"1000\"><AppUserSettings guiScaleFactor=\"1.5\"/></root>"));
+				Assert.Equal(1.5f, app.AppUserSettings.GUISCALE_FACTOR);
+				string dir = ViewerHost.TempDir() + Path.DirectorySeparatorChar;
+				app.Importer.DumpSceneInfo(dir);
+				Assert.Contains("size_y=\"1.25\"", File.ReadAllText(dir + "sceneInfo.xml"));
+			}
+			finally { CultureInfo.CurrentCulture = old; }
 		}
 	}
 }

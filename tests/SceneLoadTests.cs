@@ -26,6 +26,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PolyCountsCountTrianglesNotIndices()
+		{
+			PlaySceneSpec spec = new PlaySceneSpec();
+			spec.Meshes[1] = PlayMesh.Cube(2, 1f);	// the floor becomes a second box
+			spec.Meshes.Add(PlayMesh.Cube(3, 1f));
+			spec.Nodes.Add(new PlayNode { Id = 6, ParentId = 1, Name = "box3", MeshId = 3, MaterialId = 1 });
+			SceneImporter.SceneInf info = ViewerHost.StartWithScene(spec).Importer.SceneInfo;
+			Assert.Equal(36, info.iScenePolys);
+			Assert.Equal(36, info.iMeshPolys);
+		}
+
+		[Fact]
 		public void StartLoadsPlaySceneWithItsObjectsAndCallsPrepareAndReady()
 		{
 			PlaySceneSpec spec = new PlaySceneSpec();

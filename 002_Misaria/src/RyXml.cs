@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -141,9 +142,7 @@ public static class RyXml
             return false;
         }
         try {
-            // float.Parse follows the current culture, so "1.5" can fail or misread where the
-            // decimal separator is a comma.
-            rFloat = float.Parse(str);
+            rFloat = float.Parse(str, CultureInfo.InvariantCulture);
         } catch {
             if (bNeeded) {
                 Debug.Log(string.Format("error reading attribute '{0}'!", strAttr));
@@ -187,9 +186,7 @@ public static class RyXml
 
     public static void XmlAddAttr(RyXmlDocument doc, RyXmlNode node, string strAttr, float f)
     {
-        // Formatted with the current culture, matching float.Parse on read only if both run under
-        // the same culture.
-        XmlAddAttr(doc, node, strAttr, string.Format("{0}", f));
+        XmlAddAttr(doc, node, strAttr, string.Format(CultureInfo.InvariantCulture, "{0}", f));
     }
 
     public static void XmlAddAttr(RyXmlDocument doc, RyXmlNode node, string strAttr, int value)

@@ -1379,8 +1379,8 @@ public class SceneImporter : MonoBehaviour {
             mi.fArea = fArea;
             this.m_dcMeshes.Add(iMeshId, mi);
             this.m_SceneInfo.iMeshCountShared++;
-            this.m_SceneInfo.iMeshPolys += m.triangles.Length;
-            this.m_SceneInfo.iMeshSize += m.triangles.Length * 3 * 4;
+            this.m_SceneInfo.iMeshPolys += m.triangles.Length / 3;
+            this.m_SceneInfo.iMeshSize += m.triangles.Length * 4;
             this.m_SceneInfo.iMeshSize += m.vertices.Length * 3 * 4;
             this.m_SceneInfo.iMeshSize += m.normals.Length * 3 * 4;
             this.m_SceneInfo.iMeshSize += m.uv.Length * 2 * 4;
@@ -1621,7 +1621,7 @@ public class SceneImporter : MonoBehaviour {
             if (!bComplDS) {
                 MeshCollider mc0 = go.AddComponent<MeshCollider>();
             }
-            this.m_SceneInfo.iScenePolys += mi.mesh.triangles.Length;
+            this.m_SceneInfo.iScenePolys += mi.mesh.triangles.Length / 3;
             if (mi.bIsProblematic) {
                 m_SceneInfo.iObjectsProblematic++;
             }
