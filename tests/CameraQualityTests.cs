@@ -36,12 +36,9 @@ namespace Tests
 			Input.SetAxis(axis, 0f);
 		}
 
-		/// <summary>Presses a GUI button with the left mouse button for some frames (the size stands in for the scene's layout).</summary>
-		static void Press(RyGUIbutton button, int frames)
+		/// <summary>Presses the left mouse button at p (GUI space, y down) for some frames and releases it there.</summary>
+		static void Press(Vector2 c, int frames)
 		{
-			button.Size = new Vector2(40f, 40f);
-			ViewerHost.Frames(1);
-			Vector2 c = button.DisplayRect.center;
 			Input.mousePosition = new Vector3(c.x, Screen.height - c.y, 0f);
 			ViewerHost.Frames(1);
 			Input.SetMouseButton(0, true);
@@ -50,7 +47,28 @@ namespace Tests
 			Input.SetMouseButton(0, false);
 			Event.Enqueue(new Event { type = EventType.MouseUp, button = 0, mousePosition = c });
 			ViewerHost.Frames(1);
-			button.Size = Vector2.zero;
+		}
+
+		/// <summary>Presses an element where the start placed it.</summary>
+		static void Press(RyGUIelement e, int frames = 1)
+		{
+			Press(e.DisplayRect.center, frames);
+		}
+
+		/// <summary>Clicks a slider at the given fraction of its length.</summary>
+		static void Slide(RyGUIslider slider, float fraction)
+		{
+			Rect r = slider.DisplayRect;
+			Press(new Vector2(r.x + r.width * fraction, r.center.y), 1);
+		}
+
+		/// <summary>Opens a tool-bar popup with its button and lets it slide in.</summary>
+		static T Open<T>(T popup) where T : Popup_Logic
+		{
+			Press(popup.m_ControlingButton);
+			ViewerHost.Frames(50);
+			Assert.True(popup.m_Popup.IsOpen);
+			return popup;
 		}
 
 		static void Near(Vector3 expected, Vector3 actual)
@@ -133,11 +151,11 @@ namespace Tests
 		public void OnFootModeWalksThroughTheCharacterController()
 		{
 			App app = Load(new PlaySceneSpec());
-			Popup_CameraSettings_Logic popup = app.m_RyGUI_Logic.m_ToolGUI_Logic.m_PopUp_CameraSettings_Logic;
+			Popup_CameraSettings_Logic popup = Open(app.m_RyGUI_Logic.m_ToolGUI_Logic.m_PopUp_CameraSettings_Logic);
 			UserCamera uc = app.DefaultCamera;
 			CharacterController body = uc.transform.parent.GetComponent<CharacterController>();
 			Assert.False(body.enabled);
-			popup.m_OnFoot_ToggleButton.Toggle();
+			Press(popup.m_OnFoot_ToggleButton);
 			Assert.Equal(UserCamera.EnBhv.EGO, uc.Bhv);
 			Assert.True(body.enabled);
 			Assert.True(uc.EnableCollision);
@@ -152,7 +170,7 @@ namespace Tests
 			Mouse(1, "Mouse Y", 1f, 60);		// looking up stops at 80 degrees
 			Assert.Equal(80f, Vector3.Angle(uc.transform.up, Vector3.up), 1);
 			Assert.True(uc.transform.forward.y > 0f);
-			popup.m_OnFoot_ToggleButton.Toggle();
+			Press(popup.m_OnFoot_ToggleButton);
 			Assert.Equal(UserCamera.EnBhv.MANUAL, uc.Bhv);
 			Assert.False(body.enabled);
 			Assert.True(popup.m_ObjectCollision_ToggleButton.Enabled);
@@ -165,17 +183,18 @@ namespace Tests
 			spec.Nodes[4].Rotation = new[] { 0f, 0.7071068f, 0f, 0.7071068f };	// the start camera looks along +x
 			spec.Nodes.Insert(4, new PlayNode { Id = 6, ParentId = 1, Name = "other", Camera = new PlayCamera { Main = false }, Position = new[] { 5f, 1f, 5f } });
 			App app = Load(spec);
-			Popup_CameraSettings_Logic popup = app.m_RyGUI_Logic.m_ToolGUI_Logic.m_PopUp_CameraSettings_Logic;
+			Popup_CameraSettings_Logic popup = Open(app.m_RyGUI_Logic.m_ToolGUI_Logic.m_PopUp_CameraSettings_Logic);
 			UserCamera uc = app.DefaultCamera;
-			popup.m_CameraSensibility_Slider.ControledValueSet.currentValue = 1.4f;
+			Slide(popup.m_CameraSensibility_Slider, 1.3f / 1.4f);	// 1.4 on the range 0.1 .. 1.5
+			Assert.Equal(1.4f, uc.Sensibility, 4);
 			Hold(KeyCode.W, 60);
 			Near(StartPos + new Vector3(8.4f, 0f, 0f), uc.transform.position);
-			popup.m_ObjectCollision_ToggleButton.Toggle();
+			Press(popup.m_ObjectCollision_ToggleButton);
 			Assert.True(uc.EnableCollision);
-			popup.m_ObjectCollision_ToggleButton.Toggle();
+			Press(popup.m_ObjectCollision_ToggleButton);
 			Assert.False(uc.EnableCollision);
 			Hold(KeyCode.LeftArrow, 30);
-			popup.m_ResetCamera_Button.Click();		// back to the camera marked main
+			Press(popup.m_ResetCamera_Button);		// back to the camera marked main
 			Near(StartPos, uc.transform.position);
 			Near(Vector3.right, uc.transform.forward);
 		}
@@ -267,23 +286,26 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SettingsPopupSwitchesWindowModeLogoAndKeepsDesktopGuiScale()
+		public void SettingsPopupSetsQualitySwitchesWindowModeLogoAndKeepsDesktopGuiScale()
 		{
-			App app = ViewerHost.StartInitialized();
-			Popup_Settings_Logic popup = app.m_RyGUI_Logic.m_ToolGUI_Logic.m_Popup_Settings_Logic;
+			App app = Load(new PlaySceneSpec());
+			Popup_Settings_Logic popup = Open(app.m_RyGUI_Logic.m_ToolGUI_Logic.m_Popup_Settings_Logic);
+			Slide(popup.m_GraphicQuality_Slider, 0.1f);		// 0.5 of 0 .. 5 rounds to level 1
+			Assert.Equal(1, QualitySettings.GetQualityLevel());
 			Assert.False(Screen.fullScreen);
-			popup.m_SetWindowMode_Button.Click();
+			Press(popup.m_SetWindowMode_Button);
 			Assert.True(Screen.fullScreen);
 			Assert.Equal("TXID_TXT_WINDOWED", popup.m_SetWindowMode_Button.LocaKey);
-			popup.m_SetWindowMode_Button.Click();
+			Press(popup.m_SetWindowMode_Button);
 			Assert.False(Screen.fullScreen);
+			Assert.Equal(RyLocaManager.Instance.GetLocaText("TXID_TXT_FULLSCREEN"), popup.m_SetWindowMode_Button.LocaText);
 			bool logo = app.GuiFrame.ShowLogo;
-			popup.m_ShowLogo_Button.Click();
+			Press(popup.m_ShowLogo_Button);
 			Assert.Equal(!logo, app.GuiFrame.ShowLogo);
 			Assert.Equal(!logo, popup.m_ShowLogo_Button.ToggleState);
 			// on a desktop the GUI scale range is 100..100 %: nothing to apply
-			popup.m_GUIscale_Slider.ControledValueSet.currentValue = 1.5f;
-			popup.m_GUIscale_ButtonApply.Click();
+			Slide(popup.m_GUIscale_Slider, 1f);
+			Press(popup.m_GUIscale_ButtonApply);
 			Assert.Equal(1f, RyGUImanager.Instance.GUIscaleFactor);
 			Assert.False(popup.m_GUIscale_ButtonApply.Enabled);
 			Assert.EndsWith(" 100 %", popup.m_GUIscale_ButtonApply.LocaText);
@@ -298,8 +320,8 @@ namespace Tests
 			bool hadUserStore = Directory.Exists(userStore);
 			try
 			{
-				App app = ViewerHost.StartInitialized();
-				app.m_RyGUI_Logic.m_ToolGUI_Logic.m_Popup_Settings_Logic.m_AssociatePlayFiles_Button.Click();
+				App app = Load(new PlaySceneSpec());
+				Press(Open(app.m_RyGUI_Logic.m_ToolGUI_Logic.m_Popup_Settings_Logic).m_AssociatePlayFiles_Button);
 				string dir = Path.GetDirectoryName(Application.dataPath).Replace("/", "\\");
 				foreach (string ext in new[] { ".play", ".bytes" })
 				{

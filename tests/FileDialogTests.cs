@@ -67,13 +67,18 @@ namespace Tests
 			Assert.Equal("", cancelled);
 		}
 
-		// A left click at the screen centre, where GuiFrame draws the open button while no scene is loaded.
-		static void ClickOpenButton()
+		// A left click at c (GUI space, y down).
+		static void ClickAt(Vector2 c)
 		{
-			Vector2 c = new Vector2(Screen.width / 2, Screen.height / 2);
 			Input.mousePosition = new Vector3(c.x, Screen.height - c.y, 0f);
 			Event.Enqueue(new Event { type = EventType.MouseDown, mousePosition = c });
 			Event.Enqueue(new Event { type = EventType.MouseUp, mousePosition = c });
+		}
+
+		// At the screen centre, where GuiFrame draws the open button while no scene is loaded.
+		static void ClickOpenButton()
+		{
+			ClickAt(new Vector2(Screen.width / 2, Screen.height / 2));
 		}
 
 		[Fact]
@@ -92,6 +97,21 @@ namespace Tests
 			Answer(title, file, () => ViewerHost.Frames(2));
 			Assert.NotEqual(SceneImporter.EnStatus.NONE, app.Importer.State);
 			Assert.Equal(file, app.Importer.SceneInfo.strSceneFile);
+		}
+
+		[Fact]
+		public void ToolBarOpensASecondSceneAndTheOperationsMenuOpensTheDialog()
+		{
+			App app = ViewerHost.StartWithScene(new PlaySceneSpec());
+			string second = ViewerHost.WriteScene(new PlaySceneSpec { SceneName = "second" });
+			ClickAt(app.m_RyGUI_Logic.m_ToolGUI_Logic.m_OpenFile_Button.DisplayRect.center);
+			Answer("Select a .play file", second, () => ViewerHost.Frames(3));
+			Assert.True(ViewerHost.RunUntil(() => app.Importer.State == SceneImporter.EnStatus.LOADED && app.Importer.SceneInfo.strSceneName == "second"));
+
+			// SceneOpWnd's Open File, at the top of its box at the right
+			ClickAt(new Vector2(Screen.width - 200, 50));
+			Answer("Select a .play file", null, () => ViewerHost.Frames(2));
+			Assert.Equal(second, app.Importer.SceneInfo.strSceneFile);
 		}
 	}
 }

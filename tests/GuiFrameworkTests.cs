@@ -273,32 +273,17 @@ namespace Tests
 			Assert.True(b.ToggleState);
 		}
 
-		/// <summary>The question popup's layout, as the scene sets it: Yes bottom left, No bottom right.</summary>
-		static Popup_GenericQuestion_Logic Question()
-		{
-			Popup_GenericQuestion_Logic q = RyDialogManager.Instance.GenericQuestion;
-			q.m_Popup.Size = new Vector2(400, 300);
-			q.m_Popup.Close();
-			foreach (RyGUIbutton b in new[] { q.m_Button_Yes, q.m_Button_No })
-			{
-				b.Alignment = b == q.m_Button_Yes ? RyGUIelement.EnAlignment.BottomLeft : RyGUIelement.EnAlignment.BottomRight;
-				b.Size = new Vector2(60, 20);
-				b.Offset = new Vector2(10, 10);
-			}
-			return q;
-		}
-
 		[Fact]
-		public void AppQuitAndQuitAppAskThenQuitOnYesAndCloseOnNo()
+		public void QuitButtonAndAppQuitAskThenQuitOnYesAndCloseOnNo()
 		{
-			Popup_GenericQuestion_Logic q = Question();
+			ViewerHost.StartWithScene(new PlaySceneSpec());
+			Popup_GenericQuestion_Logic q = RyDialogManager.Instance.GenericQuestion;
 			string question = RyLocaManager.Instance.GetLocaText("TXID_MSG_QUITAPPLICATION");
-			RyGUIbutton appQuit = Make<RyGUIbutton>(100, 100, 60, 20);
+			RyGUIbutton appQuit = Make<RyGUIbutton>(100, 300, 60, 20);
 			Logic<RyGUIbuttonLogic_AppQuit>(appQuit).m_LocaKey = "TXID_MSG_QUITAPPLICATION";
-			RyGUIbutton quitApp = Make<RyGUIbutton>(100, 150, 60, 20);
-			Logic<RyGUIbuttonLogic_QuitApp>(quitApp);
+			RyGUIbutton quit = (RyGUIbutton)RyGUImanager.Instance.Elements.Find(e => e.name == "Quit");	// the start's tool-bar button
 
-			foreach (RyGUIbutton b in new[] { appQuit, quitApp })
+			foreach (RyGUIbutton b in new[] { appQuit, quit })
 			{
 				Click(b);
 				Assert.True(q.IsOpen && q.m_Message.LocaText == question);
@@ -306,7 +291,7 @@ namespace Tests
 				Assert.False(q.IsOpen || q.m_Button_Yes.Visible);
 				Assert.False(Engine.QuitRequested);
 			}
-			Click(quitApp);
+			Click(quit);
 			Click(q.m_Button_Yes);
 			Assert.True(Engine.QuitRequested);
 		}
@@ -330,19 +315,19 @@ namespace Tests
 		[Fact]
 		public void TooltipLogicsShowTheirTextAfterTheDelayAndKeepItOnScreen()
 		{
+			ViewerHost.StartWithScene(new PlaySceneSpec());
 			RyGUITooltip tip = RyDialogManager.Instance.ToolTip;
-			RyGUIbutton loca = Make<RyGUIbutton>(100, 100, 60, 20);
-			Logic<RyGUIbuttonLogic_Tooltip>(loca).m_LocaKey = "TXT_Yes";
+			Vector2 over = App.Instance.m_RyGUI_Logic.m_ToolGUI_Logic.m_PopUp_CameraSettings_Logic.m_ControlingButton.DisplayRect.center;
 			RyGUIbutton direct = Make<RyGUIbutton>(980, 10, 40, 20);
 			Logic<RyGUIbuttonLogic_TooltipDirect>(direct).LocaText = "a direct tooltip";
 
-			Move(new Vector2(110, 110));
+			Move(over);
 			ViewerHost.Frames(14);
 			Assert.False(tip.Visible);
 			ViewerHost.Frames(4);
 			Assert.True(tip.Visible);
-			Assert.Equal(RyLocaManager.Instance.GetLocaText("TXT_Yes"), tip.LocaText);
-			Assert.Equal(new Vector2(120, 120), tip.Position);
+			Assert.Equal(RyLocaManager.Instance.GetLocaText("TXID_GUI_CAM_SETTINGS"), tip.LocaText);
+			Assert.Equal(over + new Vector2(10, 10), tip.Position);
 			Assert.Equal(tip.Style.CalcSize(new GUIContent(tip.LocaText)), tip.Size);
 			Send(EventType.MouseDown);
 			Assert.False(tip.Visible);

@@ -181,25 +181,21 @@ namespace Tests
 		{
 			RyDialogManager dm = RyDialogManager.Instance;
 			RyGUIpopup popup = dm.m_popup_GenericMessage;
-			popup.Size = new Vector2(400, 300);
-			popup.Close();
-			popup.Buttons.Add(Make<RyGUIbutton>(322, 504, 60, 20, popup));
-			popup.Buttons.Add(Make<RyGUIbutton>(642, 504, 60, 20, popup));
-			popup.Buttons[0].ButtonPurpose = RyGUIbutton.EnButtonPurpose.OK;
-			popup.Buttons[1].ButtonPurpose = RyGUIbutton.EnButtonPurpose.Close;
+			Assert.False(popup.Visible || dm.GenericQuestion.m_Popup.Visible);
+			RyGUIbutton ok = popup.GetButtonByPurpose(RyGUIbutton.EnButtonPurpose.OK), close = popup.GetButtonByPurpose(RyGUIbutton.EnButtonPurpose.Close);
 			dm.GenericMessageStack.AddMessage("first");
 			dm.GenericMessageStack.AddMessageLocaID("TXT_No");
 			dm.GenericMessageStack.AddMessage("first");
 			dm.GenericMessageStack.FetchMessage();
 			Assert.True(popup.IsOpen && dm.m_GenericMessage_Text.LocaText == "first");
-			Click(popup.Buttons[0]);
+			Click(ok);
 			Assert.True(popup.IsOpen && dm.m_GenericMessage_Text.LocaText == RyLocaManager.Instance.GetLocaText("TXT_No"));
-			Click(popup.Buttons[1]);
+			Click(close);
 			Assert.False(popup.IsOpen || popup.Visible);
 
 			dm.ShowGenericMessage("only");
-			Assert.True(popup.IsOpen && popup.Center == new Vector2(512, 384));
-			Click(popup.Buttons[0]);
+			Assert.True(popup.IsOpen && popup.Center == new Vector2(512, 384) && dm.m_GenericMessage_Text.LocaText == "only");
+			Click(ok);
 			Assert.False(popup.IsOpen);
 
 			dm.StatusBar.SetStatusText("Loading");
@@ -273,58 +269,54 @@ namespace Tests
 			Assert.Equal(101, child.RyGUIdepth);
 		}
 
-		/// <summary>The tool bar's layout, as the scene sets it, with the GUI shown as after a scene load.</summary>
+		/// <summary>The start's tool bar, shown once a scene is loaded.</summary>
 		static ToolGUI_Logic ToolBar()
 		{
-			GuiMain_Logic main = App.Instance.m_RyGUI_Logic;
-			main.SetGUImode(GuiMain_Logic.EnGuiMode.TOOL_VIEWER);
-			ToolGUI_Logic tool = main.m_ToolGUI_Logic;
-			tool.m_ToolGroup.Alignment = RyGUIelement.EnAlignment.TopLeft;
-			tool.m_ToolGroup.Size = new Vector2(50, 175);
-			tool.m_ToolGroup.Position = tool.m_Position_Menu_Shown;
-			RyGUIbutton[] buttons = { tool.m_ShowHideGUI_Button, tool.m_PopUp_CameraSettings_Logic.m_ControlingButton };
-			for (int i = 0; i < buttons.Length; i++)
-			{
-				buttons[i].IsToggle = true;
-				buttons[i].Alignment = RyGUIelement.EnAlignment.TopLeft;
-				buttons[i].Size = new Vector2(30, 30);
-				buttons[i].Offset = new Vector2(10, 10 + 40 * i);
-			}
-			return tool;
+			ViewerHost.StartWithScene(new PlaySceneSpec());
+			return App.Instance.m_RyGUI_Logic.m_ToolGUI_Logic;
 		}
 
 		[Fact]
-		public void ToolBarButtonSlidesItsPopupInAndOut()
+		public void ToolBarButtonsSlideTheirPopupsInAndOut()
 		{
 			ToolGUI_Logic tool = ToolBar();
-			Popup_Logic logic = tool.m_PopUp_CameraSettings_Logic;
-			RyGUIpopup popup = logic.m_Popup;
-			Assert.False(popup.IsOpen);
-			Click(logic.m_ControlingButton);
-			Assert.True(popup.IsOpen);
-			Assert.Equal(100, popup.RyGUIdepth);
-			ViewerHost.Frames(50);
-			Assert.Equal(tool.m_Position_Popups_Shown, popup.Position);
-			Click(logic.m_ControlingButton);
-			ViewerHost.Frames(50);
-			Assert.Equal(logic.m_Popup_TweenInOut.m_Position_Hidden, popup.Position);
-			Assert.False(popup.IsOpen || popup.Visible);
-			Assert.Equal(0, popup.RyGUIdepth);
+			foreach (Popup_Logic logic in new Popup_Logic[] { tool.m_PopUp_CameraSettings_Logic, tool.m_Popup_Settings_Logic, tool.m_Popup_DebugWindow_Logic })
+			{
+				RyGUIpopup popup = logic.m_Popup;
+				Assert.False(popup.IsOpen);
+				Click(logic.m_ControlingButton);
+				Assert.True(popup.IsOpen);
+				Assert.Equal(100, popup.RyGUIdepth);
+				ViewerHost.Frames(50);
+				Assert.Equal(tool.m_Position_Popups_Shown, popup.Position);
+				Click(logic.m_ControlingButton);
+				ViewerHost.Frames(50);
+				Assert.Equal(logic.m_Popup_TweenInOut.m_Position_Hidden, popup.Position);
+				Assert.False(popup.IsOpen || popup.Visible);
+				Assert.Equal(0, popup.RyGUIdepth);
+			}
 		}
 
 		[Fact]
-		public void ShowHideButtonSlidesTheToolMenuAndTheCameraControlsOut()
+		public void ShowHideButtonSlidesTheToolMenuAndTheCameraControlsOutAndBack()
 		{
 			ToolGUI_Logic tool = ToolBar();
 			UserCameraCtrl_Logic cam = App.Instance.m_RyGUI_Logic.m_UserCameraCtrl_Logic;
+			Vector2 shown = cam.m_UserCameraControl_Group.Position;
 			Click(tool.m_ShowHideGUI_Button);
 			Assert.False(tool.m_ShowHideGUI_Button.ToggleState);
 			ViewerHost.Frames(20);
 			Assert.InRange(tool.m_ToolGroup.Y, -172f, 1f);
 			ViewerHost.Frames(30);
 			Assert.Equal(tool.m_Position_Menu_Hidden, tool.m_ToolGroup.Position);
-			Assert.Equal(tool.m_Position_Menu_Hidden + new Vector2(10, 10), tool.m_ShowHideGUI_Button.Position);
-			Assert.Equal(cam.m_Tween_BackAndForth.m_ValueBack, cam.m_UserCameraControl_Group.Position);
+			Assert.Equal(cam.m_Tween_BackAndForth.m_ValueBack, cam.m_UserCameraControl_Group.Offset);
+			Assert.True(cam.m_UserCameraControl_Group.DisplayRect.xMax < 0f);
+			// the button stays on screen at the foot of the hidden bar
+			Assert.True(tool.m_ShowHideGUI_Button.Y > 0f);
+			Click(tool.m_ShowHideGUI_Button);
+			ViewerHost.Frames(50);
+			Assert.Equal(tool.m_Position_Menu_Shown, tool.m_ToolGroup.Position);
+			Assert.Equal(shown, cam.m_UserCameraControl_Group.Position);
 		}
 	}
 }

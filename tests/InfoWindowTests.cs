@@ -19,22 +19,21 @@ namespace Tests
 		public void InfoWindowsShowTheLoadedScenesFigures()
 		{
 			App app = ViewerHost.StartWithScene(new PlaySceneSpec());
-			// SceneInfoWnd and InfoWndGui are attached in the scene; RySceneInfoWnd is the debug popup's scroll view.
-			GameObject go = new GameObject("InfoWindows");
-			go.SetActive(false);
-			go.AddComponent<SceneInfoWnd>().m_Skin = app.m_DbgLayout;
-			go.AddComponent<InfoWndGui>().m_Skin = app.m_DbgLayout;
-			go.SetActive(true);
+			// the start's IMGUI windows at the right, and the debug popup's scroll view (RySceneInfoWnd)
+			SceneInfoWnd info = (SceneInfoWnd)UnityEngine.Object.FindObjectOfType(typeof(SceneInfoWnd));
+			SceneOpWnd op = (SceneOpWnd)UnityEngine.Object.FindObjectOfType(typeof(SceneOpWnd));
 			app.m_RyGUI_Logic.m_ToolGUI_Logic.m_Popup_DebugWindow_Logic.OpenPopup();
+			Input.mousePosition = new Vector3(Screen.width - 100, Screen.height - 100, 0f);
 			string log = ViewerHost.CaptureLog(() => ViewerHost.Frames(3));
 			Assert.DoesNotContain("Exception", log);
-			SceneImporter.SceneInf info = app.Importer.SceneInfo;
-			Assert.Equal("test scene", info.strSceneName);
-			Assert.Equal(1026, info.iFileVersion);
-			Assert.Equal(2, info.iTextureCount);
-			Assert.Equal(2, info.iMaterialCount);
-			Assert.Equal(1, info.iCameraCount);
-			Assert.Equal(1, info.iLightSrcCount);
+			Assert.True(info.MouseOverGui && op.MouseOverGui);
+			SceneImporter.SceneInf scene = app.Importer.SceneInfo;
+			Assert.Equal("test scene", scene.strSceneName);
+			Assert.Equal(1026, scene.iFileVersion);
+			Assert.Equal(2, scene.iTextureCount);
+			Assert.Equal(2, scene.iMaterialCount);
+			Assert.Equal(1, scene.iCameraCount);
+			Assert.Equal(1, scene.iLightSrcCount);
 		}
 
 		[Fact]

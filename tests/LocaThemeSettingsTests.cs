@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.IO;
 using Tests.Helpers;
@@ -23,16 +24,17 @@ namespace Tests
 			try
 			{
 				App app = ViewerHost.StartInitialized();
-				RyGUIbutton button = (RyGUIbutton)Element("WindowMode");
-				button.LocaKey = "TXID_TXT_WINDOWED";
-				Assert.Equal("Windowed", button.LocaText);
+				// the start's camera settings texts and the question's buttons
+				string[] names = { "Popup_CameraSettings", "SensibilityLabel", "ObjectCollision", "OnFoot", "ResetCamera", "Yes", "No" };
+				string[] en = { "Camera settings", "Camera sensitivity", "Object collisions", "Walk", "Back to start position", "Yes", "No" };
+				string[] de = { "Kameraeinstellungen", "Kameraempfindlichkeit", "Objektkollisionen", "Zu Fuß", "Zur Startposition", "Ja", "Nein" };
+				Assert.Equal(en, Array.ConvertAll(names, n => ((RyGUIstyledElement)Element(n)).LocaText));
 				Assert.Equal("Scene loaded.", Loca.GetStr(Loca.Id.MSG_SCENE_LOADED));
 
 				app.Web_SelectLanguage("de-DE");
 				Assert.Equal("de-DE", RyLocaManager.Instance.CountryCode);
-				Assert.Equal("Fenstermodus", button.LocaText);
+				Assert.Equal(de, Array.ConvertAll(names, n => ((RyGUIstyledElement)Element(n)).LocaText));
 				Assert.Equal("Entpacken", Loca.GetStr(Loca.Id.INFO_CREATION_STEP_NONE, 2));
-				Assert.Equal("Ja", RyLocaManager.Instance.GetLocaText("TXT_Yes"));
 				Assert.Equal("<TXT_MISSING>", RyLocaManager.Instance.GetLocaText("TXT_MISSING"));
 			}
 			finally { Application.dataPath = null; }
