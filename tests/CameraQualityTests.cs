@@ -36,30 +36,17 @@ namespace Tests
 			Input.SetAxis(axis, 0f);
 		}
 
-		/// <summary>Presses the left mouse button at p (GUI space, y down) for some frames and releases it there.</summary>
-		static void Press(Vector2 c, int frames)
-		{
-			Input.mousePosition = new Vector3(c.x, Screen.height - c.y, 0f);
-			ViewerHost.Frames(1);
-			Input.SetMouseButton(0, true);
-			Event.Enqueue(new Event { type = EventType.MouseDown, button = 0, mousePosition = c });
-			ViewerHost.Frames(frames);
-			Input.SetMouseButton(0, false);
-			Event.Enqueue(new Event { type = EventType.MouseUp, button = 0, mousePosition = c });
-			ViewerHost.Frames(1);
-		}
-
 		/// <summary>Presses an element where the start placed it.</summary>
 		static void Press(RyGUIelement e, int frames = 1)
 		{
-			Press(e.DisplayRect.center, frames);
+			ViewerHost.Press(e.DisplayRect.center, frames);
 		}
 
 		/// <summary>Clicks a slider at the given fraction of its length.</summary>
 		static void Slide(RyGUIslider slider, float fraction)
 		{
 			Rect r = slider.DisplayRect;
-			Press(new Vector2(r.x + r.width * fraction, r.center.y), 1);
+			ViewerHost.Press(new Vector2(r.x + r.width * fraction, r.center.y));
 		}
 
 		/// <summary>Opens a tool-bar popup with its button and lets it slide in.</summary>

@@ -67,9 +67,7 @@ namespace Tests
 
 		protected static void Click(RyGUIelement e, int button = 0)
 		{
-			Move(e.DisplayRect.center);
-			Send(EventType.MouseDown, null, button);
-			Send(EventType.MouseUp, null, button);
+			ViewerHost.Press(e.DisplayRect.center, 1, button);
 		}
 
 		protected static void Type(string text)

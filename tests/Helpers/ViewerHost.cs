@@ -38,6 +38,19 @@ namespace Tests.Helpers
 			return condition();
 		}
 
+		/// <summary>Moves the mouse to p (GUI space, y down), holds the button there for some frames and releases it.</summary>
+		public static void Press(Vector2 p, int frames = 1, int button = 0)
+		{
+			Input.mousePosition = new Vector3(p.x, Screen.height - p.y, 0f);
+			Frames(1);
+			Input.SetMouseButton(button, true);
+			Event.Enqueue(new Event { type = EventType.MouseDown, button = button, mousePosition = p });
+			Frames(frames);
+			Input.SetMouseButton(button, false);
+			Event.Enqueue(new Event { type = EventType.MouseUp, button = button, mousePosition = p });
+			Frames(1);
+		}
+
 		/// <summary>Starts the viewer and runs frames until App.Init has run.</summary>
 		public static App StartInitialized()
 		{
