@@ -43,6 +43,7 @@ namespace Tests
 		[InlineData(0f, 1.5f, 2.5f, 0f, 45f, 45f, false)]  // only an edge-edge axis separates
 		[InlineData(1.9f, 1.9f, 0f, 0f, 0f, 0f, true)]     // corners overlap, centres 2.7 apart
 		[InlineData(2.3f, 0f, 0f, 0f, 45f, 0f, true)]      // a turned edge reaches in
+		[InlineData(2.3f, 0f, 0f, 0f, 0f, 45f, true)]      // a corner turned about z reaches in
 		public void BoxAgainstBoxFindsTheSeparatingAxis(float x, float y, float z, float rx, float ry, float rz, bool overlap)
 		{
 			Box a = Cube(Vector3.zero, Quaternion.identity);
@@ -51,6 +52,34 @@ namespace Tests
 			Assert.Equal(overlap, Intersection.Box_vs_Box_Dbl(a, b));
 			Assert.Equal(overlap, Intersection.Box_vs_Box_Book(a, b));
 			Assert.Equal(overlap, Intersection.Box_vs_Box_Old(a, b));
+			Assert.Equal(overlap, Intersection.TestIntersection(a, b));
+		}
+
+		[Fact]
+		public void BoxesTurnedByRightAnglesStillOverlap()
+		{
+			// The turns leave rounding noise in the axes, so their edges are parallel only nearly.
+			Box a = Cube(Vector3.zero, Quaternion.identity);
+			Box b = Cube(new Vector3(0, 1.5f, 1), Quaternion.Euler(90, 90, 180));
+			Assert.True(Intersection.Box_vs_Box_Book(a, b));
+			Assert.True(Intersection.Box_vs_Box_Dbl(a, b));
+		}
+
+		// Box_vs_Box_Ice moves the first box into the second box's frame and tests that box's face
+		// axes, which decide each of these pairs.
+		[Theory]
+		[InlineData(2f, 0f, 0f, 0f, 0f, 0f, 0f, true)]       // coincident, the first larger
+		[InlineData(1f, 5f, 0f, 5f, 1f, 0f, 0f, true)]       // both away from the origin
+		[InlineData(1f, 5f, 0f, 8f, 0f, 0f, 0f, false)]
+		[InlineData(1f, 0f, 30f, 0f, 0f, 2.2f, 90f, true)]   // turned about different axes
+		[InlineData(1f, 0f, 30f, 0f, 2.5f, 0f, 45f, false)]
+		public void IceBoxTestInTheSecondBoxsFrame(float half, float ax, float arx, float bx, float by, float bz, float bry, bool overlap)
+		{
+			Box a = Cube(new Vector3(ax, 0, 0), Quaternion.Euler(arx, 0, 0));
+			a.AxesHalfLength = Vector3.one * half;
+			Box b = Cube(new Vector3(bx, by, bz), Quaternion.Euler(0, bry, 0));
+			Assert.Equal(overlap, Intersection.Box_vs_Box(a, b));
+			Assert.Equal(overlap, Intersection.Box_vs_Box_Ice(a, b));
 		}
 
 		[Fact]

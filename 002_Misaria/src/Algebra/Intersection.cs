@@ -104,7 +104,7 @@ namespace Algebra
         }
 
         /// <summary>
-        /// Same fifteen axes, but each box is projected as its center offset plus two
+        /// Same fifteen axes, but each box is projected as its center offset plus four
         /// half-diagonals instead of eight corners.
         /// </summary>
         public static bool TestIntersection(Box obb1, Box obb2)
@@ -126,14 +126,18 @@ namespace Algebra
             //obb1 정점 
             Vector3 vA0 = obb1.Axis(0) * obb1.AxesHalfLength.x + obb1.Axis(1) * obb1.AxesHalfLength.y + obb1.Axis(2) * obb1.AxesHalfLength.z;
             Vector3 vA1 = obb1.Axis(0) * obb1.AxesHalfLength.x + obb1.Axis(1) * obb1.AxesHalfLength.y - obb1.Axis(2) * obb1.AxesHalfLength.z;
+            Vector3 vA2 = obb1.Axis(0) * obb1.AxesHalfLength.x - obb1.Axis(1) * obb1.AxesHalfLength.y + obb1.Axis(2) * obb1.AxesHalfLength.z;
+            Vector3 vA3 = obb1.Axis(0) * obb1.AxesHalfLength.x - obb1.Axis(1) * obb1.AxesHalfLength.y - obb1.Axis(2) * obb1.AxesHalfLength.z;
 
             // obb2 정점
             Vector3 vB0 = obb2.Axis(0) * obb2.AxesHalfLength.x + obb2.Axis(1) * obb2.AxesHalfLength.y + obb2.Axis(2) * obb2.AxesHalfLength.z;
             Vector3 vB1 = obb2.Axis(0) * obb2.AxesHalfLength.x + obb2.Axis(1) * obb2.AxesHalfLength.y - obb2.Axis(2) * obb2.AxesHalfLength.z;
+            Vector3 vB2 = obb2.Axis(0) * obb2.AxesHalfLength.x - obb2.Axis(1) * obb2.AxesHalfLength.y + obb2.Axis(2) * obb2.AxesHalfLength.z;
+            Vector3 vB3 = obb2.Axis(0) * obb2.AxesHalfLength.x - obb2.Axis(1) * obb2.AxesHalfLength.y - obb2.Axis(2) * obb2.AxesHalfLength.z;
 
             float f0;
-            float[] f1 = new float[2];
-            float[] f2 = new float[2];
+            float[] f1 = new float[4];
+            float[] f2 = new float[4];
             for (uint i = 0; i < 15; ++i)
             {
                 // Unity's Vector3 == compares approximately, so near-zero cross products from
@@ -144,9 +148,13 @@ namespace Algebra
                 f0 = Vector3.Dot(vCenter, cTestAxis[i]);
                 f1[0] = Vector3.Dot(vA0, cTestAxis[i]);
                 f1[1] = Vector3.Dot(vA1, cTestAxis[i]);
+                f1[2] = Vector3.Dot(vA2, cTestAxis[i]);
+                f1[3] = Vector3.Dot(vA3, cTestAxis[i]);
                 f2[0] = Vector3.Dot(vB0, cTestAxis[i]);
                 f2[1] = Vector3.Dot(vB1, cTestAxis[i]);
-                if (Mathf.Abs(f0) > (Mathf.Abs(f1[0]) + Mathf.Abs(f2[0])) && Mathf.Abs(f0) > (Mathf.Abs(f1[1]) + Mathf.Abs(f2[1])))
+                f2[2] = Vector3.Dot(vB2, cTestAxis[i]);
+                f2[3] = Vector3.Dot(vB3, cTestAxis[i]);
+                if (Mathf.Abs(f0) > Mathf.Max(Mathf.Abs(f1[0]), Mathf.Abs(f1[1]), Mathf.Abs(f1[2]), Mathf.Abs(f1[3])) + Mathf.Max(Mathf.Abs(f2[0]), Mathf.Abs(f2[1]), Mathf.Abs(f2[2]), Mathf.Abs(f2[3])))
                 {
 
                     //충돌하지 않을
@@ -159,27 +167,27 @@ namespace Algebra
         public static bool Box_vs_Box_Ice(Box a, Box b)
         {
             Matrix4x4 bInvTrafo = new Matrix4x4();
-            bInvTrafo.SetColumn(0, Misc.ToVec4(b.Axis(0), 1f));
-            bInvTrafo.SetColumn(1, Misc.ToVec4(b.Axis(1), 1f));
-            bInvTrafo.SetColumn(2, Misc.ToVec4(b.Axis(2), 1f));
+            bInvTrafo.SetColumn(0, Misc.ToVec4(b.Axis(0), 0f));
+            bInvTrafo.SetColumn(1, Misc.ToVec4(b.Axis(1), 0f));
+            bInvTrafo.SetColumn(2, Misc.ToVec4(b.Axis(2), 0f));
             bInvTrafo.SetColumn(3, new Vector4(b.Center.x, b.Center.y, b.Center.z, 1f));
             bInvTrafo = bInvTrafo.inverse;
 
             // Transform box "a" into space of box "b".
             Box aInB = new Box();
             aInB.AxesHalfLength = a.AxesHalfLength;
-            aInB.Center = bInvTrafo * a.Center;
+            aInB.Center = bInvTrafo * Misc.ToVec4(a.Center, 1f);
 
             Matrix4x4 aTrafo = new Matrix4x4();
             Matrix4x4 bInvRotTrafo = new Matrix4x4();
 
-            aTrafo.SetColumn(0, Misc.ToVec4(a.Axis(0), 1f));
-            aTrafo.SetColumn(1, Misc.ToVec4(a.Axis(1), 1f));
-            aTrafo.SetColumn(2, Misc.ToVec4(a.Axis(2), 1f));
+            aTrafo.SetColumn(0, Misc.ToVec4(a.Axis(0), 0f));
+            aTrafo.SetColumn(1, Misc.ToVec4(a.Axis(1), 0f));
+            aTrafo.SetColumn(2, Misc.ToVec4(a.Axis(2), 0f));
             bInvRotTrafo.SetColumn(0, bInvTrafo.GetColumn(0));
             bInvRotTrafo.SetColumn(1, bInvTrafo.GetColumn(1));
             bInvRotTrafo.SetColumn(2, bInvTrafo.GetColumn(2));
-            Matrix4x4 tmp = aTrafo * bInvRotTrafo;
+            Matrix4x4 tmp = bInvRotTrafo * aTrafo;
             aInB.Axis(0, tmp.GetColumn(0));
             aInB.Axis(1, tmp.GetColumn(1));
             aInB.Axis(2, tmp.GetColumn(2));
@@ -188,24 +196,24 @@ namespace Algebra
             // A's basis vectors.
             float R0 = Mathf.Abs(tmp[0, 0] * a.AxesHalfLength.x) +
               Mathf.Abs(tmp[0, 1] * a.AxesHalfLength.y) +
-              Mathf.Abs(tmp[0, 2] * a.AxesHalfLength.z) -
+              Mathf.Abs(tmp[0, 2] * a.AxesHalfLength.z) +
               b.AxesHalfLength.x;
-            if (R0 > aInB.Center.x) return false;
-            if (-R0 < aInB.Center.x) return false;
+            if (R0 < aInB.Center.x) return false;
+            if (-R0 > aInB.Center.x) return false;
 
             R0 = Mathf.Abs(tmp[1, 0] * a.AxesHalfLength.x) +
               Mathf.Abs(tmp[1, 1] * a.AxesHalfLength.y) +
-              Mathf.Abs(tmp[1, 2] * a.AxesHalfLength.z) -
+              Mathf.Abs(tmp[1, 2] * a.AxesHalfLength.z) +
               b.AxesHalfLength.y;
-            if (R0 > aInB.Center.y) return false;
-            if (-R0 < aInB.Center.y) return false;
+            if (R0 < aInB.Center.y) return false;
+            if (-R0 > aInB.Center.y) return false;
 
             R0 = Mathf.Abs(tmp[2, 0] * a.AxesHalfLength.x) +
               Mathf.Abs(tmp[2, 1] * a.AxesHalfLength.y) +
-              Mathf.Abs(tmp[2, 2] * a.AxesHalfLength.z) -
+              Mathf.Abs(tmp[2, 2] * a.AxesHalfLength.z) +
               b.AxesHalfLength.z;
-            if (R0 > aInB.Center.z) return false;
-            if (-R0 < aInB.Center.z) return false;
+            if (R0 < aInB.Center.z) return false;
+            if (-R0 > aInB.Center.z) return false;
 
             return true;
         }
@@ -244,7 +252,7 @@ namespace Algebra
             {
                 for (int j = 0; j < 3; j++)
                 {
-                    AbsR[i, j] = Math.Abs(R[i, j]) + float.Epsilon;
+                    AbsR[i, j] = Math.Abs(R[i, j]) + 1e-6f;
                 }
             }
 
@@ -351,7 +359,7 @@ namespace Algebra
             {
                 for (int j = 0; j < 3; j++)
                 {
-                    AbsR[i, j] = Mathf.Abs(R[i, j]) + float.Epsilon;
+                    AbsR[i, j] = Mathf.Abs(R[i, j]) + 1e-6f;
                 }
             }
 
