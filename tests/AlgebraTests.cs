@@ -83,6 +83,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void CropOfAFullyTransparentPictureKeepsItWhole()
+		{
+			Texture2D tx = new Texture2D(4, 3, TextureFormat.ARGB32, false);
+			Helper.CropTransparent(ref tx);
+			Assert.Equal(4, tx.width);
+			Assert.Equal(3, tx.height);
+		}
+
+		[Fact]
+		public void DecayAppliesOncePerSixtiethOfASecond()
+		{
+			Assert.Equal(0.5f, Helper.Filv(0.5f, 1f / 60f), 4);
+			Assert.Equal(0.25f, Helper.Filv(0.5f, 1f / 30f), 4);
+		}
+
+		[Fact]
 		public void RayMeetsTheTurnedBoxAndTheAxisAlignedBoxWhereItEnters()
 		{
 			float d;

@@ -733,6 +733,16 @@ public static class Helper
           }
         }
       }
+      if (iMinX > iMaxX)
+      {
+        iMinX = 0;
+        iMaxX = rTx.width - 1;
+      }
+      if (iMinY > iMaxY)
+      {
+        iMinY = 0;
+        iMaxY = rTx.height - 1;
+      }
       Debug.Log("x1/x2/y1/y2: " + iMinX + "/" + iMaxX + " // " + iMinY + "/" + iMaxY);
       int iWidth = iMaxX - iMinX + 1;
       int iHeight = iMaxY - iMinY + 1;
@@ -906,10 +916,10 @@ public static class Helper
 
 
     // helper-methods for exponential decay (in frame-rate independent FPS game-context)
-    // pow(v, 1.0f/time)
+    // pow(v, time*60)
     public static float Filv( float fVal, float fFrameTime )
     {
-      return Mathf.Pow( fVal, (1f/fFrameTime)/60f );
+      return Mathf.Pow( fVal, fFrameTime*60f );
     }
 
 
@@ -954,7 +964,7 @@ public static class Helper
             {
               for (int iRad = -iRadius; iRad <= iRadius; iRad++)
               {
-                if (iRad * iRad + jRad * jRad >= iRadius * iRadius)
+                if (iRad * iRad + jRad * jRad > iRadius * iRadius)
                   continue;
                 int iSrc = Mathf.Clamp(i + iRad, 0, width - 1);
                 int jSrc = Mathf.Clamp(j + jRad, 0, height - 1);
