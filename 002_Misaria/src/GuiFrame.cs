@@ -529,6 +529,7 @@ public class GuiFrame
             float fWidth = fImgHeight * fScale;
             if (fWidth > fPanelWidth) {
                 fImgHeight = fPanelWidth / ((float)m_aTxCtrlTut[c].width / (float)m_aTxCtrlTut[c].height);
+                fWidth = fPanelWidth;
             }
             // The image is centred in the right-hand panel and then pushed sideways by a fraction
             // of its own width. For example, a shift of -0.3 on a 200 px image moves it 60 px
@@ -625,7 +626,7 @@ public class GuiFrame
             // below it.
             float add = App.Instance.IsIMSMode ? full.height * 0.3f - 30 : 30;
             GUI.DrawTexture(new Rect(x, full.height - m_SliderBg.height - add, m_SliderBg.width, m_SliderBg.height), m_SliderBg, ScaleMode.StretchToFill, true);
-            GUI.DrawTextureWithTexCoords(new Rect(x, full.height - m_Slider.height - add, progress, m_Slider.height), m_Slider, new Rect(0, 0, progress / m_SliderBg.width, 1), true);
+            GUI.DrawTextureWithTexCoords(new Rect(x, full.height - m_Slider.height - add, progress, m_Slider.height), m_Slider, new Rect(0, 0, progress / m_Slider.width, 1), true);
             
             Color col;
             
