@@ -126,6 +126,43 @@ namespace Tests
 			Assert.False(File.Exists(Path.Combine(dir, "shot.png")));
 		}
 
+		/// <summary>The file-writing capture, called twice (as for the second shot) while the main camera has a skybox.</summary>
+		[Fact]
+		public void RepeatedCaptureKeepsOneSkyboxOnTheCaptureCamera()
+		{
+			App app = ViewerHost.StartWithScene(new PlaySceneSpec());
+			Material sky = new Material(Shader.Find("Diffuse"));
+			app.MainCameras[0].gameObject.AddComponent<Skybox>().material = sky;
+			string dir = ViewerHost.TempDir();
+			app.Controller.CaptureScene(Path.Combine(dir, "a.png"), 64, 48);
+			app.Controller.CaptureScene(Path.Combine(dir, "b.png"), 32, 24);
+			AssertPng(Path.Combine(dir, "b.png"), 32, 24, false, Background);
+			Skybox[] boxes = app.Controller.m_CaptureCamera.GetComponents<Skybox>();
+			Assert.Single(boxes);
+			Assert.Same(sky, boxes[0].material);
+		}
+
+		/// <summary>RenderOffScreen (R switches it on) sits on a camera; destroying that camera frees its texture and material.</summary>
+		[Fact]
+		public void OffScreenTargetIsFreedWithItsCamera()
+		{
+			ViewerHost.StartInitialized();
+			GameObject go = new GameObject("OffScreenCamera");
+			go.AddComponent<Camera>();
+			RenderOffScreen ros = go.AddComponent<RenderOffScreen>();
+			ros.m_BltMatTmpl = new Material(Shader.Find("Diffuse"));
+			Input.SetKey(KeyCode.R, true);
+			ViewerHost.Frames(1);
+			Input.SetKey(KeyCode.R, false);
+			RenderTexture rt = ros.m_RenderTexture;
+			Assert.True(rt != null && go.camera.targetTexture == rt);
+			int materials = UnityEngine.Object.FindObjectsOfType(typeof(Material)).Length;
+			UnityEngine.Object.Destroy(go);
+			ViewerHost.Frames(1);
+			Assert.True(rt == null);
+			Assert.Equal(materials - 1, UnityEngine.Object.FindObjectsOfType(typeof(Material)).Length);
+		}
+
 		[Fact]
 		public void ImporterOptionsDefaultCubemapAndMinAlphaTakeEffect()
 		{

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Tests.Helpers;
 using UnityEngine;
 using Xunit;
@@ -109,6 +110,63 @@ namespace Tests
 			Assert.Equal(3, GameObject.Find("/root").transform.childCount);
 			Assert.Equal(4, Node("floor_(nid_3)").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
 			Assert.Single(app.Importer.CamList);
+		}
+
+		/// <summary>A reflective object without a pregenerated cubemap: one is rendered and blurred on two threads, and the load waits for both.</summary>
+		[Fact]
+		public void GeneratedCubemapBlurEndsEveryLoad()
+		{
+			PlaySceneSpec spec = new PlaySceneSpec();
+			spec.Materials[0].Shininess = 0.5f;
+			string path = ViewerHost.WriteScene(spec);
+			App app = ViewerHost.StartInitialized();
+			Screen.SetResolution(64, 64, false);	// the smallest cubemap (32), whose blur threads end soonest
+			try
+			{
+				for (int i = 0; i < 5; i++)
+				{
+					app.LoadPlayScene(path);
+					Assert.True(ViewerHost.RunUntil(() => { Thread.Sleep(2); return app.Importer.State == SceneImporter.EnStatus.LOADED; }, 2000), "load " + i);
+				}
+			}
+			finally { Screen.SetResolution(1024, 768, false); }
+		}
+
+		[Fact]
+		public void MeshNodeWithoutMaterialLoads()
+		{
+			PlaySceneSpec spec = new PlaySceneSpec();
+			spec.Nodes[1].MaterialId = 0;
+			string log;
+			App app = Load(ViewerHost.WriteScene(spec), out log);
+			Assert.Equal(SceneImporter.EnStatus.LOADED, app.Importer.State);
+			Assert.Null(Node("cube_(nid_2)").renderer.sharedMaterial);
+			Assert.DoesNotContain("Exception", log);
+		}
+
+		/// <summary>The cloth turnover shown after a load (a web player's transition) swings the handle back from 0 on each run.</summary>
+		[Fact]
+		public void ClothTurnoverSwingsAgainOnItsSecondRun()
+		{
+			App app = ViewerHost.StartInitialized();
+			ClothFxTurnover fx = app.Importer.m_ClothFxTurnover.GetComponent<ClothFxTurnover>();
+			fx.m_Cloth = new GameObject("Cloth");
+			fx.m_Cloth.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+			fx.m_Cloth.AddComponent<InteractiveCloth>();
+			fx.m_Holder = new GameObject("Holder");
+			fx.m_Light = new GameObject("Light");
+			fx.m_LightBack = new GameObject("LightBack");
+			fx.m_Ground = new GameObject("Ground");
+			fx.m_Handle = new GameObject("Handle");
+			for (int run = 0; run < 2; run++)
+			{
+				fx.InitFx();
+				float z0 = fx.m_Handle.transform.localPosition.z;
+				ViewerHost.Frames(30);
+				Assert.True(fx.m_Handle.transform.localPosition.z < z0, "run " + run);	// the swing goes back first
+				ViewerHost.Frames(200);
+				fx.ExitFx();
+			}
 		}
 
 		public static TheoryData<string, SceneImporter.EnError> Broken = new TheoryData<string, SceneImporter.EnError>

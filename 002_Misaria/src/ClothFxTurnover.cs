@@ -73,6 +73,8 @@ public class ClothFxTurnover : MonoBehaviour
         // The GUI frame shows this texture instead of the screen while the effect plays.
         App.Instance.GuiFrame.m_Target2 = rt;
 
+        // Each run swings from 0°; an earlier run left the angle at 180.
+        m_Dg = 0;
         m_bMvHandle = true;
     }
 

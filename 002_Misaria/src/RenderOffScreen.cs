@@ -64,6 +64,18 @@ public class RenderOffScreen : MonoBehaviour
 		}
 	}
 		
+	void OnDestroy()
+	{
+		// HideAndDontSave keeps the texture past scene unloads, so it is freed here with the copied
+		// material.
+		if(m_RenderTexture!=null)
+		{
+			DestroyImmediate(m_RenderTexture);
+			m_RenderTexture = null;
+		}
+		Destroy(m_BltMat);
+	}
+
 	// Update is called once per frame
 	void Update () 
 	{

@@ -225,12 +225,13 @@ public class SceneController : MonoBehaviour
 				continue;
 			// The _ScreenW test takes priority; a material with both properties never gets the
 			// _CubemapAlbedo boost.
-			if( (go.renderer != null ) && go.renderer.material.HasProperty("_ScreenW") ){
+			if( (go.renderer != null ) && (go.renderer.sharedMaterial != null ) && go.renderer.material.HasProperty("_ScreenW") ){
 				go.renderer.sharedMaterial.SetFloat("_ScreenW", m_vcLastDetectedCamPixelDim.x);
 				go.renderer.sharedMaterial.SetFloat("_ScreenH", m_vcLastDetectedCamPixelDim.y);
 			}
 			else if( m_bUseDynamicLight
 					&& go.renderer != null 
+					&& go.renderer.sharedMaterial != null
 					&& go.renderer.material.HasProperty("_CubemapAlbedo") ){
 				// to avoid metallic objects that produce black reflection
 				// when using DynamicLighting which has darker results
@@ -515,8 +516,13 @@ public class SceneController : MonoBehaviour
 		Skybox skyUC = ((GameObject)App.Instance.MainCameras[0].gameObject).GetComponent<Skybox>(); 
 		cam.clearFlags = App.Instance.MainCameras[0].clearFlags;
 		if (skyUC != null) {
-			// Copies the main camera's skybox so captures match the on-screen background.
-			cam.gameObject.AddComponent<Skybox>().material = skyUC.material;
+			// Copies the main camera's skybox so captures match the on-screen background; the
+			// capture camera's skybox from an earlier call is reused.
+			Skybox skyCap = cam.GetComponent<Skybox>();
+			if (skyCap == null) {
+				skyCap = cam.gameObject.AddComponent<Skybox>();
+			}
+			skyCap.material = skyUC.material;
 		}
 		cam.aspect = (float)iWidth / (float)iHeight;
 		cam.Render();
@@ -530,6 +536,7 @@ public class SceneController : MonoBehaviour
 		cam.targetTexture = null;
 		RenderTexture.active = null;
 		rt.Release();
+		Destroy(rt);
 
 		byte[] bytes = screenShot.EncodeToPNG();
 		File.WriteAllBytes(strPath, bytes);
@@ -608,9 +615,9 @@ public class SceneController : MonoBehaviour
 		float		bd	= Mathf.Max(dim.x, dim.y);
 
 		float pixBorder = 32/(float)iCaptureW;
-		// Scales the orthographic size by the largest viewport extent, then adds a margin of 32
-		// pixels expressed as a fraction of the capture width.
-		cam.orthographicSize = bd*fMaxD + pixBorder;
+		// Scales the orthographic size by the largest viewport extent, then widens it by a margin
+		// of about 32 pixels on each side, taken as a fraction of the capture width.
+		cam.orthographicSize = bd*fMaxD*(1 + 2*pixBorder);
 
 		Debug.Log("bd: " + bd);
 		Color col = colBg;
@@ -685,6 +692,7 @@ public class SceneController : MonoBehaviour
 		cam.targetTexture = null;
 		RenderTexture.active = null;
 		rt.Release();
+		Destroy(rt);
 		
 		return screenShot;
 	}

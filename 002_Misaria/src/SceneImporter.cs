@@ -1693,7 +1693,7 @@ public class SceneImporter : MonoBehaviour {
                 }
             }
             // alpha shaders get no shadow-casting light
-            bool bAlphaShader = go.renderer.sharedMaterial.shader.name.Contains("alpha");
+            bool bAlphaShader = (go.renderer.sharedMaterial != null) && go.renderer.sharedMaterial.shader.name.Contains("alpha");
             if ( bAlphaShader ) {
                 go.layer = Defs.LAYER_NOSHADOWLIGHT;
             }
@@ -2241,11 +2241,11 @@ public class SceneImporter : MonoBehaviour {
             }
         }
         this.m_iBlurProcessedCnt = 0;
+        this.m_iBlurPending = 2;
         this.m_BlurThreadA = new Thread((ParameterizedThreadStart)this.AsyncBlur);
         this.m_BlurThreadA.Start(new BlurStartParam(0, 3));
         this.m_BlurThreadB = new Thread((ParameterizedThreadStart)this.AsyncBlur);
         this.m_BlurThreadB.Start(new BlurStartParam(3, 6));
-        this.m_iBlurPending = 2;
     }
 
     public void AsyncBlur(object param) {
@@ -2257,14 +2257,14 @@ public class SceneImporter : MonoBehaviour {
             int ksize = cmi.asyBlurSrcWidth / 18;
             for (int i = (int)(blp.iStartIdx); i < (int)(blp.iEndIdx); ++i) {
                 cmi.asyBlurColorData[(int)(0) + i] = Helper.Blur(cmi.asyBlurColorData[(int)(0) + i], cmi.asyBlurSrcWidth, cmi.asyBlurSrcHeight, ksize);
-                this.m_iBlurProcessedCnt++;
+                Interlocked.Increment(ref this.m_iBlurProcessedCnt);
                 cmi.asyBlurColorData[(int)(6) + i] = Helper.Blur(cmi.asyBlurColorData[(int)(0) + i], cmi.asyBlurSrcWidth, cmi.asyBlurSrcHeight, ksize);
-                this.m_iBlurProcessedCnt++;
+                Interlocked.Increment(ref this.m_iBlurProcessedCnt);
                 cmi.asyBlurColorData[(int)(12) + i] = Helper.Blur(cmi.asyBlurColorData[(int)(6) + i], cmi.asyBlurSrcWidth, cmi.asyBlurSrcHeight, ksize);
-                this.m_iBlurProcessedCnt++;
+                Interlocked.Increment(ref this.m_iBlurProcessedCnt);
             }
         }
-        this.m_iBlurPending--;
+        Interlocked.Decrement(ref this.m_iBlurPending);
     }
 
     private void OnAsyncBlurDone() {
