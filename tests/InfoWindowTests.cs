@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Tests.Helpers;
@@ -96,6 +97,24 @@ namespace Tests
 				Assert.DoesNotContain("Exception", log);
 				// Glyphs advance by their xadvance, a missing one by the font size, all scaled 32/16.
 				Assert.Equal(new Vector2(22 + 20 + 32, 28), r2d.GetTextBounds(font, "AB?", 32));
+
+				// A rect turned by 90 degrees about its top left corner: its top edge runs down from there (GL's y is up).
+				r2d.DrawRect(new Vector3(100, 100), new Vector3(40, 20), Color.red, 1, 90f, new Vector2(100, 100));
+				List<Renderer2d.DrawCmd> cmds = (List<Renderer2d.DrawCmd>)typeof(Renderer2d).GetField("m_DrawCmds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(r2d);
+				Renderer2d.Line top = (Renderer2d.Line)cmds[0];
+				float h = cam.pixelRect.height;
+				Assert.Equal(new Vector2(100, h - 100), new Vector2(top.a.x, top.a.y));
+				Assert.Equal(new Vector2(100, h - 140), new Vector2(top.b.x, top.b.y));
+
+				// While the camera is off nothing is queued, and no material is made for it either.
+				cam.enabled = false;
+				int materials = UnityEngine.Object.FindObjectsOfType(typeof(Material)).Length;
+				for (int i = 0; i < 3; i++)
+				{
+					r2d.DrawText(font, "AB", 16, new Vector3(20, 300), Color.white);
+					r2d.DrawTexture(new Vector3(0, 0), new Vector2(8, 8), font.TX, mat, 0f, Vector2.zero);
+				}
+				Assert.Equal(materials, UnityEngine.Object.FindObjectsOfType(typeof(Material)).Length);
 			}
 			finally
 			{

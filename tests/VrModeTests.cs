@@ -85,6 +85,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void NegativeAspectIsDerivedFromTheConfiguredViewport()
+		{
+			string log;
+			string config = File.ReadAllText(Path.Combine(ViewerHost.Dir, "ims_config.xml")).Replace("aspect=\"0.6667\"", "aspect=\"-1\"").Replace("aspect=\"0.3333\"", "aspect=\"-1\"");
+			IMSManager ims = InitIms(config, out log);
+			Assert.True(ims.IsInit, log);
+			// vp_w * 1024 / (vp_h * 768) of each camera's own viewport
+			Assert.Equal(0.6667f, ims.GBJ_CAM_MAIN.camera.aspect, 4);
+			Assert.Equal(0.3333f, ims.GBJ_CAM_LEFT.camera.aspect, 4);
+			Assert.Equal(0.3333f, ims.GBJ_CAM_RIGHT.camera.aspect, 4);
+		}
+
+		[Fact]
 		public void ImsRigControllerMovesWithTheKeys()
 		{
 			string log;

@@ -114,8 +114,10 @@ public class IMSManager:MonoBehaviour
 		float fFOVM = 60;
 		RyXml.XmlGetAttr(nodeCamM, "fov", false, ref fFOVM);
 		
-		// A negative aspect means "derive from the viewport". For example, a rect of width 0.5 and
-		// height 1 at 1920x1080 gives 0.5*1920/(1*1080) = 0.889.
+		// A negative aspect means "derive from the viewport", so the configured viewport is applied
+		// first. For example, a rect of width 0.5 and height 1 at 1920x1080 gives
+		// 0.5*1920/(1*1080) = 0.889.
+		ApplyViewport(GBJ_CAM_MAIN.camera, nodeCamM);
 		if (fAspectM<0f)
 		{
 			Rect rv = GBJ_CAM_MAIN.camera.rect;		
@@ -131,7 +133,6 @@ public class IMSManager:MonoBehaviour
 		
 		GBJ_CAM_MAIN.camera.aspect = fAspectM;
 		GBJ_CAM_MAIN.camera.fieldOfView = fFOVM;
-		ApplyViewport(GBJ_CAM_MAIN.camera, nodeCamM);
 		
 
 		
@@ -146,6 +147,7 @@ public class IMSManager:MonoBehaviour
 		
 
 		
+		ApplyViewport(GBJ_CAM_LEFT.camera, nodeCamL);
 		if (fAspectM<0f)
 		{
 			Rect rv = GBJ_CAM_LEFT.camera.rect;		
@@ -161,7 +163,6 @@ public class IMSManager:MonoBehaviour
 		
 		GBJ_CAM_LEFT.camera.fieldOfView = fFOVM;
 		GBJ_CAM_LEFT.camera.aspect = fAspectM;
-		ApplyViewport(GBJ_CAM_LEFT.camera, nodeCamL);
 		
 		Vector3 voffL = Vector3.zero;
 		if (!RyXml.XmlGetAttr(nodeCamL, "offset", true, ref voffL))
@@ -193,6 +194,7 @@ public class IMSManager:MonoBehaviour
 		if (!RyXml.XmlGetAttr(nodeCamR, "aspect", true, ref fAspectM))
 			return false;
 
+		ApplyViewport(GBJ_CAM_RIGHT.camera, nodeCamR);
 		if (fAspectM<0f)
 		{
 			Rect rv = GBJ_CAM_RIGHT.camera.rect;		
@@ -204,7 +206,6 @@ public class IMSManager:MonoBehaviour
 
 		GBJ_CAM_RIGHT.camera.fieldOfView = fFOVM;
 		GBJ_CAM_RIGHT.camera.aspect = fAspectM;
-		ApplyViewport(GBJ_CAM_RIGHT.camera, nodeCamR);
 		
 		Vector3 voffR = Vector3.zero;
 		if (!RyXml.XmlGetAttr(nodeCamR, "offset", true, ref voffR))
@@ -327,8 +328,9 @@ public class IMSManager:MonoBehaviour
 		
 		var w=(float)Screen.width;
 		var h=(float)Screen.height;
-		var rcDest0		= new Rect(GBJ_CAM_MAIN.camera.rect.x*w,GBJ_CAM_MAIN.camera.rect.y*h ,GBJ_CAM_MAIN.camera.rect.width*w ,GBJ_CAM_MAIN.camera.rect.height*h);
-		var rcDest		= new Rect(m_rcVpLeft.x*w,m_rcVpLeft.y*h ,m_rcVpLeft.width*w ,m_rcVpLeft.height*h);
+		// Viewports count y from the bottom, GUI rects from the top.
+		var rcDest0		= new Rect(GBJ_CAM_MAIN.camera.rect.x*w,(1f-GBJ_CAM_MAIN.camera.rect.yMax)*h ,GBJ_CAM_MAIN.camera.rect.width*w ,GBJ_CAM_MAIN.camera.rect.height*h);
+		var rcDest		= new Rect(m_rcVpLeft.x*w,(1f-m_rcVpLeft.yMax)*h ,m_rcVpLeft.width*w ,m_rcVpLeft.height*h);
 		
 		GUI.DrawTexture(rcDest0, GBJ_CAM_LEFT.camera.targetTexture, ScaleMode.StretchToFill, false);
 		

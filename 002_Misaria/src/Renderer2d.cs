@@ -307,20 +307,21 @@ public class Renderer2d : MonoBehaviour
 
 	public void DrawRect( Vector3 vcPos, Vector3 vcSz, Color col, int iThickness, float fRotDeg, Vector2 vcPivot )
 	{
+		// Each end is turned by fRotDeg about vcPivot, as _DrawTexture turns its corners.
 		if( iThickness > 1 )
 		{
 			float iHalf = iThickness>1 ? iThickness/2 : 0;
-			DrawLine( vcPos + new Vector3( 0, iHalf ), vcPos + new Vector3( vcSz.x, iHalf ), col, iThickness);
-			DrawLine( vcPos + new Vector3( 0, vcSz.y-iHalf ), vcPos + new Vector3( vcSz.x, vcSz.y-iHalf ), col, iThickness );
-			DrawLine( vcPos + new Vector3( iHalf, iHalf*2 ), vcPos + new Vector3( iHalf, vcSz.y-iHalf*2 ), col, iThickness );
-			DrawLine( vcPos + new Vector3( vcSz.x-iHalf, iHalf*2 ), vcPos + new Vector3( vcSz.x-iHalf, vcSz.y-iHalf*2 ), col, iThickness );
+			DrawLine( TransformPoint( vcPos + new Vector3( 0, iHalf ), fRotDeg, vcPivot ), TransformPoint( vcPos + new Vector3( vcSz.x, iHalf ), fRotDeg, vcPivot ), col, iThickness);
+			DrawLine( TransformPoint( vcPos + new Vector3( 0, vcSz.y-iHalf ), fRotDeg, vcPivot ), TransformPoint( vcPos + new Vector3( vcSz.x, vcSz.y-iHalf ), fRotDeg, vcPivot ), col, iThickness );
+			DrawLine( TransformPoint( vcPos + new Vector3( iHalf, iHalf*2 ), fRotDeg, vcPivot ), TransformPoint( vcPos + new Vector3( iHalf, vcSz.y-iHalf*2 ), fRotDeg, vcPivot ), col, iThickness );
+			DrawLine( TransformPoint( vcPos + new Vector3( vcSz.x-iHalf, iHalf*2 ), fRotDeg, vcPivot ), TransformPoint( vcPos + new Vector3( vcSz.x-iHalf, vcSz.y-iHalf*2 ), fRotDeg, vcPivot ), col, iThickness );
 		}
 		else
 		{
-			DrawLine( vcPos + new Vector3( 0, 0 ), vcPos + new Vector3( vcSz.x, 0 ), col, iThickness );
-			DrawLine( vcPos + new Vector3( 0, vcSz.y ), vcPos + new Vector3( vcSz.x, vcSz.y ), col, iThickness );
-			DrawLine( vcPos + new Vector3( 0, 0 ), vcPos + new Vector3( 0, vcSz.y+1 ), col, iThickness );
-			DrawLine( vcPos + new Vector3( vcSz.x, 0 ), vcPos + new Vector3( vcSz.x, vcSz.y ), col, iThickness );
+			DrawLine( TransformPoint( vcPos + new Vector3( 0, 0 ), fRotDeg, vcPivot ), TransformPoint( vcPos + new Vector3( vcSz.x, 0 ), fRotDeg, vcPivot ), col, iThickness );
+			DrawLine( TransformPoint( vcPos + new Vector3( 0, vcSz.y ), fRotDeg, vcPivot ), TransformPoint( vcPos + new Vector3( vcSz.x, vcSz.y ), fRotDeg, vcPivot ), col, iThickness );
+			DrawLine( TransformPoint( vcPos + new Vector3( 0, 0 ), fRotDeg, vcPivot ), TransformPoint( vcPos + new Vector3( 0, vcSz.y+1 ), fRotDeg, vcPivot ), col, iThickness );
+			DrawLine( TransformPoint( vcPos + new Vector3( vcSz.x, 0 ), fRotDeg, vcPivot ), TransformPoint( vcPos + new Vector3( vcSz.x, vcSz.y ), fRotDeg, vcPivot ), col, iThickness );
 		}
 	}
 	
@@ -408,6 +409,10 @@ public class Renderer2d : MonoBehaviour
 	
 	public void DrawTexture( Vector3 dst, Vector2 dstSz, Texture tx, Material mat, float fRotDeg, Vector2 vcPivot )
 	{
+		// Checked before TmpMat, whose copy only Clear destroys, and Clear runs only after a replay.
+		if( camera.enabled == false )
+			return;
+
 		AutoZ( ref dst );
 		_DrawTexture( dst,
 		              dstSz,
@@ -526,6 +531,9 @@ public class Renderer2d : MonoBehaviour
 	
 	public void DrawQuad( Vector3 a, Vector3 b, Vector3 c, Vector3 d, Color col, Texture2D tx, Material mat )
 	{
+		if( camera.enabled == false )
+			return;
+
 		_DrawQuad( a, b, c, d, col, tx, mat != null ? TmpMat(mat) : null );
 	}
 	
@@ -609,6 +617,10 @@ public class Renderer2d : MonoBehaviour
 
 	public void DrawText( BitmapFont font, string str, float fSize, Vector3 vcPos, Color col, Color colOutline, bool bCenterH = false, float fLetterSpace = 0 )
 	{
+		// Checked before GetRcyMat, whose pool index only Clear rewinds.
+		if( camera.enabled == false )
+			return;
+
 		AutoZ( ref vcPos );
 		vcPos.x = (int)vcPos.x;
 		vcPos.y = (int)vcPos.y;
@@ -693,8 +705,9 @@ public class Renderer2d : MonoBehaviour
 	
 	void RenderQuad( Quad q )
 	{
-		// A quad can't continue an open line batch, so that batch is closed first.
-		if( m_LastCmdType != -1 )
+		// A quad can't continue an open line batch or the batch of another tag, so that batch is
+		// closed first.
+		if( m_LastCmdType != -1 && m_iLastTagRendered != q.tag )
 		{
 			m_LastCmdType = -1;
 			GL.End();
@@ -703,7 +716,7 @@ public class Renderer2d : MonoBehaviour
 
 		// Texture, colour and pass are applied only on the first quad of a new tag. Consecutive
 		// glyphs of one text call reuse that state.
-		if( m_iLastTagRendered != q.tag )
+		if( m_LastCmdType == -1 )
 		{
 			q.mat.mainTexture = q.tx;
 			q.mat.color = q.col;
@@ -722,9 +735,11 @@ public class Renderer2d : MonoBehaviour
 		GL.MultiTexCoord2(0, q.tx2, q.ty1);
 		GL.Vertex3(q.d.x, q.d.y, q.d.z);
 		
-		if( m_iLastTagRendered != q.tag )
+		// Quads of tag 0 (not text) each keep their own texture and colour, so none is batched.
+		if( q.tag == 0 )
 		{
 			GL.End();
+			m_LastCmdType = -1;
 		}
 
 		m_iLastTagRendered = q.tag;
@@ -836,12 +851,12 @@ public class Renderer2d : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Keeps one GL.Begin open while the primitive mode stays the same. Any other mode first ends
-	/// the open batch.
+	/// Keeps one GL.Begin open while the primitive mode stays the same. Any other mode, or an open
+	/// quad batch of a text call, first ends the open batch.
 	/// </summary>
 	void CheckGLCmd( int mode )
 	{
-		if( mode != m_LastCmdType )
+		if( mode != m_LastCmdType || m_iLastTagRendered != -1 )
 		{
 			if( m_LastCmdType != -1 )
 				GL.End();
@@ -849,6 +864,7 @@ public class Renderer2d : MonoBehaviour
 		}
 				
 		m_LastCmdType = mode;
+		m_iLastTagRendered = -1;
 	}
 
 	public void DrawNow( bool b2D )
