@@ -795,7 +795,7 @@ public class RyGUIelement : MonoBehaviour {
           m_childRyGUIelements[i].UpdateScreenPosition();
         }
         else
-          m_childRyGUIelements.RemoveAt( i);
+          m_childRyGUIelements.RemoveAt( i--);
       }
     }
     else
@@ -828,7 +828,7 @@ public class RyGUIelement : MonoBehaviour {
           m_offset.y=Y;
           break;
         case EnAlignmentVertical.CENTER:
-          m_offset.y = Y - MonoSingleton<RyGUImanager>.Instance.ScreenSize.y / MonoSingleton<RyGUImanager>.Instance.GUIscaleFactor / 2 - Height / 2;
+          m_offset.y = Y - MonoSingleton<RyGUImanager>.Instance.ScreenSize.y / MonoSingleton<RyGUImanager>.Instance.GUIscaleFactor / 2 + Height / 2;
           break;
         case EnAlignmentVertical.BOTTOM:
           m_offset.y = MonoSingleton<RyGUImanager>.Instance.ScreenSize.y / MonoSingleton<RyGUImanager>.Instance.GUIscaleFactor - Height - Y;
@@ -1005,7 +1005,7 @@ public class RyGUIelement : MonoBehaviour {
         m_childRyGUIelements[i].Visible = true;
       }
       else
-        m_childRyGUIelements.RemoveAt( i);
+        m_childRyGUIelements.RemoveAt( i--);
     }
   }
 
@@ -1019,7 +1019,7 @@ public class RyGUIelement : MonoBehaviour {
         m_childRyGUIelements[i].ShowChildrenRecursively();
       }
       else
-        m_childRyGUIelements.RemoveAt( i);
+        m_childRyGUIelements.RemoveAt( i--);
     }
   }
 
@@ -1042,7 +1042,7 @@ public class RyGUIelement : MonoBehaviour {
         m_childRyGUIelements[i].Visible = false;
       }
       else
-        m_childRyGUIelements.RemoveAt( i);
+        m_childRyGUIelements.RemoveAt( i--);
     }
   }
 
@@ -1056,7 +1056,7 @@ public class RyGUIelement : MonoBehaviour {
         m_childRyGUIelements[i].HideChildrenRecursively();
       }
       else
-        m_childRyGUIelements.RemoveAt( i);
+        m_childRyGUIelements.RemoveAt( i--);
     }
   }
 
@@ -1078,7 +1078,7 @@ public class RyGUIelement : MonoBehaviour {
         m_childRyGUIelements[i].Visible = visible;
       }
       else
-        m_childRyGUIelements.RemoveAt( i);
+        m_childRyGUIelements.RemoveAt( i--);
     }
   }
   public virtual void SetChildrenVisibilityRecursively( bool visible)
@@ -1091,7 +1091,7 @@ public class RyGUIelement : MonoBehaviour {
         m_childRyGUIelements[i].SetChildrenVisibilityRecursively( visible);
       }
       else
-        m_childRyGUIelements.RemoveAt( i);
+        m_childRyGUIelements.RemoveAt( i--);
     }
   }
 
@@ -1151,7 +1151,7 @@ public class RyGUIelement : MonoBehaviour {
         m_childRyGUIelements[i].Enabled = true;
       }
       else
-        m_childRyGUIelements.RemoveAt( i);
+        m_childRyGUIelements.RemoveAt( i--);
     }
   }
 
@@ -1165,7 +1165,7 @@ public class RyGUIelement : MonoBehaviour {
         m_childRyGUIelements[i].EnableChildrenRecursively();
       }
       else
-        m_childRyGUIelements.RemoveAt( i);
+        m_childRyGUIelements.RemoveAt( i--);
     }
   }
 
@@ -1184,7 +1184,7 @@ public class RyGUIelement : MonoBehaviour {
         m_childRyGUIelements[i].Enabled = false;
       }
       else
-        m_childRyGUIelements.RemoveAt( i);
+        m_childRyGUIelements.RemoveAt( i--);
     }
   }
 
@@ -1198,7 +1198,7 @@ public class RyGUIelement : MonoBehaviour {
         m_childRyGUIelements[i].DisableChildrenRecursively();
       }
       else
-        m_childRyGUIelements.RemoveAt( i);
+        m_childRyGUIelements.RemoveAt( i--);
     }
   }
 
@@ -1257,6 +1257,8 @@ public class RyGUIelement : MonoBehaviour {
 
   public virtual bool SetParentFromTransform()
   {
+    if ( gameObject.transform.parent == null)
+      return false;
     RyGUIelement newParent = gameObject.transform.parent.GetComponent<RyGUIelement>();
     if ( newParent == null)
       return false;
@@ -1336,7 +1338,6 @@ public class RyGUIelement : MonoBehaviour {
   public virtual RyGUIelement GetRootElement()
   {
     RyGUIelement tElement = this;
-    tElement.m_parentRyGUIelement=null;//hope this is not a bad idea to do here, dependent on the order of functionality
 
     tElement = this; 
 

@@ -752,9 +752,9 @@ public class RyGUIscrollView : RyGUIelement
 			}
 			else if (element.DisplayRect.yMax > m_ScrollPosition.y  + m_displayRect.height)
 			{
-				// Element positions are in content space and display rect values are in screen
-				// space, so the two are mixed in this branch.
-				m_ScrollPosition.y = m_displayRect.yMax - m_ElementSize.y;
+				// Element positions are in content space, so the element's bottom edge goes to the
+				// bottom of the visible height.
+				m_ScrollPosition.y = element.DisplayRect.yMax - m_displayRect.height;
 			}        	
 		}	
 			
@@ -766,7 +766,7 @@ public class RyGUIscrollView : RyGUIelement
 			}
 			else if (element.DisplayRect.xMax > m_ScrollPosition.x + m_displayRect.width)
 			{
-				m_ScrollPosition.x = m_displayRect.xMax - m_ElementSize.x;
+				m_ScrollPosition.x = element.DisplayRect.xMax - m_displayRect.width;
 			}        	
 		}	
 	}
