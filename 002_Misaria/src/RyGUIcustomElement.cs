@@ -125,11 +125,12 @@ public class RyGUIcustomElement : RyGUIelement {
 	}
 	
 	/// <summary>
-	/// A new 1x1 texture is made on each call, so every Color change allocates one.
+	/// The 1x1 texture is made only when there is none, so a Color change refills the same one.
 	/// </summary>
 	protected virtual void CreateSolidTexture()
 	{
-		m_SolidTexture = new Texture2D(1,1);
+		if(m_SolidTexture == null)
+			m_SolidTexture = new Texture2D(1,1);
 		m_SolidTexture.SetPixel(0, 0, m_Color);
 		m_SolidTexture.Apply();
 	}

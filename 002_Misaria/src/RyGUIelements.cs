@@ -86,7 +86,9 @@ public class RyGUImovie : RyGUIelement
 		m_Movie.loop = m_Loop;
 		m_Movie.Play();
 		// The movie counts as ready only after a fixed one second delay and the end of the next
-		// frame, not from any signal given by the movie.
+		// frame, not from any signal given by the movie; a wait still running from an earlier Play
+		// is dropped.
+		StopAllCoroutines();
 		StartCoroutine(WaitUntilReady());
 		m_MovieState = MovieControl.play;
 	}
@@ -102,8 +104,9 @@ public class RyGUImovie : RyGUIelement
 	{
 		if (m_Movie == null) return;
 		m_Movie.Stop();
-		// Stop clears the ready flag so the still picture shows again; Pause keeps the last movie
-		// frame on screen.
+		// Stop clears the ready flag, and drops a pending wait that would set it again, so the still
+		// picture shows again; Pause keeps the last movie frame on screen.
+		StopAllCoroutines();
 		m_isMovieReady = false;
 		m_MovieState = MovieControl.stop;
 	}
@@ -250,6 +253,11 @@ public class RyGUIpopup : RyGUIstyledElement
         // Only an open popup is placed again when the screen size changes; a closed one is placed
         // when it next opens.
         if(m_IsOpen) DoOpenPlacement();
+    }
+
+    void OnDestroy()
+    {
+        if (RyGUImanager.Instance != null) RyGUImanager.Instance.ScreenSizeChanged -= OnScreenSizeChanged;
     }
 
     public override void Initialize() {
@@ -957,6 +965,8 @@ public class RyGUIscrollView : RyGUIelement
     {
         for(int i = 0; i < m_Elements.Count; i++)
         {
+            // Null entries are dropped as in ShowElements, and the index steps back.
+            if (m_Elements[i] == null) { m_Elements.RemoveAt(i); i--; continue; }
 			m_Elements[i].FullHide();
         }
     }

@@ -132,9 +132,9 @@ public class RyGUIscrollViewElement : RyGUIelement {
 			return;
 		}
 		
+		// The entry leaves the list of the scroll view it was in, so it is listed once, in the new one.
+		if(m_ScrollView!=null) m_ScrollView.Elements.Remove(this);
 		m_ScrollView = scrollView;
-		// Elements.Add has no duplicate check here, so calling this twice with the same scroll
-		// view lists the entry twice.
 		m_ScrollView.Elements.Add(this);
 		m_parentRyGUIelement = scrollView;
 		// One level above the scroll view so the entry draws over it.
@@ -201,10 +201,12 @@ public class RyGUIscrollViewElement : RyGUIelement {
 	}
 	
 	public override void RemoveChildRyGUIelement(RyGUIelement child) {
-		// Only the direct child list is changed, and the removed element stays in the render queue
-		// until it is destroyed and dropped as null.
+		// The render queue is built again from the remaining children, so the removed element and
+		// its descendants are no longer drawn by this entry.
 		if(m_childRyGUIelements.Contains(child)) {
 			m_childRyGUIelements.Remove(child);
+			m_RenderQueue.Clear();
+			SetupChildren();
 		}
 	}
 	

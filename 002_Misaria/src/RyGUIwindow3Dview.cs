@@ -55,7 +55,8 @@ public class RyGUIwindow3Dview : RyGUIelement {
 	private void setCamNormRect() {
 		// Converts the layout rect, after GUI scaling, into the normalised 0..1 viewport rect that
 		// Camera.rect expects.
-		m_camera.rect = Misaria.RyGUIhelper.GetNormalizedRectScaled(m_displayRect);
+		m_camRectNlzd = Misaria.RyGUIhelper.GetNormalizedRectScaled(m_displayRect);
+		m_camera.rect = m_camRectNlzd;
 	}
 	
 	public void UpdateCamRect() {

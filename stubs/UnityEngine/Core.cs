@@ -179,6 +179,7 @@ namespace UnityEngine
         public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
     }
 
     public class ScriptableObject : Object
@@ -503,7 +504,7 @@ namespace UnityEngine
             return c;
         }
 
-        static void StopCoroutines(MonoBehaviour owner)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in s_Coroutines.ToArray())
                 if (c.m_Owner == (object)owner)
