@@ -152,8 +152,8 @@ namespace Tests
 			Click(open, 1);
 			Assert.True(menu.IsOpen && item.Visible);
 			Assert.Equal("WND_ContextMenu", menu.Style.name);
-			Assert.Equal(new Rect(0, 0, 150, 60), menu.DisplayRect);
-			Assert.Equal(new Vector2(10, 10), item.Position);
+			Assert.Equal(new Rect(50, 710, 150, 60), menu.DisplayRect);
+			Assert.Equal(new Vector2(60, 720), item.Position);
 			Click(item);
 			Assert.False(menu.IsOpen || menu.Visible || item.Visible);
 		}

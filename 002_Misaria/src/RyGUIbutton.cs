@@ -560,6 +560,9 @@ public class RyGUIbutton : RyGUIstyledElement, IRyGUIcontrol, IRyGUIlocalised, I
 	protected virtual void OnClick()
 	{
 		m_isDown = true;
+		// The toggle flips before ButtonClicked, so click handlers already see the new ToggleState.
+		if(m_IsToggle && !m_IsToggledOnRelease)
+			Toggle();
 		
 		if(m_ButtonClickSound)
 		{
@@ -686,7 +689,12 @@ public class RyGUIbutton : RyGUIstyledElement, IRyGUIcontrol, IRyGUIlocalised, I
 		if(m_ButtonLogics != null)
 			for(int i = 0; i < m_ButtonLogics.Count; i++)
 			{
-				if(!ButtonLogicExistenceCheck(i) || !m_ButtonLogics[i].Enabled )
+				if(!ButtonLogicExistenceCheck(i))
+				{
+					i--;
+					continue;
+				}
+				if(!m_ButtonLogics[i].Enabled )
 					continue;
 				m_ButtonLogics[i].OnStart();
 			}
@@ -704,8 +712,8 @@ public class RyGUIbutton : RyGUIstyledElement, IRyGUIcontrol, IRyGUIlocalised, I
 	}
 
 	/// <summary>
-	/// A null entry is removed and false is returned, so the calling loop skips that slot. The
-	/// removal shifts the next entry into the current index.
+	/// A null entry is removed and false is returned. The removal shifts the next entry into the
+	/// current index, so the calling loop visits that index again.
 	/// </summary>
 	protected virtual bool ButtonLogicExistenceCheck(int index)
 	{
@@ -862,6 +870,8 @@ public class RyGUIbutton : RyGUIstyledElement, IRyGUIcontrol, IRyGUIlocalised, I
 		ButtonRMBClicked = null;
 		ButtonRMBReleased = null;
 		ButtonToggleChanged = null;
+		ButtonDoubleClicked = null;
+		ButtonPressed = null;
 		
 	}
 	

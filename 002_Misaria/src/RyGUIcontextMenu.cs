@@ -58,9 +58,9 @@ public class RyGUIcontextMenu : RyGUIpopup {
 #endregion
 
 	/// <summary>
-	/// Opening always places the menu at the origin. m_CursorOffset is not applied here.
+	/// Opening places the menu at the pointer, in unscaled GUI units, moved by m_CursorOffset.
 	/// </summary>
 	public override void DoOpenPlacement(){
-		Position = new Vector2(0f,0f);
+		Position = RyInput.Instance.GetPointerPos() / RyGUImanager.Instance.GUIscaleFactor + m_CursorOffset;
 	}
 }

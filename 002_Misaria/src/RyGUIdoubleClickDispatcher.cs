@@ -26,7 +26,8 @@ public class RyGUIdoubleClickDispatcher {
 	
 	/// <summary>
 	/// A different button, or the first click after the timer expired (m_Button is null then),
-	/// restarts the window. A repeat while the timer still runs fires DoubleClick.
+	/// restarts the window. A repeat while the timer still runs fires DoubleClick and clears the
+	/// button, so a third click starts a new window.
 	/// </summary>
 	public void SetButton (RyGUIbutton button)
 	{
@@ -35,7 +36,8 @@ public class RyGUIdoubleClickDispatcher {
 			
 			m_Button = button;
 		} else if (m_Timer.Enabled) {
-			m_Button.DoubleClick();
+			m_Button = null;
+			button.DoubleClick();
 		}
 	}
 }

@@ -72,7 +72,7 @@ public static class RyGUIhelper {
 			return guiSkin.customStyles[0].name;
 		}
 		
-		GUIStyle guiStyle = guiSkin.GetStyle(customStyleName); 
+		GUIStyle guiStyle = guiSkin.FindStyle(customStyleName); 
 		
 		if (guiStyle == null) {
 			Debug.LogError("STOP!---> " + element.gameObject.name + " custom skin " + customStyleName + " not found in Skin " + RyGUImanager.Instance.m_Skin.name);
