@@ -59,8 +59,8 @@ namespace Tests
 			RyTextInputValidation email = ScriptableObject.CreateInstance<RyTextInputValidation_EMail>();
 			RyTextInputValidation nothing = ScriptableObject.CreateInstance<RyTextInputValidation_NoNothing>();
 			RyTextInputValidation regex = ScriptableObject.CreateInstance<RyTextInputValidation_Regex>();
-			Assert.True(email.Validate("me@host.de") && min.Validate("abc") && nothing.Validate(" ") && regex.Validate("a<"));
-			Assert.False(email.Validate("me@host") || min.Validate("ab") || nothing.Validate("") || regex.Validate("<>"));
+			Assert.True(email.Validate("me@host.de") && min.Validate("abc") && nothing.Validate(" ") && regex.Validate("ab"));
+			Assert.False(email.Validate("me@host") || min.Validate("ab") || nothing.Validate("") || regex.Validate("a<"));
 		}
 
 		[Fact]

@@ -112,9 +112,10 @@ public class RyGUItextInputField : RyGUIstyledElement, IRyGUIcontrol {
 	public virtual string InputText {
 		get { return this.m_inputText; }
 		set {
-			// The value is filtered and then committed at once, which still depends on the last
-			// validation result.
+			// The value is filtered, validated and then committed at once, so invalid text is not
+			// committed.
 			m_inputText = FilterInput(value);
+			ValidateInput(m_inputText);
 			WriteInput();
 		}
 	}
@@ -425,8 +426,8 @@ public class RyGUItextInputField : RyGUIstyledElement, IRyGUIcontrol {
 			// the input is invalid.
 			ValidateInput(m_inputText);
 			
-			// OnTextEdited runs only when someone is subscribed to TextEdited.
-			if(TextEdited!=null) { TextEdited(this); OnTextEdited(); }
+			if(TextEdited!=null) { TextEdited(this); }
+			OnTextEdited();
 		}
 	}
 	
@@ -562,12 +563,14 @@ public class RyGUItextInputField : RyGUIstyledElement, IRyGUIcontrol {
 		txt = FilterInput(txt);
 		if(txt!=m_inputText || bForce) {
 			m_inputText = txt;
-			// Needs m_TextEditor, which is assigned only on the first DoTextField call, so this
-			// must not be called before the field has been drawn.
-			m_TextEditor.content.text = txt; 
-			m_TextEditor.SelectNone();
-			m_TextEditor.pos = txt.Length;
-			m_TextEditor.selectPos = txt.Length;
+			// m_TextEditor is assigned only on the first DoTextField call, which then takes the text
+			// from m_inputText.
+			if(m_TextEditor != null) {
+				m_TextEditor.content.text = txt; 
+				m_TextEditor.SelectNone();
+				m_TextEditor.pos = txt.Length;
+				m_TextEditor.selectPos = txt.Length;
+			}
 			return true;
 		}
 		return false;

@@ -30,9 +30,9 @@ public abstract class RyTextInputValidation:ScriptableObject
 public class RyTextInputValidation_EMail:RyTextInputValidation
 {
 	/// <summary>
-	/// IsMatch searches anywhere in the string, so a valid address inside extra text also passes.
+	/// The pattern is anchored, so the whole text must be the address.
 	/// </summary>
-	private const string			RegexString = @"([a-zA-Z0-9_\-\.]+)@((\[[0-9]{1,3}" + @"\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\." + @")+))([a-zA-Z]{2,4}|[0-9]{1,3})";
+	private const string			RegexString = @"^([a-zA-Z0-9_\-\.]+)@((\[[0-9]{1,3}" + @"\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\." + @")+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$";
 
 	public override bool Validate(string text)
 	{
@@ -78,10 +78,10 @@ public class RyTextInputValidation_NoNothing:RyTextInputValidation
 public class RyTextInputValidation_Regex:RyTextInputValidation
 {
 	/// <summary>
-	/// With no anchors this matches if any single character is outside the set, so "a&lt;" passes
-	/// and only strings made wholly of those characters, or empty ones, fail.
+	/// The default matches only a text made wholly of characters outside the set, so "a&lt;" and
+	/// empty strings fail.
 	/// </summary>
-	public string					m_RegexPattern = @"[^<>\\ &\#]";
+	public string					m_RegexPattern = @"^[^<>\\ &\#]+$";
 
 	public override bool Validate(string text)
 	{
