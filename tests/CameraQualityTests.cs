@@ -135,6 +135,42 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AttachAndFollowTrackTheTargetSetInManualMode()
+		{
+			App app = Load(new PlaySceneSpec());
+			UserCamera uc = app.DefaultCamera;
+			Transform cube = GameObject.Find("root/cube_(nid_2)").transform;
+			uc.SetTarget(cube.gameObject);
+			ViewerHost.Frames(2);		// still in manual mode with input on
+			uc.Bhv = UserCamera.EnBhv.ATTACH;
+			ViewerHost.Frames(200);
+			Near(cube.position, uc.transform.position);
+			// follow: 3 units from the target's ground point lifted by 1
+			uc.Bhv = UserCamera.EnBhv.FOLLOW;
+			ViewerHost.Frames(200);
+			Assert.Equal(3f, (uc.transform.position - new Vector3(cube.position.x, 1f, cube.position.z)).magnitude, 2);
+		}
+
+		[Fact]
+		public void FreeFlyMoverPitchesItsCameraWithoutRollAfterTheBodyYawed()
+		{
+			ViewerHost.StartInitialized();
+			GameObject body = new GameObject("mover");
+			body.AddComponent<CharacterController>();
+			GameObject eye = new GameObject("eye");
+			eye.transform.parent = body.transform;
+			eye.AddComponent<Camera>();
+			MoverCtrl mover = body.AddComponent<MoverCtrl>();
+			mover.PER_PEDES = false;
+			mover.Init();
+			Mouse(1, "Mouse X", 1f, 30);		// 250 * 0.7 deg/s for 0.5 s
+			Mouse(1, "Mouse Y", 1f, 10);		// 200 * 0.7 deg/s for 1/6 s
+			Assert.Equal(87.5f, Vector3.Angle(Vector3.forward, body.transform.forward), 1);
+			Assert.Equal(0f, eye.transform.right.y, 3);
+			Assert.Equal(23.3f, Vector3.Angle(body.transform.forward, eye.transform.forward), 1);
+		}
+
+		[Fact]
 		public void OnFootModeWalksThroughTheCharacterController()
 		{
 			App app = Load(new PlaySceneSpec());

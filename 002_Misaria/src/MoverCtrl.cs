@@ -281,7 +281,7 @@ public class MoverCtrl : MonoBehaviour
 			float		fRotH = ( fMouseMoveH * m_MouseSpeedRot  * -1.0f ) * m_fSensibility * ( m_bFlipLR ? -1 : 1 );
 		
 		
-			m_Cam.transform.localRotation = Quaternion.AngleAxis( fRotV * fTimeDelta, m_Cam.transform.right ) * m_Cam.transform.localRotation;
+			m_Cam.transform.rotation = Quaternion.AngleAxis( fRotV * fTimeDelta, m_Cam.transform.right ) * m_Cam.transform.rotation;
 			transform.localRotation = Quaternion.AngleAxis( -fRotH * fTimeDelta, Vector3.up ) * transform.localRotation;
 			
 		}
@@ -476,9 +476,9 @@ public class MoverCtrl : MonoBehaviour
 		{
 			Vector3		vcCamRot = m_Cam.transform.rotation.eulerAngles;
 		
-			// Levels pitch while keeping yaw and roll, at 0.025 degrees per second with the
-			// default value.
-			m_Cam.transform.rotation = Quaternion.RotateTowards( m_Cam.transform.rotation, Quaternion.Euler( 0, vcCamRot.y, vcCamRot.z ), PAD_CAM_UP_AUTORETURN_SMOOTHVAL * Time.deltaTime );
+			// Levels pitch while keeping yaw and roll, covering 2.5 percent of the rest each frame
+			// with the default value.
+			m_Cam.transform.rotation = Quaternion.Slerp( m_Cam.transform.rotation, Quaternion.Euler( 0, vcCamRot.y, vcCamRot.z ), PAD_CAM_UP_AUTORETURN_SMOOTHVAL );
 		}
 		
 		float	fSensibilitySum = m_fSensibility;

@@ -21,7 +21,7 @@ public class Popup_CameraSettings_Logic : Popup_Logic {
 
 		m_OnFoot_ToggleButton.ButtonToggleChanged += new RyGUIbutton.ButtonEventHandle(On_OnFoot_ToggleButton_ButtonToggleChanged);
 		m_OnFoot_ToggleButton.OverrideToggleState( App.Instance.DefaultCamera.Bhv == UserCamera.EnBhv.EGO );
-        m_OnFoot_ToggleButton.Enabled = App.Instance.DefaultCamera.Bhv != UserCamera.EnBhv.EGO && !App.Instance.IsVRModeActive;
+        m_OnFoot_ToggleButton.Enabled = !App.Instance.IsVRModeActive;
 
 		// The slider range and start value come from the camera's own limits.
 		m_CameraSensibility_Slider.CreateValueSet( App.Instance.DefaultCamera.SensibilityMin, App.Instance.DefaultCamera.SensibilityMax, App.Instance.DefaultCamera.Sensibility );

@@ -394,8 +394,9 @@ public class UserCamera : MonoBehaviour
 
     void BhvManualUse(float fTimeDelta)
     {
-		// unused assignment: maybe for later functions
-		m_target = gameObject;
+		// Without a target set, follow and attach use the camera itself.
+		if (m_target == null)
+			m_target = gameObject;
 
 	    // rotate
 		if (Input.GetKey(KeyCode.UpArrow) || (m_iMoveTrigger & MVTR_PITCH_UP) != 0)
