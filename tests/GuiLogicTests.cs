@@ -197,12 +197,40 @@ namespace Tests
 			Assert.True(popup.IsOpen && popup.Center == new Vector2(512, 384) && dm.m_GenericMessage_Text.LocaText == "only");
 			Click(ok);
 			Assert.False(popup.IsOpen);
+			// a message added while the last one shows comes with the next press
+			dm.GenericMessageStack.AddMessage("second");
+			dm.GenericMessageStack.FetchMessage();
+			dm.GenericMessageStack.AddMessage("third");
+			Click(ok);
+			Assert.True(popup.IsOpen && dm.m_GenericMessage_Text.LocaText == "third");
+			Click(ok);
+			Assert.False(popup.IsOpen);
 
 			dm.StatusBar.SetStatusText("Loading");
 			Assert.True(dm.StatusBar.m_GuiElement.Visible && dm.StatusBar.m_GuiElement.LocaText == "Loading");
 			dm.StatusBar.Hide();
 			Assert.False(dm.StatusBar.m_GuiElement.Visible);
 		}
+
+		[Fact]
+		public void VisibilitySwitchSwitchesChildrenAndDescendantsBackAndForth()
+		{
+			RyGUIstyledElement panel = Make<RyGUIstyledElement>(0, 600, 200, 100);
+			RyGUIstyledElement child = Make<RyGUIstyledElement>(0, 600, 20, 20, panel);
+			RyGUIstyledElement grandChild = Make<RyGUIstyledElement>(0, 600, 10, 10, child);
+			RyGUIbutton sw = Make<RyGUIbutton>(300, 150, 60, 20);
+			RyGUIbuttonLogicVisibilitySwitch logic = Logic<RyGUIbuttonLogicVisibilitySwitch>(sw, l => { l.m_Element = panel; l.m_visibilityOnRelease = RyGUIbuttonLogicVisibilitySwitch.Visibility.Children; });
+			Click(sw);
+			Assert.True(panel.Visible && !child.Visible && grandChild.Visible);
+			Click(sw);
+			Assert.True(child.Visible);
+			logic.m_visibilityOnRelease = RyGUIbuttonLogicVisibilitySwitch.Visibility.Descendants;
+			Click(sw);
+			Assert.False(child.Visible || grandChild.Visible);
+			Click(sw);
+			Assert.True(panel.Visible && child.Visible && grandChild.Visible);
+		}
+
 		[Fact]
 		public void TweenerRunsEachGuiTweenAtItsTime()
 		{
@@ -217,6 +245,7 @@ namespace Tests
 				return tween;
 			}
 			Tween<RyTween_GUI_Offset>(0f, 0.5f).m_To = new Vector2(20, 30);
+			UnityEngine.Object.Destroy(Tween<RyTween_GUI_Offset>(0f, 5f));		// leaves a null entry
 			Tween<RyTween_GUI_Size>(0f, 1f).m_To = new Vector2(80, 30);
 			Tween<RyTween_GUI_Opacity>(0f, 1f).m_To = 0.25f;
 			Tween<RyTween_GUI_Position>(0.6f, 0.4f).m_To = new Vector2(200, 50);

@@ -93,7 +93,7 @@ public class Popup_TweenInOut : MonoBehaviour
 
 	public RyTweening.Ease m_EaseTypeMoveOut		= RyTweening.Ease.EaseInOutQuad;
 
-	private bool		m_isMovingIntoScreen		= true;
+	private bool		m_isMovingIntoScreen		= false;
 
 	private float		m_Duration					= 0.75f;
 	private Vector2		m_Position_Start			= new Vector2();
@@ -154,6 +154,7 @@ public class Popup_TweenInOut : MonoBehaviour
 	}
 	public void MovePopup(bool moveIntoScreen)
 	{
+		bool		bDirChanged				= m_isMovingIntoScreen != moveIntoScreen;
 		m_isMovingIntoScreen		= moveIntoScreen;
 
 		m_Position_Start			= m_Popup.Position;
@@ -167,9 +168,10 @@ public class Popup_TweenInOut : MonoBehaviour
 		// Opened even when moving out so it stays drawn during the slide; ClosePopup closes it on
 		// arrival.
 		m_Popup.Open();
-		// Raises depth by 100 when sliding in and lowers it when sliding out, so the incoming
-		// popup draws above the others.
-		m_Popup.SetGUIdepthIncrementallyRecursively(m_isMovingIntoScreen?100:-100);
+		// Raises depth by 100 when starting to slide in and lowers it when starting to slide out,
+		// so the incoming popup draws above the others; a repeated request keeps the depth.
+		if(bDirChanged)
+			m_Popup.SetGUIdepthIncrementallyRecursively(m_isMovingIntoScreen?100:-100);
 
 		m_isMoving					= true;
 	}
@@ -177,6 +179,9 @@ public class Popup_TweenInOut : MonoBehaviour
 	public void ClosePopup()
 	{
 		m_Popup.Position			= m_Position_Hidden;
+		// Closing a popup that was in or sliding in takes back its raised depth.
+		if(m_isMovingIntoScreen)
+			m_Popup.SetGUIdepthIncrementallyRecursively(-100);
 
 		m_isMoving					= false;
 		m_isMovingIntoScreen		= false;

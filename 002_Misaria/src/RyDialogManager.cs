@@ -53,10 +53,11 @@ public class RyDialogManager : MonoSingleton<RyDialogManager>
 			if (m_MessageLocaIDs.Find(x => (x.str == messageLocaID)) != null)
 				return;
 
-			// Handlers are attached only when the queue goes from empty to one; RemoveListeners
-			// detaches them again, so they are not stacked.
+			// Handlers are attached when the queue goes from empty to one; those still attached
+			// while the last fetched message shows are detached first, so they are not stacked.
 			if (m_MessageLocaIDs.Count == 0)
 			{
+				RemoveListeners();
 				m_Popup.GetButtonByPurpose(RyGUIbutton.EnButtonPurpose.OK).ButtonReleased += OnButtonReleased;
 				m_Popup.GetButtonByPurpose(RyGUIbutton.EnButtonPurpose.Close).ButtonReleased += OnButtonReleased;
 			}
@@ -73,6 +74,7 @@ public class RyDialogManager : MonoSingleton<RyDialogManager>
 
 			if (m_MessageLocaIDs.Count == 0)
 			{
+				RemoveListeners();
 				m_Popup.GetButtonByPurpose(RyGUIbutton.EnButtonPurpose.OK).ButtonReleased += OnButtonReleased;
 				m_Popup.GetButtonByPurpose(RyGUIbutton.EnButtonPurpose.Close).ButtonReleased += OnButtonReleased;
 			}

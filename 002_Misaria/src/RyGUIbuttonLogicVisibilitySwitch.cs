@@ -53,7 +53,8 @@ protected virtual void ExecVisibility( Visibility visibility )
     
     if (m_Element != null)
     {
-        bool newVisibility = !m_Element.Visible;
+        // Children and Descendants switch on the children's visibility, as the element's own stays.
+        bool newVisibility = visibility == Visibility.Children || visibility == Visibility.Descendants ? !m_Element.ChildRyGUIelements.Exists(x => x != null && x.Visible) : !m_Element.Visible;
 
         switch (visibility)
         {

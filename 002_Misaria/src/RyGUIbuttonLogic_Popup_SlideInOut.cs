@@ -101,6 +101,7 @@ public override void OnStart()
             {
                 //movement finished
                 m_isMoving = false;
+                m_Popup.Position = m_isMovingOut ? m_Position_Shown : m_Position_Hidden;
                 
                 if (!m_isMovingOut)
                 {

@@ -178,12 +178,12 @@ namespace Misaria
             m_TotalDuration = 0.0f;
             for (int i = 0; i < m_Tweens.Count; i++)
             {
-                // Only the first null is removed and the loop stops there, so tweens after it are
-                // not counted in the total.
+                // A null entry is removed and the loop goes on with the tween that moves into its
+                // slot.
                 if (m_Tweens[i] == null)
                 {
-                    m_Tweens.RemoveAt(i);
-                    break;
+                    m_Tweens.RemoveAt(i--);
+                    continue;
                 }
                 float tweenMaxTime = m_Tweens[i].StartTime + m_Tweens[i].Duration;
                 m_TotalDuration = (tweenMaxTime > m_TotalDuration) ? tweenMaxTime : m_TotalDuration;
