@@ -46,6 +46,8 @@ namespace Tests
 			readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, 0);
 			readonly string[] m_Responses;
 			public readonly List<string> Requests = new List<string>();
+			/// <summary>Each answer waits until this is set (it starts set).</summary>
+			public readonly ManualResetEvent Gate = new ManualResetEvent(true);
 
 			public Server(params string[] responses)
 			{
@@ -69,6 +71,7 @@ namespace Tests
 							NetworkStream s = c.GetStream();
 							s.ReadTimeout = 5000;
 							string req = ReadRequest(s);
+							Gate.WaitOne(10000);
 							string resp;
 							lock (Requests) { Requests.Add(req); resp = m_Responses[Math.Min(Requests.Count, m_Responses.Length) - 1]; }
 							byte[] b = Encoding.UTF8.GetBytes(resp);
@@ -219,6 +222,38 @@ namespace Tests
 				Assert.Equal(requests, server.Requests.Count);
 				Assert.Contains(logged, m_Log.ToString());
 				Assert.Empty(Directory.GetFiles(m_Dir + "/tmp"));
+			}
+		}
+
+		[Fact]
+		public void StoppingOrRestartingAPendingRequestCancelsItAtOnceAndDropsItsLateAnswer()
+		{
+			using (Server slow = new Server(Http("200 OK", "late")))
+			using (Server server = new Server(Http("200 OK", "second")))
+			{
+				slow.Gate.Reset();
+				App app = ViewerHost.StartInitialized();
+				HttpRequest req = app.gameObject.AddComponent<HttpRequest>();
+				List<HttpRequest.EnState> states = new List<HttpRequest.EnState>();
+				req.StateChanged += r => states.Add(r.State);
+				WWWForm form = new WWWForm();
+				form.AddField("submit", 1);
+				DateTime start = DateTime.Now;
+				req.StartRequest(slow.Url + "first", form);
+				ViewerHost.Frames(2);
+				req.StopRequest();
+				req.StartRequest(slow.Url + "first", form);
+				ViewerHost.Frames(2);
+				req.StartRequest(server.Url + "second", form);
+				Assert.True(Pump(() => req.Done));
+				Assert.True((DateTime.Now - start).TotalSeconds < 2);
+				// the stopped requests' answers come in after the new request is done
+				slow.Gate.Set();
+				Assert.True(Pump(() => slow.Requests.Count == 2));
+				ViewerHost.RunUntil(() => { Thread.Sleep(2); return false; }, 100);
+				Assert.Equal("second", req.ResponeValue);
+				HttpRequest.EnState[] once = { HttpRequest.EnState.PENDING, HttpRequest.EnState.CANCELED, HttpRequest.EnState.NONE };
+				Assert.Equal(once.Concat(once).Concat(new[] { HttpRequest.EnState.PENDING, HttpRequest.EnState.DONE }), states);
 			}
 		}
 

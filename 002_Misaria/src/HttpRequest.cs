@@ -20,6 +20,7 @@ public class HttpRequest : MonoBehaviour
 	protected object		m_UserData = null;
 	protected int			m_UserTag = 0;
 	protected string		m_strResponeValue = string.Empty;
+	protected IEnumerator	m_coRequest = null;
 	
 	public event DlgStateChanged	StateChanged;
 	
@@ -79,10 +80,10 @@ public class HttpRequest : MonoBehaviour
 		if( IsPending == false )
 			return;
 		m_bBreak = true;
-		// Spins for at most 3 seconds of real time while the state stays PENDING, then resets to
-		// NONE and drops the user data.
-		float tm = Time.realtimeSinceStartup + 3.0f;
-		while( IsPending == true && Time.realtimeSinceStartup < tm )
+		// The coroutine runs on this thread, so it is stepped here until it has reacted to the
+		// break (CANCELED, or its final state if the answer was already in); then the state resets
+		// to NONE and the user data is dropped.
+		while( IsPending == true && m_coRequest.MoveNext() )
 		{
 		}
 		State = EnState.NONE;
@@ -102,7 +103,8 @@ public class HttpRequest : MonoBehaviour
 		// request's text.
 		State = EnState.PENDING;
 		Debug.Log( "start request to: " + strAddy );
-		StartCoroutine( CoRequest( strAddy, form ) );
+		m_coRequest = CoRequest( strAddy, form );
+		StartCoroutine( m_coRequest );
 	}
 
 	IEnumerator CoRequest( string addy, WWWForm form )
@@ -118,7 +120,7 @@ public class HttpRequest : MonoBehaviour
 				State = EnState.CANCELED;
 				if( m_bAutoDestroy == true ) 
 					Destroy( this, 2.0f );
-				yield return null;
+				yield break;
 			}
 			yield return( new WaitForSeconds( 0.01f ) );
 		}
