@@ -40,6 +40,30 @@ namespace Tests
 			finally { Application.dataPath = null; }
 		}
 
+		[Theory]
+		[InlineData(false)]		// the app.xml's language is not in loca.xml
+		[InlineData(true)]		// loca.xml cannot be read at the start
+		public void AFailedLocaLoadLetsALaterLanguageChoiceLoad(bool bFileMissing)
+		{
+			string dir = ViewerHost.TempDir();
+			File.WriteAllText(Path.Combine(dir, "app.xml"), File.ReadAllText(Path.Combine(ViewerHost.Dir, "app.xml")).Replace("\"de-DE\"", "\"fr-FR\""));
+			if (!bFileMissing)
+				File.Copy(Path.Combine(ViewerHost.Dir, "loca.xml"), Path.Combine(dir, "loca.xml"));
+			Application.dataPath = dir + "/Viewer_Data";
+			try
+			{
+				App app = ViewerHost.Start();
+				ViewerHost.Frames(5);
+				Assert.False(app.IsAppInit);
+				if (bFileMissing)
+					File.Copy(Path.Combine(ViewerHost.Dir, "loca.xml"), Path.Combine(dir, "loca.xml"));
+				app.Web_SelectLanguage("en-US");
+				Assert.True(ViewerHost.RunUntil(() => app.IsAppInit, 20));
+				Assert.Equal("Camera settings", ((RyGUIstyledElement)Element("Popup_CameraSettings")).LocaText);
+			}
+			finally { Application.dataPath = null; }
+		}
+
 		const string Lang = "<Language code=\"de-DE\"><Entries><LocaEntry id=\"A\"><Text>a</Text></LocaEntry></Entries></Language>";
 
 		[Theory]

@@ -68,8 +68,15 @@ public class LocaLoader
 
         Debug.Log("read language:" + strCode);
         Language lang = new Language();
-        // Throws for a code that is not a known culture; this is not caught here.
-        lang.culture = new CultureInfo(strCode); // using the code in file!
+        // A code that is not a known culture fails the load like any other malformed input.
+        try
+        {
+            lang.culture = new CultureInfo(strCode); // using the code in file!
+        }
+        catch (System.ArgumentException)
+        {
+            return Error(string.Format("unknown language code '{0}'", strCode));
+        }
 
         // find entries
         List<RyXmlNode> lstChilds = node.Childs;

@@ -85,8 +85,8 @@ public class RyLocaManager : MonoSingleton<RyLocaManager>
             return;
         }
 
-        // m_bPending is cleared only in SetupLocalisation after a language is found, so a read
-        // failure or a missing language leaves it set and blocks every later load.
+        // m_bPending is cleared in SetupLocalisation, or in OnLocaFileAcquired when the file cannot
+        // be read, so a failed load lets a later load or language change run.
         m_bPending = true;
         m_bLoaded = false;
         this.LoadLoca();
@@ -99,6 +99,7 @@ public class RyLocaManager : MonoSingleton<RyLocaManager>
         if (lang == null)
         {
             Debug.LogWarning("missing language " + CountryCode);
+            m_bPending = false;
             return;
         }
 
@@ -156,11 +157,12 @@ public class RyLocaManager : MonoSingleton<RyLocaManager>
 
     public void OnLocaFileAcquired(byte[] bytes, WWW www, FileDownloader loader)
     {
-        // A null payload stops here before SetupLocalisation, so the pending flag stays set.
+        // A null payload stops here before SetupLocalisation, so the pending flag is cleared here.
         if (bytes == null)
         {
             Debug.LogError("failed to acquire loca file!!");
             m_bLoadFailed = true;
+            m_bPending = false;
             return;
         }
 
@@ -187,8 +189,8 @@ public class RyLocaManager : MonoSingleton<RyLocaManager>
             m_bLoadFailed = true;
         }
 
-        // Runs even after a parse failure; with no matching language it returns early and loading
-        // stays pending.
+        // Runs even after a parse failure; with no matching language it returns early, ending the
+        // pending load without loading.
         SetupLocalisation();
     }
 
