@@ -352,6 +352,7 @@ public class FileDownloader : MonoBehaviour
 		{
 			return;
 		}
+		this.m_fWaitForUnlock = 3.5f;
 		if (!e.Cancelled && e.Error == null)
 		{
 			this.m_SizeDestFile = 0L;
@@ -380,14 +381,13 @@ public class FileDownloader : MonoBehaviour
 			this.m_fProgress = 0f;
 			this.m_iTriggerWebclientResult = 0;
 		}
-		this.m_fWaitForUnlock = 3.5f;
 	}
 
 	private IEnumerator CoLoadResource(string path)
 	{
 		if (path.StartsWith("http://"))
 		{
-			path = path + "?t=" + Environment.TickCount;
+			path = path + (path.Contains("?") ? "&t=" : "?t=") + Environment.TickCount;
 		}
 		if (App.DEV_BUILD)
 		{

@@ -118,10 +118,12 @@ public class Popup_Settings_Logic : Popup_Logic
 	}
 	private void OnSetWindowModeButton_Clicked(RyGUIbutton button)
 	{
-		Screen.fullScreen			= !Screen.fullScreen;
+		bool	bFullScreen			= !Screen.fullScreen;
+		Screen.fullScreen			= bFullScreen;
 		
-		// The label offers the opposite mode of the one just requested.
-		m_SetWindowMode_Button.LocaKey	= Screen.fullScreen?"TXID_TXT_WINDOWED":"TXID_TXT_FULLSCREEN";
+		// The label offers the opposite mode of the one just requested; Screen.fullScreen reports
+		// the new mode only once the frame has ended.
+		m_SetWindowMode_Button.LocaKey	= bFullScreen?"TXID_TXT_WINDOWED":"TXID_TXT_FULLSCREEN";
 	}
 
 	private void OnAssociatePlayFiles_ButtonClicked(RyGUIbutton button)
