@@ -191,7 +191,7 @@ public static class Program
 		settings.m_GUIscale_Slider = Elem<RyGUIslider>("GUIscaleSlider", pop, TopLeft, 55f, 90f, 110f, 20f);
 		settings.m_GUIscale_Label_ScaleMax = Elem<RyGUIstyledElement>("GUIscaleMax", pop, TopLeft, 170f, 90f, 40f, 20f);
 		settings.m_GUIscale_ButtonApply = Elem<RyGUIbutton>("GUIscaleApply", pop, TopLeft, 10f, 115f, 200f, 25f);
-		// Its handler sets the toggle state from the logo flag, so a click does not flip it as well.
+		// It flips on click and its handler then sets the toggle state from the logo flag, so a release does not flip it once more.
 		settings.m_ShowLogo_Button = Toggle(Elem<RyGUIbutton>("ShowLogo", pop, TopLeft, 10f, 145f, 200f, 25f));
 		settings.m_ShowLogo_Button.IsToggledOnRelease = false;
 		// Its handler swaps the key to the other mode on each click; the start is windowed.

@@ -263,6 +263,13 @@ public class SceneImporter : MonoBehaviour {
     public void Clear() {
         GameObject gbj;
         int i;
+        // A previous load's blur threads still read the cubemap list and counters reset below.
+        if (this.m_BlurThreadA != null) {
+            this.m_BlurThreadA.Join();
+        }
+        if (this.m_BlurThreadB != null) {
+            this.m_BlurThreadB.Join();
+        }
         gbj = Helper.FindChild(null, "root");
         if (gbj != null) {
             Destroy(gbj);
