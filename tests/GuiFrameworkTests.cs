@@ -180,11 +180,22 @@ namespace Tests
 			Assert.True(panel.Visible && child.Visible && grandChild.Visible);
 
 			RyGUIbutton sw = Make<RyGUIbutton>(300, 150, 60, 20);
-			Logic<RyGUIbuttonLogicVisibilitySwitch>(sw, l => { l.m_Element = panel; l.m_visibilityOnRelease = RyGUIbuttonLogicVisibilitySwitch.Visibility.Full; });
+			RyGUIbuttonLogicVisibilitySwitch swLogic = Logic<RyGUIbuttonLogicVisibilitySwitch>(sw, l => { l.m_Element = panel; l.m_visibilityOnRelease = RyGUIbuttonLogicVisibilitySwitch.Visibility.Full; });
 			Click(sw);
 			Assert.False(panel.Visible || child.Visible || grandChild.Visible);
 			Click(sw);
 			Assert.True(panel.Visible && grandChild.Visible);
+			// Children and Descendants switch back and forth while the element itself stays shown.
+			swLogic.m_visibilityOnRelease = RyGUIbuttonLogicVisibilitySwitch.Visibility.Children;
+			Click(sw);
+			Assert.True(panel.Visible && !child.Visible && grandChild.Visible);
+			Click(sw);
+			Assert.True(child.Visible);
+			swLogic.m_visibilityOnRelease = RyGUIbuttonLogicVisibilitySwitch.Visibility.Descendants;
+			Click(sw);
+			Assert.False(child.Visible || grandChild.Visible);
+			Click(sw);
+			Assert.True(panel.Visible && child.Visible && grandChild.Visible);
 
 			RyGUIbutton toggle = Make<RyGUIbutton>(300, 200, 60, 20);
 			toggle.IsToggle = true;

@@ -213,25 +213,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void VisibilitySwitchSwitchesChildrenAndDescendantsBackAndForth()
-		{
-			RyGUIstyledElement panel = Make<RyGUIstyledElement>(0, 600, 200, 100);
-			RyGUIstyledElement child = Make<RyGUIstyledElement>(0, 600, 20, 20, panel);
-			RyGUIstyledElement grandChild = Make<RyGUIstyledElement>(0, 600, 10, 10, child);
-			RyGUIbutton sw = Make<RyGUIbutton>(300, 150, 60, 20);
-			RyGUIbuttonLogicVisibilitySwitch logic = Logic<RyGUIbuttonLogicVisibilitySwitch>(sw, l => { l.m_Element = panel; l.m_visibilityOnRelease = RyGUIbuttonLogicVisibilitySwitch.Visibility.Children; });
-			Click(sw);
-			Assert.True(panel.Visible && !child.Visible && grandChild.Visible);
-			Click(sw);
-			Assert.True(child.Visible);
-			logic.m_visibilityOnRelease = RyGUIbuttonLogicVisibilitySwitch.Visibility.Descendants;
-			Click(sw);
-			Assert.False(child.Visible || grandChild.Visible);
-			Click(sw);
-			Assert.True(panel.Visible && child.Visible && grandChild.Visible);
-		}
-
-		[Fact]
 		public void TweenerRunsEachGuiTweenAtItsTime()
 		{
 			RyGUIstyledElement e = Make<RyGUIstyledElement>(100, 100, 40, 20);
