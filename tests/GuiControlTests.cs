@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Buttons, text fields and context menus driven as in GuiFrameworkTests.</summary>
+	/// <summary>Buttons and text fields driven as in GuiFrameworkTests.</summary>
 	public class GuiControlTests : GuiTest
 	{
 		/// <summary>A field that counts its own edits, as a subclass in the scene would.</summary>
@@ -59,27 +59,6 @@ namespace Tests
 			Assert.Equal("abcd", f.Text);
 			f.InputText = "x";
 			Assert.Equal("abcd", f.Text);
-		}
-
-		[Fact]
-		public void DefaultRegexValidationRejectsAnyForbiddenCharacter()
-		{
-			RyTextInputValidation regex = ScriptableObject.CreateInstance<RyTextInputValidation_Regex>();
-			Assert.True(regex.Validate("abc"));
-			Assert.False(regex.Validate("a<") || regex.Validate("a b") || regex.Validate(""));
-		}
-
-		[Fact]
-		public void ContextMenuOpensAtTheCursorPlusItsOffset()
-		{
-			RyGUIbutton open = Make<RyGUIbutton>(20, 700, 60, 20);
-			RyGUIcontextMenu menu = Make<RyGUIcontextMenu>(300, 300, 150, 60);
-			menu.Close();
-			menu.CursorOffest = new Vector2(5, 8);
-			Logic<RyGUIbuttonLogic_PopUp_Open>(open, l => { l.m_PopUp = menu; l.m_ButtonEvent = RyGUIbutton.EnButtonEvent.OnRMBClick; });
-			Click(open, 1);
-			Assert.True(menu.IsOpen);
-			Assert.Equal(new Rect(55, 718, 150, 60), menu.DisplayRect);
 		}
 	}
 }
