@@ -429,14 +429,14 @@ public class SceneImporter : MonoBehaviour {
                 this.m_eState = EnStatus.ERR;
                 Debug.Log(ex.ToString());
             }
-            if ((www != null) && ( (float)this.m_eError == (float)EnError.NONE ) && ( www.error != null ) ) {
+            if ((www != null) && ( this.m_eError == EnError.NONE ) && ( www.error != null ) ) {
                 this.m_LastError = www.error;
                 this.m_eError = EnError.FILE_NOT_FOUND;
                 this.m_eState = EnStatus.ERR;
                 Debug.Log(this.m_LastError);
             }
-            if ( (float)this.m_eError == (float)EnError.NONE ) {
-                while ( ((float)this.m_eError == (float)EnError.NONE) && (!www.isDone) ) {
+            if ( this.m_eError == EnError.NONE ) {
+                while ( (this.m_eError == EnError.NONE) && (!www.isDone) ) {
                     this.m_fDownloadProgress = www.progress;
                     this.m_aProgress[1] = this.m_fDownloadProgress;
                     if (www.error != null) {
@@ -448,7 +448,7 @@ public class SceneImporter : MonoBehaviour {
                     }
                     yield return new WaitForSeconds(0.01f);
                 }
-                if ( (www != null) && ( (float)this.m_eError == (float)EnError.NONE ) ) {
+                if ( (www != null) && ( this.m_eError == EnError.NONE ) ) {
                     if ( ( www.error != null ) || ( www.bytes == null ) ) {
                         this.m_LastError = www.error;
                         this.m_eError = EnError.DOWNLOAD_FAILED;
@@ -456,7 +456,7 @@ public class SceneImporter : MonoBehaviour {
                         Debug.Log(this.m_LastError);
                     }
                 }
-                if ( (float)this.m_eError == (float)EnError.NONE ) {
+                if ( this.m_eError == EnError.NONE ) {
                     int t2;
                     Debug.Log("file load / download done! (size: " + www.bytes.Length + ")");
                     this.m_MemFile = new MemStreamOut(www.bytes, 0, 0);
@@ -491,7 +491,7 @@ public class SceneImporter : MonoBehaviour {
     public void Update() {
         this.m_fNextStep -= Mathf.Min((float)Time.deltaTime, 0.25f);
         try {
-            if ((this.m_fNextStep < 0f) && ((float)this.m_eError == (float)EnError.NONE) && (this.m_eState != EnStatus.LOADED)) {
+            if ((this.m_fNextStep < 0f) && (this.m_eError == EnError.NONE) && (this.m_eState != EnStatus.LOADED)) {
                 switch (this.m_eStep) {
                 case EnStep.DECOMPRESS:
                     if (!this.m_bStepPending) {
@@ -553,7 +553,7 @@ public class SceneImporter : MonoBehaviour {
                     this.m_fBlurProgress = 1f;
                     int t2 = (int)System.Environment.TickCount;
                     this.m_SceneInfo.fOpenTime = (float)((t2 - this.m_t1) / 1000f);
-                    if ( ( (float)TRANSITION != (float)EnFxTransition.NONE) && (!App.Instance.IsViewerTool) ) {
+                    if ( ( TRANSITION != EnFxTransition.NONE) && (!App.Instance.IsViewerTool) ) {
                         if (!this.m_bDoInitFx) {
                             this.m_bDoInitFx = true;
                             this.StartCoroutine(this.InitFx());
