@@ -116,7 +116,7 @@ public class SceneImporter : MonoBehaviour {
 
     public float DownloadProgress {
         get {
-            return Mathf.Clamp((float)this.m_fDownloadProgress, 0f, 1f);
+            return Mathf.Clamp(this.m_fDownloadProgress, 0f, 1f);
         }
 
     }
@@ -183,7 +183,7 @@ public class SceneImporter : MonoBehaviour {
             if (this.m_RyProgress != null) {
                 float result = 0f;
                 if ((this.m_memIn != null) && (this.m_memIn.Length > 0)) {
-                    result = Mathf.Clamp((float)(((float)this.m_memIn.Position) / ((float)this.m_memIn.Length)), 0f, 1f);
+                    result = Mathf.Clamp(((float)this.m_memIn.Position) / ((float)this.m_memIn.Length), 0f, 1f);
                 }
                 return result;
             }
@@ -402,7 +402,7 @@ public class SceneImporter : MonoBehaviour {
             this.m_SceneInfo.strSceneFile = this.m_SceneInfo.strSceneFile.Remove(0, 7);
         }
         Debug.Log("load:" + path);
-        this.m_t1 = (int)System.Environment.TickCount;
+        this.m_t1 = System.Environment.TickCount;
         if (App.Instance.IsViewerTool) {
             Debug.Log("load from disk");
             try {
@@ -460,8 +460,8 @@ public class SceneImporter : MonoBehaviour {
                     int t2;
                     Debug.Log("file load / download done! (size: " + www.bytes.Length + ")");
                     this.m_MemFile = new MemStreamOut(www.bytes, 0, 0);
-                    t2 = (int)System.Environment.TickCount;
-                    this.m_SceneInfo.fDownloadTime = (float)((t2 - this.m_t1) / 1000f);
+                    t2 = System.Environment.TickCount;
+                    this.m_SceneInfo.fDownloadTime = (t2 - this.m_t1) / 1000f;
                     this.NextStep(0.25f);
                 }
             }
@@ -489,7 +489,7 @@ public class SceneImporter : MonoBehaviour {
     private int m_iNodeLoadIdx = -1;
 
     public void Update() {
-        this.m_fNextStep -= Mathf.Min((float)Time.deltaTime, 0.25f);
+        this.m_fNextStep -= Mathf.Min(Time.deltaTime, 0.25f);
         try {
             if ((this.m_fNextStep < 0f) && (this.m_eError == EnError.NONE) && (this.m_eState != EnStatus.LOADED)) {
                 switch (this.m_eStep) {
@@ -513,7 +513,7 @@ public class SceneImporter : MonoBehaviour {
                     }
                     Helper.MemCleanup(false);
                     Debug.Log(string.Format("time decompression: {0:0.00} s",
-                        (float)this.m_SceneInfo.fDecomprTime));
+                        this.m_SceneInfo.fDecomprTime));
                     this.ImportHeader();
                     break;
                 case EnStep.TEXTURES:
@@ -543,16 +543,16 @@ public class SceneImporter : MonoBehaviour {
                         App.Instance.SetLog(1,
                             string.Format("cubemap-blur: {0} / {1}",
                                 this.m_iBlurProcessedCnt, this.m_ListCubemaps.Count * 3 * 6));
-                        this.m_fBlurProgress = Mathf.Min((float)1f, (float)(((float)this.m_iBlurProcessedCnt) /
-                            ((float)(this.m_ListCubemaps.Count * 3 * 6))));
+                        this.m_fBlurProgress = Mathf.Min(1f, ((float)this.m_iBlurProcessedCnt) /
+                            ((float)(this.m_ListCubemaps.Count * 3 * 6)));
                         break;
                     }
                     if ((this.m_ListGeneratedCubemapSets.Count == 0) && (this.BLUR_ASYNC)) {
                         this.OnAsyncBlurDone();
                     }
                     this.m_fBlurProgress = 1f;
-                    int t2 = (int)System.Environment.TickCount;
-                    this.m_SceneInfo.fOpenTime = (float)((t2 - this.m_t1) / 1000f);
+                    int t2 = System.Environment.TickCount;
+                    this.m_SceneInfo.fOpenTime = (t2 - this.m_t1) / 1000f;
                     if ( ( TRANSITION != EnFxTransition.NONE) && (!App.Instance.IsViewerTool) ) {
                         if (!this.m_bDoInitFx) {
                             this.m_bDoInitFx = true;
@@ -635,9 +635,9 @@ public class SceneImporter : MonoBehaviour {
              SceneImporter.WEBPACKAGE_COMP_VERSION_MAX)) {
             this.Err(EnError.NONCOMPATIBLE_VERSION, string.Format(
                     "provided version: {0:0.000}; min/max version: {1:0.000}/{2:0.000}",
-                    (float)(((float)this.m_SceneInfo.iFileVersion) / 1000f),
-                    (float)(((float)SceneImporter.WEBPACKAGE_COMP_VERSION_MIN) /
-                        1000f), (float)(((float)SceneImporter.WEBPACKAGE_COMP_VERSION_MAX) / 1000f)));
+                    ((float)this.m_SceneInfo.iFileVersion) / 1000f,
+                    ((float)SceneImporter.WEBPACKAGE_COMP_VERSION_MIN) /
+                        1000f, ((float)SceneImporter.WEBPACKAGE_COMP_VERSION_MAX) / 1000f));
             return false;
         }
         this.m_SceneInfo.bIPad2Export = (iFlags & SceneImporter.PHF_IPAD2) != 0;
@@ -674,7 +674,7 @@ public class SceneImporter : MonoBehaviour {
         } else {
             this.m_eState = EnStatus.OPEN;
             this.NextStep(0.25f);
-            this.m_t1 = (int)System.Environment.TickCount;
+            this.m_t1 = System.Environment.TickCount;
         }
         return true;
     }
@@ -729,21 +729,21 @@ public class SceneImporter : MonoBehaviour {
 
     private void CoDecompress() {
         bool bRes;
-        int t1 = (int)System.Environment.TickCount;
+        int t1 = System.Environment.TickCount;
         this.m_eState = EnStatus.DECOMPRESSING;
         bRes = this.Decompress(this.m_iCompressionMethode, this.m_SceneInfo.uiCompressedSize);
         if (bRes) {
             this.m_eState = EnStatus.OPEN;
         }
-        int t2 = (int)System.Environment.TickCount;
-        this.m_SceneInfo.fDecomprTime = (float)((t2 - t1) / 1000f);
+        int t2 = System.Environment.TickCount;
+        this.m_SceneInfo.fDecomprTime = (t2 - t1) / 1000f;
         this.NextStep(0.25f);
         this.m_bStepPending = false;
     }
 
     private bool Decompress(int iCompressionMethode, uint uiCompressedSize) {
         RyDecoderCs.RyDecoder dec = new RyDecoderCs.RyDecoder();
-        byte[] abIn = new byte[(uint)uiCompressedSize];
+        byte[] abIn = new byte[uiCompressedSize];
         System.Array.Copy(this.m_MemFile.GetBytes(), this.m_MemFile.Pos, abIn, 0, uiCompressedSize);
         this.m_memIn = new MemoryStream(abIn);
         MemoryStream memOut = new MemoryStream();
@@ -1004,7 +1004,7 @@ public class SceneImporter : MonoBehaviour {
             return true;
         }
         if (this.m_iTextureLoadIdx < 0) {
-            this.m_iTextureLoad_t1 = (int)System.Environment.TickCount;
+            this.m_iTextureLoad_t1 = System.Environment.TickCount;
             if (!this.CheckMark()) {
                 return false;
             }
@@ -1027,11 +1027,11 @@ public class SceneImporter : MonoBehaviour {
             }
             this.m_dcTextures.Add(iNewTexId, txi);
             this.m_iTextureLoadIdx++;
-            this.m_aProgress[(int)this.m_eStep] = (float)(((float)this.m_iTextureLoadIdx) /
-                    ((float)this.m_iTexturesToLoad));
+            this.m_aProgress[(int)this.m_eStep] = ((float)this.m_iTextureLoadIdx) /
+                    ((float)this.m_iTexturesToLoad);
         } else {
             this.m_iTextureLoadIdx = -1;
-            int t2 = (int)System.Environment.TickCount;
+            int t2 = System.Environment.TickCount;
             Debug.Log(string.Format("import {0} textures took {1:0.00}s",
                 this.m_iTexturesToLoad, (((float)(t2 - this.m_iTextureLoad_t1)) /
                     1000f)));
@@ -1157,7 +1157,7 @@ public class SceneImporter : MonoBehaviour {
     }
 
     private bool ImportMaterials() {
-        int t1 = (int)System.Environment.TickCount;
+        int t1 = System.Environment.TickCount;
         if (!this.CheckMark()) {
             return false;
         }
@@ -1234,8 +1234,8 @@ public class SceneImporter : MonoBehaviour {
             }
             if (colSpecular.a > 0.001f) {
                 float fF = (fSoftness > 0.01f ? Mathf.Sqrt(fSoftness) : 0f);
-                colSpecular.a = colSpecular.a * ((0.1f) + ((Mathf.Clamp((float)(1f - fF),
-                            (float)((float)0f), (float)((float)1f))) * (0.9f)));
+                colSpecular.a = colSpecular.a * ((0.1f) + ((Mathf.Clamp(1f - fF,
+                            0f, 1f)) * (0.9f)));
                 fSpecShininess = Mathf.Clamp(0.5f - fF, 0.02f, 1f);
             }
             string strShadername = "play/play_uni";
@@ -1293,7 +1293,7 @@ public class SceneImporter : MonoBehaviour {
             this.m_dcMaterials.Add(iMatId, mat);
             ++this.m_SceneInfo.iMaterialCount;
         }
-        int t2 = (int)System.Environment.TickCount;
+        int t2 = System.Environment.TickCount;
         Debug.Log(string.Format("import {0} materials took {1:0.00}s", iMatCnt,
             (((float)(t2 - t1)) / 1000f)));
         this.NextStep(0.25f);
@@ -1301,7 +1301,7 @@ public class SceneImporter : MonoBehaviour {
     }
 
     private bool ImportMeshes() {
-        int t1 = (int)System.Environment.TickCount;
+        int t1 = System.Environment.TickCount;
         if (!this.CheckMark()) {
             return false;
         }
@@ -1400,7 +1400,7 @@ public class SceneImporter : MonoBehaviour {
             aIndexBuffer = null;
         }
         LoadSceneSettings();
-        int t2 = (int)System.Environment.TickCount;
+        int t2 = System.Environment.TickCount;
         Debug.Log(string.Format("import {0} meshes took {1:0.00}s", iMeshCnt,
             (((float)(t2 - t1)) / 1000f)));
         this.NextStep(0.25f);
@@ -1408,14 +1408,14 @@ public class SceneImporter : MonoBehaviour {
     }
 
     private bool ImportNodesRecursive() {
-        int t1 = (int)System.Environment.TickCount;
+        int t1 = System.Environment.TickCount;
         if (!this.CheckMark()) {
             return false;
         }
         if (!this.ImportNode(null, true)) {
             return false;
         }
-        int t2 = (int)System.Environment.TickCount;
+        int t2 = System.Environment.TickCount;
         Debug.Log("ImportNodes took: " + (t2 - t1) / 1000f + "s");
         this.NextStep(0.25f);
         return true;
@@ -1423,7 +1423,7 @@ public class SceneImporter : MonoBehaviour {
 
     private bool ImportNodes() {
         if (this.m_iNodeLoadIdx < 0) {
-            this.m_iNodeLoad_t1 = (int)System.Environment.TickCount;
+            this.m_iNodeLoad_t1 = System.Environment.TickCount;
             if (!this.CheckMark()) {
                 return false;
             }
@@ -1445,10 +1445,10 @@ public class SceneImporter : MonoBehaviour {
                     break;
                 }
             }
-            this.m_aProgress[8] = (float)(((float)this.m_iNodeLoadIdx) /
-                    ((float)this.m_iNodesToLoad));
+            this.m_aProgress[8] = ((float)this.m_iNodeLoadIdx) /
+                    ((float)this.m_iNodesToLoad);
         } else {
-            int t2 = (int)System.Environment.TickCount;
+            int t2 = System.Environment.TickCount;
             Debug.Log(string.Format("Import {0} nodes took: {1} s", this.m_iNodesToLoad,
                 (((float)(t2 - this.m_iNodeLoad_t1)) / 1000f)));
             this.NextStep(0.25f);
@@ -1791,9 +1791,9 @@ public class SceneImporter : MonoBehaviour {
         }
         this.m_ListCubemaps.Add(ci);
         int iMips = 4;
-        int iOneSide = (int)((texSize) * (texSize) * (3));
-        this.m_SceneInfo.iTextureSize += (int)(((6) * (iOneSide)) * (iMips));
-        this.m_SceneInfo.iTextureCount += (int)(6 * iMips);
+        int iOneSide = (texSize) * (texSize) * (3);
+        this.m_SceneInfo.iTextureSize += ((6) * (iOneSide)) * (iMips);
+        this.m_SceneInfo.iTextureCount += 6 * iMips;
     }
 
     private int GetBestPosIdx(Vector3 vcPos, List<Vector3> lstPositions) {
@@ -1884,7 +1884,7 @@ public class SceneImporter : MonoBehaviour {
                 goCubeCamera.camera.RenderToCubemap(mci.cubeMap);
                 if (!this.BLUR_ASYNC) {
                     this.m_fBlurProgress = 0f;
-                    int t1 = (int)System.Environment.TickCount;
+                    int t1 = System.Environment.TickCount;
                     int ksize = mci.cubeMap.width / 18;
                     for (int i = 0; i < 6; i++) {
                         Color[] img = Helper.Blur(mci.cubeMap.GetPixels((CubemapFace)i), mci.cubeMap.width,
@@ -1899,7 +1899,7 @@ public class SceneImporter : MonoBehaviour {
                         mci.cubeMapBlurHigh.Apply(true);
                     }
                     this.m_fBlurProgress = 1f;
-                    int t2 = (int)System.Environment.TickCount;
+                    int t2 = System.Environment.TickCount;
                     Debug.Log(string.Format("cubemap-blur took {0:0.00}s",
                         ((t2 - t1) / 1000f)));
                 }
@@ -1934,7 +1934,7 @@ public class SceneImporter : MonoBehaviour {
     }
 
     private void CalcSceneBoundingBox() {
-        GameObject[] agos = (object)FindObjectsOfType(typeof(GameObject)) as GameObject[];
+        GameObject[] agos = FindObjectsOfType(typeof(GameObject)) as GameObject[];
         Vector3 vcMin = Vector3.one * 99999f;
         Vector3 vcMax = Vector3.one * -99999f;
         foreach (GameObject go in agos) {
@@ -2262,12 +2262,12 @@ public class SceneImporter : MonoBehaviour {
              ++iCubeMapIdx) {
             SceneImporter.CubeMapInf cmi = this.m_ListCubemaps[iCubeMapIdx];
             int ksize = cmi.asyBlurSrcWidth / 18;
-            for (int i = (int)(blp.iStartIdx); i < (int)(blp.iEndIdx); ++i) {
-                cmi.asyBlurColorData[(int)(0) + i] = Helper.Blur(cmi.asyBlurColorData[(int)(0) + i], cmi.asyBlurSrcWidth, cmi.asyBlurSrcHeight, ksize);
+            for (int i = blp.iStartIdx; i < blp.iEndIdx; ++i) {
+                cmi.asyBlurColorData[0 + i] = Helper.Blur(cmi.asyBlurColorData[0 + i], cmi.asyBlurSrcWidth, cmi.asyBlurSrcHeight, ksize);
                 Interlocked.Increment(ref this.m_iBlurProcessedCnt);
-                cmi.asyBlurColorData[(int)(6) + i] = Helper.Blur(cmi.asyBlurColorData[(int)(0) + i], cmi.asyBlurSrcWidth, cmi.asyBlurSrcHeight, ksize);
+                cmi.asyBlurColorData[6 + i] = Helper.Blur(cmi.asyBlurColorData[0 + i], cmi.asyBlurSrcWidth, cmi.asyBlurSrcHeight, ksize);
                 Interlocked.Increment(ref this.m_iBlurProcessedCnt);
-                cmi.asyBlurColorData[(int)(12) + i] = Helper.Blur(cmi.asyBlurColorData[(int)(6) + i], cmi.asyBlurSrcWidth, cmi.asyBlurSrcHeight, ksize);
+                cmi.asyBlurColorData[12 + i] = Helper.Blur(cmi.asyBlurColorData[6 + i], cmi.asyBlurSrcWidth, cmi.asyBlurSrcHeight, ksize);
                 Interlocked.Increment(ref this.m_iBlurProcessedCnt);
             }
         }
@@ -2285,19 +2285,19 @@ public class SceneImporter : MonoBehaviour {
             for (int j = 0; j < 3; ++j) {
                 for (int i = 0; i < 6; ++i) {
                     if (j == 0) {
-                        cmi.cubeMapBlurLow.SetPixels(cmi.asyBlurColorData[(int)(
-                                    j * 6 + i)], (CubemapFace)i);
+                        cmi.cubeMapBlurLow.SetPixels(cmi.asyBlurColorData[
+                                    j * 6 + i], (CubemapFace)i);
                         cmi.cubeMapBlurLow.Apply(true);
                     } else if (j == 1) {
-                        cmi.cubeMapBlurMid.SetPixels(cmi.asyBlurColorData[(int)(
-                                    j * 6 + i)], (CubemapFace)i);
+                        cmi.cubeMapBlurMid.SetPixels(cmi.asyBlurColorData[
+                                    j * 6 + i], (CubemapFace)i);
                         cmi.cubeMapBlurMid.Apply(true);
                     } else {
-                        cmi.cubeMapBlurHigh.SetPixels(cmi.asyBlurColorData[(int)(
-                                    j * 6 + i)], (CubemapFace)i);
+                        cmi.cubeMapBlurHigh.SetPixels(cmi.asyBlurColorData[
+                                    j * 6 + i], (CubemapFace)i);
                         cmi.cubeMapBlurHigh.Apply(true);
                     }
-                    cmi.asyBlurColorData[(int)(j * 6 + i)] = null;
+                    cmi.asyBlurColorData[j * 6 + i] = null;
                 }
             }
         }
@@ -2383,7 +2383,7 @@ public class SceneImporter : MonoBehaviour {
 
     public void DumpCubemaps(string strCubemapPath) {
         Debug.Log("dump cubemaps to " + strCubemapPath);
-        int iTs0 = (int)System.Environment.TickCount;
+        int iTs0 = System.Environment.TickCount;
         MemStreamIn msiBinCubemapInfo = new MemStreamIn();
         msiBinCubemapInfo.WriteInt(this.m_ListCubemaps.Count);
         for (int cmi_i = 0; cmi_i < this.m_ListCubemaps.Count; cmi_i++) {
@@ -2437,7 +2437,7 @@ public class SceneImporter : MonoBehaviour {
                 wrBin.Dispose();
             }
         }
-        int iTs1 = (int)System.Environment.TickCount;
+        int iTs1 = System.Environment.TickCount;
         Debug.Log("cubemap dump took: " + (iTs1 - iTs0) + "ms");
     }
 
