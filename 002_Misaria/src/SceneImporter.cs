@@ -438,7 +438,7 @@ public class SceneImporter : MonoBehaviour {
             if ( this.m_eError == EnError.NONE ) {
                 while ( (this.m_eError == EnError.NONE) && (!www.isDone) ) {
                     this.m_fDownloadProgress = www.progress;
-                    this.m_aProgress[1] = this.m_fDownloadProgress;
+                    this.m_aProgress[(int)EnStep.DOWNLOAD] = this.m_fDownloadProgress;
                     if (www.error != null) {
                         this.m_LastError = www.error;
                         this.m_eError = EnError.DOWNLOAD_FAILED;
@@ -497,7 +497,7 @@ public class SceneImporter : MonoBehaviour {
                     if (!this.m_bStepPending) {
                         this.Import();
                     } else {
-                        this.m_aProgress[2] = this.UnpackProgress;
+                        this.m_aProgress[(int)EnStep.DECOMPRESS] = this.UnpackProgress;
                     }
 
                     break;
@@ -1445,7 +1445,7 @@ public class SceneImporter : MonoBehaviour {
                     break;
                 }
             }
-            this.m_aProgress[8] = ((float)this.m_iNodeLoadIdx) /
+            this.m_aProgress[(int)EnStep.NODES] = ((float)this.m_iNodeLoadIdx) /
                     ((float)this.m_iNodesToLoad);
         } else {
             int t2 = System.Environment.TickCount;
@@ -1571,7 +1571,7 @@ public class SceneImporter : MonoBehaviour {
                 ls.shadows = LightShadows.None;
                 ls.range = fRange;
                 ls.spotAngle = fFov;
-                ls.cullingMask &= ~(1 << 9);
+                ls.cullingMask &= ~(1 << Defs.LAYER_NOLIGHING);
                 ls.cullingMask &= ~(1 << 11);
                 this.m_ListLights.Add(go);
                 this.m_SceneInfo.iLightSrcCount++;
@@ -2207,7 +2207,7 @@ public class SceneImporter : MonoBehaviour {
     }
 
     private bool BLUR_ASYNC = true;
-    private float[] m_aProgress = new float[12];
+    private float[] m_aProgress = new float[(int)EnStep.__MAX];
     private Texture2D[] m_txBgImages;
     private LogoData m_LogoData;
     private int m_iBlurPending;
