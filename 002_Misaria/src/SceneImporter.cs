@@ -682,8 +682,8 @@ public class SceneImporter : MonoBehaviour {
     private bool LoadBgImageFiles(MemStreamOut MemFile, int iFileVersion, bool bSkip) {
         Debug.Log("LoadBgImageFiles...");
         int iReserved = MemFile.ReadInt();
-        int strBgImgCnt = MemFile.ReadInt();
-        if ((strBgImgCnt > 2) || (strBgImgCnt <= 0)) {
+        int iBgImgCnt = MemFile.ReadInt();
+        if ((iBgImgCnt > 2) || (iBgImgCnt <= 0)) {
             this.Err(EnError.CORRUPT_FILE,
                 string.Format("invalid background image file count!"));
             return false;
@@ -694,34 +694,34 @@ public class SceneImporter : MonoBehaviour {
         } else {
             Debug.Log("skip anew image load");
         }
-        int strBgImg0 = MemFile.ReadInt();
-        if ((strBgImg0 < 0) || (((long)strBgImg0) > (MemFile.Size - MemFile.Pos))) {
+        int iBgImg0Size = MemFile.ReadInt();
+        if ((iBgImg0Size < 0) || (((long)iBgImg0Size) > (MemFile.Size - MemFile.Pos))) {
             this.Err(EnError.CORRUPT_FILE,
                 string.Format("invalid background image size!"));
             return false;
         }
         if (!bSkip) {
             this.m_txBgImages[0] = new Texture2D(4, 4, TextureFormat.RGB24, false);
-            this.m_txBgImages[0].LoadImage(MemFile.ReadArray((uint)strBgImg0));
+            this.m_txBgImages[0].LoadImage(MemFile.ReadArray((uint)iBgImg0Size));
             Debug.Log("bg image1: " + this.m_txBgImages[0].width + "/" +
                 this.m_txBgImages[0].height);
         } else {
-            MemFile.Pos = (MemFile.Pos + strBgImg0);
+            MemFile.Pos = (MemFile.Pos + iBgImg0Size);
         }
-        if (strBgImgCnt == 2) {
-            int strBgImg1 = MemFile.ReadInt();
-            if ((strBgImg1 < 0) || (((long)strBgImg1) > (MemFile.Size - MemFile.Pos))) {
+        if (iBgImgCnt == 2) {
+            int iBgImg1Size = MemFile.ReadInt();
+            if ((iBgImg1Size < 0) || (((long)iBgImg1Size) > (MemFile.Size - MemFile.Pos))) {
                 this.Err(EnError.CORRUPT_FILE,
                     string.Format("invalid background image size!"));
                 return false;
             }
             if (!bSkip) {
                 this.m_txBgImages[1] = new Texture2D(4, 4, TextureFormat.RGB24, false);
-                this.m_txBgImages[1].LoadImage(MemFile.ReadArray((uint)strBgImg1));
+                this.m_txBgImages[1].LoadImage(MemFile.ReadArray((uint)iBgImg1Size));
                 Debug.Log("bg image2: " + this.m_txBgImages[1].width + "/" +
                     this.m_txBgImages[1].height);
             } else {
-                MemFile.Pos = (MemFile.Pos + strBgImg1);
+                MemFile.Pos = (MemFile.Pos + iBgImg1Size);
             }
         }
         return true;
@@ -1941,8 +1941,8 @@ public class SceneImporter : MonoBehaviour {
             if (!go.activeInHierarchy) {
                 continue;
             }
-            MeshFilter f = go.GetComponent<MeshFilter>();
-            if ((f != null) && (go.renderer != null) &&
+            MeshFilter mf = go.GetComponent<MeshFilter>();
+            if ((mf != null) && (go.renderer != null) &&
                 (go.renderer.enabled)) {
                 Vector3 vcBoundsMin = go.renderer.bounds.min;
                 Vector3 vcBoundsMax = go.renderer.bounds.max;
@@ -2219,9 +2219,9 @@ public class SceneImporter : MonoBehaviour {
         public int iStartIdx;
         public int iEndIdx;
 
-        public BlurStartParam(int a, int b) {
-            this.iStartIdx = a;
-            this.iEndIdx = b;
+        public BlurStartParam(int iStartIdx, int iEndIdx) {
+            this.iStartIdx = iStartIdx;
+            this.iEndIdx = iEndIdx;
         }
     }
 
@@ -2409,11 +2409,11 @@ public class SceneImporter : MonoBehaviour {
                 }
                 for (int i = 0; i < 6; ++i) {
                     Color[] aCol = cm.GetPixels((CubemapFace)i);
-                    Texture2D pw0_firstnew = new Texture2D(cm.width, cm.height,
+                    Texture2D txFace = new Texture2D(cm.width, cm.height,
                         TextureFormat.RGB24, false);
-                    pw0_firstnew.SetPixels(aCol);
-                    pw0_firstnew.Apply();
-                    byte[] pngData = pw0_firstnew.EncodeToPNG();
+                    txFace.SetPixels(aCol);
+                    txFace.Apply();
+                    byte[] pngData = txFace.EncodeToPNG();
                     string filename = strCubemapPath + string.Format("cubemap_{0}_{1}_{2}.png",
                             cmi_i, j, i);
                     FileStream fs = System.IO.File.Create(filename);
@@ -2424,7 +2424,7 @@ public class SceneImporter : MonoBehaviour {
                             fs.Dispose();
                         }
                     }
-                    UnityEngine.Object.Destroy(pw0_firstnew);
+                    UnityEngine.Object.Destroy(txFace);
                 }
             }
         }
