@@ -63,7 +63,7 @@ public class Popup_CameraSettings_Logic : Popup_Logic {
 		{
 			App.Instance.DefaultCamera.Bhv = UserCamera.EnBhv.EGO;
 			App.Instance.Controller.SetCameraToStart();
-			// Walking forces collision on, and the collision toggle is then locked at 704.
+			// Walking forces collision on, and the collision toggle is then locked.
 			m_ObjectCollision_ToggleButton.ToggleState = true;
 		}
 		else
