@@ -56,9 +56,9 @@ public class TouchGesturesTracker
 
     // ---
 
-    private void SetGesture(EnGesture eGeste, float fValue, Vector2 vcValue)
+    private void SetGesture(EnGesture eGesture, float fValue, Vector2 vcValue)
     {
-        m_eGesture = eGeste;
+        m_eGesture = eGesture;
         m_fValue = fValue;
         m_vcValue = vcValue;
     }
