@@ -76,7 +76,7 @@ public class TouchGesturesTracker
         if (Input.touchCount == 2)
         {
             // zoom in / out
-            if (0 != (m_iFlags&(1 << 1)))
+            if (0 != (m_iFlags&(1 << (int)EnGesture.ZOOM)))
             {
                 if (Input.touches[0].phase == TouchPhase.Moved || Input.touches[1].phase == TouchPhase.Moved)
                 {
@@ -112,14 +112,14 @@ public class TouchGesturesTracker
 
                     // Spacing changes faster than the switch value count as zoom. If sliding is
                     // disabled, every pinch counts as zoom.
-                    if (Mathf.Abs(dmag) > ZOOM_SLIDE_SWITCH || 0 == (m_iFlags & (1 << 5)))
+                    if (Mathf.Abs(dmag) > ZOOM_SLIDE_SWITCH || 0 == (m_iFlags & (1 << (int)EnGesture.SLIDING)))
                     {
-                        if (0 != (m_iFlags & (1 << 2)))
+                        if (0 != (m_iFlags & (1 << (int)EnGesture.ZOOMING)))
                             eGesture = EnGesture.ZOOMING;
                     }
-                    else if (Mathf.Abs(dmag) <= ZOOM_SLIDE_SWITCH || 0 == (m_iFlags & (1 << 2)))
+                    else if (Mathf.Abs(dmag) <= ZOOM_SLIDE_SWITCH || 0 == (m_iFlags & (1 << (int)EnGesture.ZOOMING)))
                     {
-                        if (0 != (m_iFlags & (1 << 5)))
+                        if (0 != (m_iFlags & (1 << (int)EnGesture.SLIDING)))
                         {
                             eGesture = EnGesture.SLIDING;
 
@@ -147,7 +147,7 @@ public class TouchGesturesTracker
             // Any noticeable pointer movement means drawing. A still finger counts as a pen tap.
             if (vcDelta.sqrMagnitude > 0.0001f)
             {
-                if (0 != (m_iFlags & (1 << 4)))
+                if (0 != (m_iFlags & (1 << (int)EnGesture.DRAWING)))
                 {
                     eGesture = EnGesture.DRAWING;
                     vcValue = vcDelta;
@@ -155,7 +155,7 @@ public class TouchGesturesTracker
             }
             else
             {
-                if (0 != (m_iFlags & (1 << 3)))
+                if (0 != (m_iFlags & (1 << (int)EnGesture.PEN)))
                     eGesture = EnGesture.PEN;
             }
         }
