@@ -87,11 +87,11 @@ public class RyGUIstyleMapper
 	/// Linear scan over every connector; the same custom name could still sit under two different
 	/// theme styles.
 	/// </summary>
-	public bool IsCustomStyleMapped(string customStlye)
+	public bool IsCustomStyleMapped(string customStyle)
 	{
 		for (int i = 0; i < m_Connectors.Count; i++)
 		{
-			if (m_Connectors[i].CustomStyleNames.Contains(customStlye))
+			if (m_Connectors[i].CustomStyleNames.Contains(customStyle))
 				return true;
 		}
 		return false;
