@@ -206,7 +206,7 @@ public class RyGUItextInputField : RyGUIstyledElement, IRyGUIcontrol {
 	/// subtracted and the view position added, then the result is scaled. For example, y 300 with
 	/// scroll 100, view at 50 and scale 2 gives (300-100+50)*2 = 500.
 	/// </summary>
-	public Rect GetAbsDislpayRect() {
+	public Rect GetAbsDisplayRect() {
 		Rect rAbsDispRect = m_displayRect;
 		
 		if(m_DrawDiscrete) {
