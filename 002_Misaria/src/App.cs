@@ -782,7 +782,7 @@ public class App : MonoBehaviour
     {
         Debug.Log("OnSceneReady");
         // Post-ready actions are delayed by 60 Update calls.
-        m_Ready = (int)(60);
+        m_Ready = 60;
 
         if (!Instance.IsScreenShotMode)
         {
