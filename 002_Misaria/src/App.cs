@@ -419,14 +419,14 @@ public class App : MonoBehaviour
 
                 if (args[i].StartsWith("-minAlpha="))
                 {
-                    int val = 0;
+                    int iMinAlpha = 0;
 
                     string temp = args[i].Substring(10, args[i].Length - 10);
-                    bool bParsed = int.TryParse(temp, out val);
+                    bool bParsed = int.TryParse(temp, out iMinAlpha);
                     if (bParsed)
                     {
-                        SceneImporter.MinAlpha = val;
-                        Debug.Log("use minAlpha for importer (" + val + ")");
+                        SceneImporter.MinAlpha = iMinAlpha;
+                        Debug.Log("use minAlpha for importer (" + iMinAlpha + ")");
                     }
                     else
                     {
@@ -436,13 +436,13 @@ public class App : MonoBehaviour
       
                 if (args[i].StartsWith("-secShotIncl="))
                 {
-                    int val = 0;
+                    int iIncl = 0;
 
                     string temp = args[i].Substring(13, args[i].Length - 13);
-                    bool bParsed = int.TryParse(temp, out val);
+                    bool bParsed = int.TryParse(temp, out iIncl);
                     if (bParsed)
                     {
-                        m_Capture.iSecShotIncl = val;
+                        m_Capture.iSecShotIncl = iIncl;
                     }
                     else
                     {
@@ -451,15 +451,15 @@ public class App : MonoBehaviour
                 }
                 if (args[i].StartsWith("-secShotRotY="))
                 {
-                    int val = 0;
+                    int iRotY = 0;
 
                     // The prefix "-secShotRotY=" is 13 characters long, the same as
                     // "-secShotIncl=", so both options cut at 13.
                     string temp = args[i].Substring(13, args[i].Length - 13);
-                    bool bParsed = int.TryParse(temp, out val);
+                    bool bParsed = int.TryParse(temp, out iRotY);
                     if (bParsed)
                     {
-                        m_Capture.iSecShotRotY = val;
+                        m_Capture.iSecShotRotY = iRotY;
                     }
                     else
                     {
@@ -1142,10 +1142,10 @@ public class App : MonoBehaviour
                 string file = m_Capture.strPath;
                 // The second image is named "<name>-1.png" after the text before the last dot. If
                 // the path has no dot, it overwrites the first image.
-                var next = file.LastIndexOf(".");
-                if (next != -1)
+                var iLastDot = file.LastIndexOf(".");
+                if (iLastDot != -1)
                 {
-                    file = m_Capture.strPath.Remove(next, file.Length - next);
+                    file = m_Capture.strPath.Remove(iLastDot, file.Length - iLastDot);
                     file += "-1.png";
                 }
                 tex = m_Controller.CaptureSceneOrthoTop(m_Capture.iCaptureSecW, m_Capture.iCaptureSecH, false, m_Capture.iSecShotIncl, m_Capture.iSecShotRotY, m_Capture.colSecShotBg, true);
