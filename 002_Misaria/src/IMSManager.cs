@@ -107,21 +107,21 @@ public class IMSManager:MonoBehaviour
 		if (nodeCamM==null)
 			return false;
 		
-		float fAspectM = -1f;
-		if (!RyXml.XmlGetAttr(nodeCamM, "aspect", true, ref fAspectM))
+		float fAspect = -1f;
+		if (!RyXml.XmlGetAttr(nodeCamM, "aspect", true, ref fAspect))
 			return false;
 		
-		float fFOVM = 60;
-		RyXml.XmlGetAttr(nodeCamM, "fov", false, ref fFOVM);
+		float fFOV = 60;
+		RyXml.XmlGetAttr(nodeCamM, "fov", false, ref fFOV);
 		
 		// A negative aspect means "derive from the viewport", so the configured viewport is applied
 		// first. For example, a rect of width 0.5 and height 1 at 1920x1080 gives
 		// 0.5*1920/(1*1080) = 0.889.
 		ApplyViewport(GBJ_CAM_MAIN.camera, nodeCamM);
-		if (fAspectM<0f)
+		if (fAspect<0f)
 		{
 			Rect rv = GBJ_CAM_MAIN.camera.rect;		
-			fAspectM = rv.width * (float)nWidth / (rv.height * (float)nHeight);					
+			fAspect = rv.width * (float)nWidth / (rv.height * (float)nHeight);					
 		}
 		
 
@@ -131,8 +131,8 @@ public class IMSManager:MonoBehaviour
 		int nBlitLeft = 0;
 		RyXml.XmlGetAttr(nodeCamM, "blitLeftEye", true, ref nBlitLeft);
 		
-		GBJ_CAM_MAIN.camera.aspect = fAspectM;
-		GBJ_CAM_MAIN.camera.fieldOfView = fFOVM;
+		GBJ_CAM_MAIN.camera.aspect = fAspect;
+		GBJ_CAM_MAIN.camera.fieldOfView = fFOV;
 		
 
 		
@@ -141,28 +141,28 @@ public class IMSManager:MonoBehaviour
 		if (nodeCamL==null)
 			return false;
 		
-		fAspectM = -1f;
-		if (!RyXml.XmlGetAttr(nodeCamL, "aspect", true, ref fAspectM))
+		fAspect = -1f;
+		if (!RyXml.XmlGetAttr(nodeCamL, "aspect", true, ref fAspect))
 			return false;
 		
 
 		
 		ApplyViewport(GBJ_CAM_LEFT.camera, nodeCamL);
-		if (fAspectM<0f)
+		if (fAspect<0f)
 		{
 			Rect rv = GBJ_CAM_LEFT.camera.rect;		
-			fAspectM = rv.width * (float)nWidth / (rv.height * (float)nHeight);					
+			fAspect = rv.width * (float)nWidth / (rv.height * (float)nHeight);					
 		}
 	
 	
 		// The fov is optional, so it is reset to the default here; otherwise the main camera's
 		// value would carry over.
-		fFOVM = 60;
-		RyXml.XmlGetAttr(nodeCamL, "fov", false, ref fFOVM);
+		fFOV = 60;
+		RyXml.XmlGetAttr(nodeCamL, "fov", false, ref fFOV);
 		
 		
-		GBJ_CAM_LEFT.camera.fieldOfView = fFOVM;
-		GBJ_CAM_LEFT.camera.aspect = fAspectM;
+		GBJ_CAM_LEFT.camera.fieldOfView = fFOV;
+		GBJ_CAM_LEFT.camera.aspect = fAspect;
 		
 		Vector3 voffL = Vector3.zero;
 		if (!RyXml.XmlGetAttr(nodeCamL, "offset", true, ref voffL))
@@ -190,22 +190,22 @@ public class IMSManager:MonoBehaviour
 		if (nodeCamR==null)
 			return false;
 		
-		fAspectM = -1f;
-		if (!RyXml.XmlGetAttr(nodeCamR, "aspect", true, ref fAspectM))
+		fAspect = -1f;
+		if (!RyXml.XmlGetAttr(nodeCamR, "aspect", true, ref fAspect))
 			return false;
 
 		ApplyViewport(GBJ_CAM_RIGHT.camera, nodeCamR);
-		if (fAspectM<0f)
+		if (fAspect<0f)
 		{
 			Rect rv = GBJ_CAM_RIGHT.camera.rect;		
-			fAspectM = rv.width * (float)nWidth / (rv.height * (float)nHeight);					
+			fAspect = rv.width * (float)nWidth / (rv.height * (float)nHeight);					
 		}
 		
-		fFOVM = 60;
-		RyXml.XmlGetAttr(nodeCamR, "fov", false, ref fFOVM);
+		fFOV = 60;
+		RyXml.XmlGetAttr(nodeCamR, "fov", false, ref fFOV);
 
-		GBJ_CAM_RIGHT.camera.fieldOfView = fFOVM;
-		GBJ_CAM_RIGHT.camera.aspect = fAspectM;
+		GBJ_CAM_RIGHT.camera.fieldOfView = fFOV;
+		GBJ_CAM_RIGHT.camera.aspect = fAspect;
 		
 		Vector3 voffR = Vector3.zero;
 		if (!RyXml.XmlGetAttr(nodeCamR, "offset", true, ref voffR))
