@@ -86,18 +86,18 @@ public class GUIscaleOptionsLogic : MonoBehaviour {
 	{
 		float remain = valueSet.currentValue % RyGUImanager.Instance.GUIscaleFactorStepwidth;
 		
-		float val = valueSet.currentValue;
+		float snapped = valueSet.currentValue;
 		
 		if (remain < RyGUImanager.Instance.GUIscaleFactorStepwidth / 2f)
-			val -= remain;
+			snapped -= remain;
 		else 
-			val += RyGUImanager.Instance.GUIscaleFactorStepwidth - remain;
+			snapped += RyGUImanager.Instance.GUIscaleFactorStepwidth - remain;
 		
 		// The header is written from the snapped value, so it always shows a step, never the raw
 		// drag position.
-		m_TXT_Header.LocaText = RyLocaManager.Instance.GetLocaText("TXID_TXT_GUIZOOM",true) + "  " + ((int)(val * 100)).ToString() +" %";
+		m_TXT_Header.LocaText = RyLocaManager.Instance.GetLocaText("TXID_TXT_GUIZOOM",true) + "  " + ((int)(snapped * 100)).ToString() +" %";
 		
-		valueSet.OverrideCurrentValue( val );
+		valueSet.OverrideCurrentValue( snapped );
 	}
 	#endregion
 }
