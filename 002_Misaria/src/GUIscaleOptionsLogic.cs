@@ -26,7 +26,7 @@ public class GUIscaleOptionsLogic : MonoBehaviour {
 		m_Slider.ControledValueSet.currentValue = RyGUImanager.Instance.GUIscaleFactor;
 		m_Slider.ControledValueSet.ValueChanged += OnControledValueSet_ValueChanged;
 		
-		m_Button_Apply.ButtonReleased += OnButton_Ok_ButtonReleased;
+		m_Button_Apply.ButtonReleased += OnButton_Apply_ButtonReleased;
 		
 		m_PopupOptions.Opened += OnPopupOptions_Opened;
 	}
@@ -70,7 +70,7 @@ public class GUIscaleOptionsLogic : MonoBehaviour {
 	/// Only Apply pushes the value to the manager; moving the slider alone changes just the header
 	/// text.
 	/// </summary>
-	void OnButton_Ok_ButtonReleased (RyGUIbutton button)
+	void OnButton_Apply_ButtonReleased (RyGUIbutton button)
 	{
 		float f = m_Slider.ControledValueSet.currentValue;
 		
