@@ -271,7 +271,7 @@ public static class Helper
     public static float CalcParabolicFlightTime( float fVo, float fA, float fH, float fS, float fG, ref float rDiff )
     {
       // convert angle to rad:
-      fA *= 0.0174532924f;
+      fA *= Mathf.Deg2Rad;
 
       float a = - fG / 2f;
       float b = fVo * Mathf.Sin( fA );
@@ -325,7 +325,7 @@ public static class Helper
 
     public static float ParabolicCurve( float fX, float fVo, float fA, float fG )
     {
-      fA *= 0.0174532924f;
+      fA *= Mathf.Deg2Rad;
       float Dy =  Mathf.Tan( fA ) * fX + -fG/( 2  * fVo*fVo) * Sq(Mathf.Tan(fA)) * Sq(fX) 
                   + -fG/(2 * fVo*fVo)*Sq(fX);
       return Dy;
@@ -335,7 +335,7 @@ public static class Helper
     public static float CalcParabolicV0( float fX, float fH, float fA, float fG )
     {
       // convert angle to rad:
-      fA *= 0.0174532924f;
+      fA *= Mathf.Deg2Rad;
       float num = fH - Mathf.Tan( fA ) * fX;
       float den = -fG * fX * fX;
       float res = num / den * Sq( Mathf.Cos(fA) )*2;
