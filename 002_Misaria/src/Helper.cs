@@ -190,12 +190,12 @@ public static class Helper
     public static void RemoveComponents<T>( GameObject obj, bool bChilds, bool bImmediate ) where T:Component 
     {
       Component[] arr = bChilds ? (Component[])obj.GetComponentsInChildren<T>() : (Component[])obj.GetComponents<T>();
-      foreach( Component ccc in arr )
+      foreach( Component comp in arr )
       {
         if( bImmediate )
-          UnityEngine.Object.DestroyImmediate( ccc );
+          UnityEngine.Object.DestroyImmediate( comp );
         else
-          UnityEngine.Object.Destroy( ccc );
+          UnityEngine.Object.Destroy( comp );
       }
     }
 
