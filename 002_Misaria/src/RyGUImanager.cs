@@ -476,8 +476,8 @@ public class RyGUImanager : MonoSingleton<RyGUImanager>
 		
 		if(Misaria.MobileHelper.IsMobileTargetPlatform)
 		{
-			float maxXfactor = ((float)m_ScreenSize.x/1024.0f);
-			float maxYfactor = ((float)m_ScreenSize.y/600.0f);
+			float maxXfactor = (m_ScreenSize.x/1024.0f);
+			float maxYfactor = (m_ScreenSize.y/600.0f);
             maxAvailable = ( maxXfactor < maxYfactor) ? maxXfactor : maxYfactor;
             maxAvailable -= maxAvailable % m_GUIscaleFactorStepwidth;
         	
@@ -669,7 +669,7 @@ public class RyGUImanager : MonoSingleton<RyGUImanager>
 
 		GameObject obj = new GameObject(eName);
 		obj.transform.parent = parentRyGuiElement.transform;
-		T creator = (T)obj.AddComponent<T>();
+		T creator = obj.AddComponent<T>();
 		creator.Initialize();
 		RyGUImanager.Instance.AddElement (creator);
         creator.SetParentRyGUIelement(parentRyGuiElement);
