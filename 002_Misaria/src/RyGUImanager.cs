@@ -649,11 +649,11 @@ public class RyGUImanager : MonoSingleton<RyGUImanager>
 
 	public static T Create<T>( string eName ) where T : RyGUIelement
 	{
-		GameObject obj = new GameObject(eName);
-		T creator = obj.AddComponent<T>();
-		creator.Initialize();
-		RyGUImanager.Instance.AddElement (creator);
-		return creator;
+		GameObject go = new GameObject(eName);
+		T element = go.AddComponent<T>();
+		element.Initialize();
+		RyGUImanager.Instance.AddElement (element);
+		return element;
 	}
 
 	/// <summary>
@@ -667,14 +667,14 @@ public class RyGUImanager : MonoSingleton<RyGUImanager>
 			return	Create<T>( eName );
 		}
 
-		GameObject obj = new GameObject(eName);
-		obj.transform.parent = parentRyGuiElement.transform;
-		T creator = obj.AddComponent<T>();
-		creator.Initialize();
-		RyGUImanager.Instance.AddElement (creator);
-        creator.SetParentRyGUIelement(parentRyGuiElement);
-        creator.SetGUIdepthAboveParent();
-		return creator;
+		GameObject go = new GameObject(eName);
+		go.transform.parent = parentRyGuiElement.transform;
+		T element = go.AddComponent<T>();
+		element.Initialize();
+		RyGUImanager.Instance.AddElement (element);
+        element.SetParentRyGUIelement(parentRyGuiElement);
+        element.SetGUIdepthAboveParent();
+		return element;
 	}
 	
     #endregion
