@@ -274,7 +274,7 @@ public class RyGUImanager : MonoSingleton<RyGUImanager>
 	/// </summary>
 	void OnGUI()
 	{
-		int t = System.Environment.TickCount;
+		int startTicks = System.Environment.TickCount;
 		e = Event.current;
 		
 		GUI.depth = 11;
@@ -294,9 +294,9 @@ public class RyGUImanager : MonoSingleton<RyGUImanager>
 		
 		GUI.matrix = Matrix4x4.identity;
 		
-		int t2 = System.Environment.TickCount;
-		if (App.DEV_BUILD && t2 - t > 1000) {
-			Debug.Log ("---- RyGuiManager.OnGUI - took: " + (t2 - t) + "ms");
+		int endTicks = System.Environment.TickCount;
+		if (App.DEV_BUILD && endTicks - startTicks > 1000) {
+			Debug.Log ("---- RyGuiManager.OnGUI - took: " + (endTicks - startTicks) + "ms");
 		}
 	}
 
