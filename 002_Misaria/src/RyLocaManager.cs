@@ -127,10 +127,10 @@ public class RyLocaManager : MonoSingleton<RyLocaManager>
         // without that public method are skipped.
         foreach (RyGUIelement entry in MonoSingleton<RyGUImanager>.Instance.Elements)
             {
-                System.Reflection.MethodInfo startInfo = entry.GetType().GetMethod("SetLocaText");
-                if (startInfo != null)
+                System.Reflection.MethodInfo setLocaTextInfo = entry.GetType().GetMethod("SetLocaText");
+                if (setLocaTextInfo != null)
                 {
-                    startInfo.Invoke(entry, null);
+                    setLocaTextInfo.Invoke(entry, null);
                 }
             }
 
