@@ -87,7 +87,7 @@ public class RySceneInfoWnd : RyGUIscrollView
         	SceneImporter.SceneInf info= App.Instance.Importer.SceneInfo;
 			// Font size is forced to 12 for these lines and restored at the end so the shared
 			// style is left as it was.
-			int tmp					= m_customStyle.fontSize;
+			int oldFontSize			= m_customStyle.fontSize;
 			m_customStyle.fontSize	= 12;
 
       // Fps line is skipped when no camera is tagged main, because its rendering path is read.
@@ -156,7 +156,7 @@ public class RySceneInfoWnd : RyGUIscrollView
 				
 			}
             GUILayout.Label(string.Format("(c) Example Software 2012-2014"), m_customStyle);
-			m_customStyle.fontSize				= tmp;
+			m_customStyle.fontSize				= oldFontSize;
         }
 	}
 }
