@@ -59,16 +59,16 @@ public class Popup_Settings_Logic : Popup_Logic
 	{
 		// Snaps the slider to the nearest step; e.g. step 0.25 and value 1.1 gives remainder 0.1,
 		// below 0.125, so it becomes 1.0.
-		float tempCurrentScaleFactor	= valueSet.currentValue % RyGUImanager.Instance.GUIscaleFactorStepwidth;
+		float tempStepRemainder			= valueSet.currentValue % RyGUImanager.Instance.GUIscaleFactorStepwidth;
 		float tempNewScaleFactor		= valueSet.currentValue;
 		
-		if(tempCurrentScaleFactor < RyGUImanager.Instance.GUIscaleFactorStepwidth / 2)
+		if(tempStepRemainder < RyGUImanager.Instance.GUIscaleFactorStepwidth / 2)
 		{
-			tempNewScaleFactor			-= tempCurrentScaleFactor;
+			tempNewScaleFactor			-= tempStepRemainder;
 		}
 		else
 		{
-			tempNewScaleFactor			+= RyGUImanager.Instance.GUIscaleFactorStepwidth - tempCurrentScaleFactor;
+			tempNewScaleFactor			+= RyGUImanager.Instance.GUIscaleFactorStepwidth - tempStepRemainder;
 		}
 		
 		valueSet.OverrideCurrentValue(tempNewScaleFactor);
