@@ -820,7 +820,7 @@ public class RyGUIscrollView : RyGUIelement
 
     protected virtual void CalcScrollViewGrid()
     {	
-		int GridDiff = 0;
+		int derivedCount = 0;
 		if (m_Elements.Count > 0)
         {	
 			switch (m_Arrangement)
@@ -829,13 +829,13 @@ public class RyGUIscrollView : RyGUIelement
 					// With vertical arrangement the column count is fixed and the row count
 					// follows, e.g. 7 elements in 3 columns give 3 rows; an empty list leaves the
 					// counts as they are.
-					GridDiff = Algebra.Misc.IntegerDivisionRoundUp (m_Elements.Count, m_ColumnCount);
+					derivedCount = Algebra.Misc.IntegerDivisionRoundUp (m_Elements.Count, m_ColumnCount);
 	                // Kept at 1 or more, because later steps divide by the grid counts.
-	                m_RowCount =  GridDiff > 0 ? GridDiff  : 1;
+	                m_RowCount =  derivedCount > 0 ? derivedCount  : 1;
 	                break;
 	            case EnArrangement.horizontally:
-	                GridDiff = Algebra.Misc.IntegerDivisionRoundUp(m_Elements.Count, m_RowCount);
-	                m_ColumnCount = GridDiff > 0 ? GridDiff  : 1;            
+	                derivedCount = Algebra.Misc.IntegerDivisionRoundUp(m_Elements.Count, m_RowCount);
+	                m_ColumnCount = derivedCount > 0 ? derivedCount  : 1;            
 					break;
 			}
         }
@@ -984,9 +984,9 @@ public class RyGUIscrollView : RyGUIelement
     {
         if(index < 0 || index >= m_Elements.Count) return;
 
-        RyGUIelement reimE = m_Elements[index];
+        RyGUIelement removedElement = m_Elements[index];
         m_Elements.RemoveAt(index);
-        Destroy(reimE.gameObject);
+        Destroy(removedElement.gameObject);
     }
     
     protected virtual void FlushScrollView()
