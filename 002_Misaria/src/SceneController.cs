@@ -513,7 +513,7 @@ public class SceneController : MonoBehaviour
 		cam.orthographic = false;
 		cam.targetTexture = rt;
 		
-		Skybox skyUC = ((GameObject)App.Instance.MainCameras[0].gameObject).GetComponent<Skybox>(); 
+		Skybox skyUC = App.Instance.MainCameras[0].gameObject.GetComponent<Skybox>(); 
 		cam.clearFlags = App.Instance.MainCameras[0].clearFlags;
 		if (skyUC != null) {
 			// Copies the main camera's skybox so captures match the on-screen background; the
