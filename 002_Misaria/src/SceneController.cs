@@ -60,8 +60,8 @@ public class SceneController : MonoBehaviour
 	// Update is called once per frame
 	private void Update ()
 	{
-		SceneImporter.EnStatus iState = App.Instance.Importer.State;
-		if (iState == SceneImporter.EnStatus.LOADED) {
+		SceneImporter.EnStatus eState = App.Instance.Importer.State;
+		if (eState == SceneImporter.EnStatus.LOADED) {
 			if (App.Instance.IsDebugMode) {
 				DrawBoundingBox();
 			}
@@ -457,8 +457,8 @@ public class SceneController : MonoBehaviour
 		if ( m_fTimeoutAutoAdjustedQLevel > 0) {
 			return;
 		}
-		SceneImporter.EnStatus iState = App.Instance.Importer.State;
-		if (iState != SceneImporter.EnStatus.LOADED) {
+		SceneImporter.EnStatus eState = App.Instance.Importer.State;
+		if (eState != SceneImporter.EnStatus.LOADED) {
 			return;
 		}
 
@@ -664,13 +664,13 @@ public class SceneController : MonoBehaviour
 				}
 				else if (rendCol[i].a > 0.0f && noMatCol[i].a < 0.001f) {
 					// if material overlays completely, take overlayed, non-transparent result
-					float fMin = Mathf.Max(Mathf.Max(destCol[i].r, destCol[i].g), destCol[i].b);
-					float fMax = Mathf.Max(Mathf.Max(rendCol[i].r, rendCol[i].g), rendCol[i].b);
+					float fDestBright = Mathf.Max(Mathf.Max(destCol[i].r, destCol[i].g), destCol[i].b);
+					float fMaskBright = Mathf.Max(Mathf.Max(rendCol[i].r, rendCol[i].g), rendCol[i].b);
 					destCol[i] = rendCol[i];
-					if (fMax > 0) {
+					if (fMaskBright > 0) {
 						// Ratio of the brightest channels of the normal and mask renders, used as
 						// alpha.
-						destCol[i].a = fMin/fMax;	// estimate alpha based on brightness in h-space
+						destCol[i].a = fDestBright/fMaskBright;	// estimate alpha based on brightness in h-space
 					} else {
 						destCol[i].a = 0;
 					}
@@ -713,7 +713,7 @@ public class SceneController : MonoBehaviour
 		cam.aspect = 1;
 		
 		CameraClearFlags backupClearFlags = cam.clearFlags;
-		Color bakcupBgCol = cam.backgroundColor;
+		Color backupBgCol = cam.backgroundColor;
 		cam.clearFlags = App.Instance.MainCameras[0].clearFlags;
 		cam.backgroundColor = new Color(0, 0, 0, 1);
 		cam.Render();
@@ -739,7 +739,7 @@ public class SceneController : MonoBehaviour
 		
 		// restorey previous settings
 		cam.clearFlags = backupClearFlags;
-		cam.backgroundColor = bakcupBgCol;
+		cam.backgroundColor = backupBgCol;
 		
 		return screenShot;
 	}
