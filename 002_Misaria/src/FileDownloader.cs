@@ -222,18 +222,17 @@ public class FileDownloader : MonoBehaviour
 	private void StartFetchFileFromWeb(string strFile)
 	{
 		this.m_strFile = strFile;
-		string text = strFile;
-		Debug.Log(string.Format("fetch file '{0}'", text));
+		Debug.Log(string.Format("fetch file '{0}'", strFile));
 		this.m_strTmpFile = string.Empty;
 		this.m_bCancel = false;
-		if (this.m_bWriteToFile && text.StartsWith("http://"))
+		if (this.m_bWriteToFile && strFile.StartsWith("http://"))
 		{
 			FileHelper.CreateDirectory(App.FormURI(string.Empty, App.EnLocation.TMP));
 			uint num = 0u;
 			string text2;
 			do
 			{
-				text2 = App.FormURI(string.Format("file_{0}.tmp", (uint)text.GetHashCode() + num), App.EnLocation.TMP);
+				text2 = App.FormURI(string.Format("file_{0}.tmp", (uint)strFile.GetHashCode() + num), App.EnLocation.TMP);
 				num += 1u;
 			}
 			while (FileHelper.DoesFileExist(text2));
@@ -241,11 +240,11 @@ public class FileDownloader : MonoBehaviour
 		}
 		if (this.m_strTmpFile != string.Empty)
 		{
-			this.LoadByWebClient(text);
+			this.LoadByWebClient(strFile);
 		}
 		else
 		{
-			base.StartCoroutine(this.CoLoadResource(text));
+			base.StartCoroutine(this.CoLoadResource(strFile));
 		}
 	}
 
