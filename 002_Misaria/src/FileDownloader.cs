@@ -193,11 +193,11 @@ public class FileDownloader : MonoBehaviour
 				try
 				{
 					Debug.Log(string.Format("fetch file from disc '{0}'", strFile));
-					byte[] array = FileHelper.ReadFileData(strFile);
+					byte[] bytes = FileHelper.ReadFileData(strFile);
 					this.m_eState = FileDownloader.EnState.DONE;
 					if (this.StateChanged != null)
 					{
-						this.StateChanged(array, null, this);
+						this.StateChanged(bytes, null, this);
 					}
 				}
 				catch (Exception ex)
@@ -228,15 +228,15 @@ public class FileDownloader : MonoBehaviour
 		if (this.m_bWriteToFile && strFile.StartsWith("http://"))
 		{
 			FileHelper.CreateDirectory(App.FormURI(string.Empty, App.EnLocation.TMP));
-			uint num = 0u;
-			string text2;
+			uint uCounter = 0u;
+			string strTmpFile;
 			do
 			{
-				text2 = App.FormURI(string.Format("file_{0}.tmp", (uint)strFile.GetHashCode() + num), App.EnLocation.TMP);
-				num += 1u;
+				strTmpFile = App.FormURI(string.Format("file_{0}.tmp", (uint)strFile.GetHashCode() + uCounter), App.EnLocation.TMP);
+				uCounter += 1u;
 			}
-			while (FileHelper.DoesFileExist(text2));
-			this.m_strTmpFile = text2;
+			while (FileHelper.DoesFileExist(strTmpFile));
+			this.m_strTmpFile = strTmpFile;
 		}
 		if (this.m_strTmpFile != string.Empty)
 		{
@@ -277,31 +277,31 @@ public class FileDownloader : MonoBehaviour
 	{
 		this.m_fProgress = 0f;
 		BinaryWriter binaryWriter = null;
-		bool flag = false;
+		bool bCanceled = false;
 		try
 		{
 			binaryWriter = new BinaryWriter(File.Open(this.m_strTmpFile, FileMode.Create));
-			byte[] array = new byte[16384];
+			byte[] buffer = new byte[16384];
 			for (;;)
 			{
-				int num = e.Result.Read(array, 0, array.Length);
-				if (num == 0)
+				int iBytesRead = e.Result.Read(buffer, 0, buffer.Length);
+				if (iBytesRead == 0)
 				{
 					break;
 				}
 				if (e.Cancelled || e.Error != null || this.m_webClient == null || this.m_bCancel)
 				{
 					this.m_strPrintErr = "download canceled!";
-					flag = true;
+					bCanceled = true;
 					break;
 				}
-				binaryWriter.Write(array, 0, num);
+				binaryWriter.Write(buffer, 0, iBytesRead);
 				if (this.m_SizeDestFile > 0L)
 				{
 					this.m_fProgress = (float)binaryWriter.BaseStream.Length / (float)this.m_SizeDestFile;
 				}
 			}
-			if (flag)
+			if (bCanceled)
 			{
 				this.m_fProgress = 0f;
 				this.m_iTriggerWebclientResult = 0;
