@@ -437,7 +437,7 @@ namespace Algebra
             float[] aFpDistance = new float[3];//거리 저장 공간
             // Holds bx2.Center - bx1.Center. Only absolute projections are compared, so its
             // direction never changes a result.
-            Vector3 bx2toBx1 = bx2.Center - bx1.Center;//bx1->bx2의 벡터
+            Vector3 bx1toBx2 = bx2.Center - bx1.Center;//bx1->bx2의 벡터
 
             // 행렬 C : bx1의 축과 bx2의 축들의 내적. cos세타를 값으로 갖는 행렬C
             float[,] aFpSeparation = new float[3, 3];
@@ -465,7 +465,7 @@ namespace Algebra
 
              bx2.AxesHalfLength.z * Mathf.Abs(aFpSeparation[0, 2]); //z축의 삼각형 만들기위한 . . .
 
-            aFpDistance[0] = Vector3.Dot(bx2toBx1, bx1.Axis(0));//bx1의 x축과 bx2->bx1을 한 벡터의간의 내적
+            aFpDistance[0] = Vector3.Dot(bx1toBx2, bx1.Axis(0));//bx1의 x축과 bx2->bx1을 한 벡터의간의 내적
 
             float fAbsFpDistance = Mathf.Abs(aFpDistance[0]);//절대값한 내적값.
             if (fAbsFpDistance > b1Radius + b2Radius)//내적한값>bx1 + bx2
@@ -483,7 +483,7 @@ namespace Algebra
             b2Radius = bx2.AxesHalfLength.x * Mathf.Abs(aFpSeparation[1, 0]) +
             bx2.AxesHalfLength.y * Mathf.Abs(aFpSeparation[1, 1]) +
             bx2.AxesHalfLength.z * Mathf.Abs(aFpSeparation[1, 2]);
-            aFpDistance[1] = Vector3.Dot(bx2toBx1, bx1.Axis(1));
+            aFpDistance[1] = Vector3.Dot(bx1toBx2, bx1.Axis(1));
             fAbsFpDistance = Mathf.Abs(aFpDistance[1]);
             if (fAbsFpDistance > b1Radius + b2Radius)
             {
@@ -496,7 +496,7 @@ namespace Algebra
             b2Radius = bx2.AxesHalfLength.x * Mathf.Abs(aFpSeparation[2, 0]) +
             bx2.AxesHalfLength.y * Mathf.Abs(aFpSeparation[2, 1]) +
             bx2.AxesHalfLength.z * Mathf.Abs(aFpSeparation[2, 2]);
-            aFpDistance[2] = Vector3.Dot(bx2toBx1, bx1.Axis(2));
+            aFpDistance[2] = Vector3.Dot(bx1toBx2, bx1.Axis(2));
             fAbsFpDistance = Mathf.Abs(aFpDistance[2]);
             if (fAbsFpDistance > b1Radius + b2Radius)
             {
