@@ -635,43 +635,43 @@ namespace Algebra
             // A zero direction component gives an infinite reciprocal, so that slab's bounds
             // become infinite. If the origin lies between the two planes, they have opposite signs
             // and leave t0 and t1 to the other axes. Otherwise they share a sign and force a miss.
-            float a = 1.0f / fDirX;
+            float fInvDirX = 1.0f / fDirX;
             // A negative reciprocal means the ray travels toward smaller x, so the max plane is
             // met first; the swap keeps tx_min <= tx_max. Example: origin x 0, direction x -1, box
             // x from -3 to -1 gives tx_min 1 and tx_max 3.
-            if (a >= 0)
+            if (fInvDirX >= 0)
             {
-                tx_min = (vcMin.x - fOriginX) * a;
-                tx_max = (vcMax.x - fOriginX) * a;
+                tx_min = (vcMin.x - fOriginX) * fInvDirX;
+                tx_max = (vcMax.x - fOriginX) * fInvDirX;
             }
             else
             {
-                tx_min = (vcMax.x - fOriginX) * a;
-                tx_max = (vcMin.x - fOriginX) * a;
+                tx_min = (vcMax.x - fOriginX) * fInvDirX;
+                tx_max = (vcMin.x - fOriginX) * fInvDirX;
             }
 
-            float b = 1.0f / fDirY;
-            if (b >= 0)
+            float fInvDirY = 1.0f / fDirY;
+            if (fInvDirY >= 0)
             {
-                ty_min = (vcMin.y - fOriginY) * b;
-                ty_max = (vcMax.y - fOriginY) * b;
+                ty_min = (vcMin.y - fOriginY) * fInvDirY;
+                ty_max = (vcMax.y - fOriginY) * fInvDirY;
             }
             else
             {
-                ty_min = (vcMax.y - fOriginY) * b;
-                ty_max = (vcMin.y - fOriginY) * b;
+                ty_min = (vcMax.y - fOriginY) * fInvDirY;
+                ty_max = (vcMin.y - fOriginY) * fInvDirY;
             }
 
-            float c = 1.0f / fDirZ;
-            if (c >= 0)
+            float fInvDirZ = 1.0f / fDirZ;
+            if (fInvDirZ >= 0)
             {
-                tz_min = (vcMin.z - fOriginZ) * c;
-                tz_max = (vcMax.z - fOriginZ) * c;
+                tz_min = (vcMin.z - fOriginZ) * fInvDirZ;
+                tz_max = (vcMax.z - fOriginZ) * fInvDirZ;
             }
             else
             {
-                tz_min = (vcMax.z - fOriginZ) * c;
-                tz_max = (vcMin.z - fOriginZ) * c;
+                tz_min = (vcMax.z - fOriginZ) * fInvDirZ;
+                tz_max = (vcMin.z - fOriginZ) * fInvDirZ;
             }
 
             float t0, t1;
