@@ -711,26 +711,26 @@ namespace Algebra
         {
             // These hold each line's x-extent, not a slope. Below EPSILON the line is treated as
             // vertical, x = constant.
-            float f1_gradient = f1_bx - f1_ax;
-            float f2_gradient = f2_bx - f2_ax;
+            float f1_dx = f1_bx - f1_ax;
+            float f2_dx = f2_bx - f2_ax;
 
             float EPSILON = 0.00001f;
 
             // 첫 번째 직선이 수직선
-            if (Mathf.Abs(f1_gradient) < EPSILON)
+            if (Mathf.Abs(f1_dx) < EPSILON)
             {
                 // 두 직선 평행
-                if (Mathf.Abs(f2_gradient) < EPSILON)
+                if (Mathf.Abs(f2_dx) < EPSILON)
                 {
                     return false; // 충돌 X
                 }
 
-                float f2_rate = (f2_by - f2_ay) / f2_gradient; // 두 번째 직선의 기울기
+                float f2_rate = (f2_by - f2_ay) / f2_dx; // 두 번째 직선의 기울기
 
                 // y_2 = a*x_2 + b ............... (Equation 2) b는 y절편
                 // x_1 = x_2 = x 이고, y_2 = y 로 하고, b = f2_ay - a * f2_ax 이다. 
-                // 이 식을 Equation 2에 대입하여 다음 식을 유도하였음. (y - f2_ay) / (x - f2_ax) = (f2_by - f2_ay) / f2_gradient
-                float f2_intercept = f2_ay - f2_ax / f2_gradient * (f2_by - f2_ay);
+                // 이 식을 Equation 2에 대입하여 다음 식을 유도하였음. (y - f2_ay) / (x - f2_ax) = (f2_by - f2_ay) / f2_dx
+                float f2_intercept = f2_ay - f2_ax / f2_dx * (f2_by - f2_ay);
 
                 rfHitX = f1_ax;
                 rfHitY = f1_ax * f2_rate + f2_intercept;
@@ -739,16 +739,16 @@ namespace Algebra
             }
 
             // 두 번째 직선이 수직선
-            if (Mathf.Abs(f2_gradient) < EPSILON)
+            if (Mathf.Abs(f2_dx) < EPSILON)
             {
                 // 두 직선 평행
-                if (Mathf.Abs(f1_gradient) < EPSILON)
+                if (Mathf.Abs(f1_dx) < EPSILON)
                 {
                     return false;
                 }
 
-                float f1_rate = (f1_by - f1_ay) / f1_gradient;
-                float f1_intercept = f1_ay - f1_ax / f1_gradient * (f1_by - f1_ay);
+                float f1_rate = (f1_by - f1_ay) / f1_dx;
+                float f1_intercept = f1_ay - f1_ax / f1_dx * (f1_by - f1_ay);
 
                 rfHitX = f2_ax;
                 rfHitY = f2_ax * f1_rate + f1_intercept;
@@ -761,15 +761,15 @@ namespace Algebra
             // 직선1의 방정식
             // y_1 = a_1*x_1 + b_1 .................. (Equation 0)
             // 점 (f1_ax, f1_ay) ~ (f1_bx, f1_by) 통과
-            float f1_yIntercept = f1_ay - f1_ax / f1_gradient * (f1_by - f1_ay);
+            float f1_yIntercept = f1_ay - f1_ax / f1_dx * (f1_by - f1_ay);
 
             // 직선2의 방정식
             // y_2 = a_2*x_2 + b_2 .................. (Equation 1)
-            float f2_yIntercept = f2_ay - f2_ax / f2_gradient * (f2_by - f2_ay);
+            float f2_yIntercept = f2_ay - f2_ax / f2_dx * (f2_by - f2_ay);
 
             // 기울기 a
-            float f1_gradientRate = (f1_by - f1_ay) / f1_gradient;
-            float f2_gradientRate = (f2_by - f2_ay) / f2_gradient;
+            float f1_gradientRate = (f1_by - f1_ay) / f1_dx;
+            float f2_gradientRate = (f2_by - f2_ay) / f2_dx;
 
             // 두 직선 평행
             if (Mathf.Abs(f1_gradientRate - f2_gradientRate) < EPSILON)
