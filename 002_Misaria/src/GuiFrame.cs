@@ -431,15 +431,15 @@ public class GuiFrame
 
             // While decompressing, the framed preview fades in with the unpack progress. In every
             // other state it is fully opaque.
-            float m_fFadeThisImg = 1f;
+            float fFadeThisImg = 1f;
             if (App.Instance.Importer.State == SceneImporter.EnStatus.DECOMPRESSING) {
-                m_fFadeThisImg = App.Instance.Importer.UnpackProgress;
+                fFadeThisImg = App.Instance.Importer.UnpackProgress;
             }
 
 
             
             if (App.Instance.Importer.State >= SceneImporter.EnStatus.OPEN) {
-                GUI.color = new Color(1f, 1f, 1f, m_fFadeThisImg);
+                GUI.color = new Color(1f, 1f, 1f, fFadeThisImg);
                 // This white rectangle is 7 px larger on each side than the image and forms a
                 // frame behind it.
                 GUI.DrawTexture(new Rect(x - 7, y - 7, w + 14, h + 14), m_White, ScaleMode.StretchToFill, true);
@@ -448,18 +448,18 @@ public class GuiFrame
                 }
                 GUI.color = new Color(1f, 1f, 1f, 1f);
                 
-                m_fFadeThisImg = 0f;
+                fFadeThisImg = 0f;
                 float p = App.Instance.Importer.GetProgress();
                 // The main preview fades in over the second half of progress only. Progress 0.5
                 // gives alpha 0, 0.75 gives 0.5, and 1.0 gives 1.
                 if (p > 0.5f) {
-                    m_fFadeThisImg = (p - 0.5f) * 2f;
+                    fFadeThisImg = (p - 0.5f) * 2f;
                 }
 
-                if (m_fFadeThisImg > 0) {
+                if (fFadeThisImg > 0) {
                     
                     if (App.Instance.Importer.Step != SceneImporter.EnStep.LAUNCH) {
-                        GUI.color = new Color(1f, 1f, 1f, m_fFadeThisImg);
+                        GUI.color = new Color(1f, 1f, 1f, fFadeThisImg);
                         if (App.Instance.Importer.BgImages != null && App.Instance.Importer.BgImages[0] != null) {
                             GUI.DrawTexture(new Rect(x, y, w, h), App.Instance.Importer.BgImages[0], ScaleMode.StretchToFill, true);
                         }
