@@ -368,8 +368,7 @@ public class GuiFrame
                     // second. The branch only runs once less than half of NextStepDuration
                     // remains.
                     float fProg2 = (App.Instance.Importer.NextStepDuration - App.Instance.Importer.NextStepTimeout) / 1f;
-                    float t = 1f - Mathf.Clamp(fProg2 - 1f, 0, 1f);
-                    float f = t;
+                    float f = 1f - Mathf.Clamp(fProg2 - 1f, 0, 1f);
                     GUI.color = new Color(1f, 1f, 1f, f);
                     Rect r = new Rect(0, 0, Screen.width, Screen.height);
                     GUI.DrawTexture(r, App.Instance.Importer.BgImages[0], ScaleMode.StretchToFill, true);
