@@ -509,7 +509,7 @@ public class GuiFrame
         // This is the time since loading started, in seconds. Environment.TickCount is in
         // milliseconds, so StartTimeLoading must also be a TickCount value or the fade timing
         // breaks.
-        float fok = (Environment.TickCount - App.Instance.Importer.StartTimeLoading) / 1000f;
+        float fLoadingSecs = (Environment.TickCount - App.Instance.Importer.StartTimeLoading) / 1000f;
         float[] aRot = new float[] {-10, 10, -15, 5}; 
         Vector2[] aoShift = new Vector2[] {
             new Vector2(0.05f, 0), 
@@ -542,13 +542,13 @@ public class GuiFrame
             // The tutorial image c is scheduled to appear once progress passes 0.1 + 0.2*c, so at
             // 0.1, 0.3, 0.5 and 0.7. The timestamp is only moved back to "now" when it still lies
             // in the future, so the fade-in starts once and is never restarted.
-            if (App.Instance.Importer.GetProgress() > 0.1f + c * 0.2f && (fok - m_aTutGfxShowTs[c]) < 0) {
-                m_aTutGfxShowTs[c] = fok;
+            if (App.Instance.Importer.GetProgress() > 0.1f + c * 0.2f && (fLoadingSecs - m_aTutGfxShowTs[c]) < 0) {
+                m_aTutGfxShowTs[c] = fLoadingSecs;
             }
             // The fade is 0 before the show time and ramps linearly to 1 over the following
             // second. For example, 0.4 s after the show time the alpha is 0.4.
             float fFade = 1f;
-            float fDu = fok - m_aTutGfxShowTs[c];
+            float fDu = fLoadingSecs - m_aTutGfxShowTs[c];
             if (fDu < 0) {
                 fFade = 0;
             } else {
@@ -884,7 +884,7 @@ public class GuiFrame
     /// <summary>
     /// These are seconds since loading started. They act as fallback show times, so the four
     /// tutorial images still fade in at 2, 6, 10 and 14 s when progress lags behind. They are
-    /// compared against fok in DrawCtrlTutorial.
+    /// compared against fLoadingSecs in DrawCtrlTutorial.
     /// </summary>
     private float[] m_aTutGfxShowTs = new float[] {2f, 6f, 10f, 14f};
     
