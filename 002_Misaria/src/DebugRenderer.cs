@@ -197,10 +197,10 @@ public class DebugRenderer : MonoBehaviour
             Vector3 _b = (line.b - ret);
             Vector3 _c = (line.b + ret);
             Vector3 _d = (line.a + ret);
-            GL.Vertex3((float)_a.x, (float)_a.y, (float)_a.z);
-            GL.Vertex3((float)_b.x, (float)_b.y, (float)_b.z);
-            GL.Vertex3((float)_c.x, (float)_c.y, (float)_c.z);
-            GL.Vertex3((float)_d.x, (float)_d.y, (float)_d.z);
+            GL.Vertex3(_a.x, _a.y, _a.z);
+            GL.Vertex3(_b.x, _b.y, _b.z);
+            GL.Vertex3(_c.x, _c.y, _c.z);
+            GL.Vertex3(_d.x, _d.y, _d.z);
         }
         GL.End();
 
@@ -228,10 +228,10 @@ public class DebugRenderer : MonoBehaviour
             Vector3 _b = (line.b - ret);
             Vector3 _c = (line.b + ret);
             Vector3 _d = (line.a + ret);
-            GL.Vertex3((float)_a.x, (float)_a.y, (float)_a.z);
-            GL.Vertex3((float)_b.x, (float)_b.y, (float)_b.z);
-            GL.Vertex3((float)_c.x, (float)_c.y, (float)_c.z);
-            GL.Vertex3((float)_d.x, (float)_d.y, (float)_d.z);
+            GL.Vertex3(_a.x, _a.y, _a.z);
+            GL.Vertex3(_b.x, _b.y, _b.z);
+            GL.Vertex3(_c.x, _c.y, _c.z);
+            GL.Vertex3(_d.x, _d.y, _d.z);
         }
         GL.End();
         
@@ -250,13 +250,13 @@ public class DebugRenderer : MonoBehaviour
             GL.Color(pt.c);
 
             V = (pt.a - right + up);
-            GL.Vertex3((float)V.x, (float)V.y, (float)V.z);
+            GL.Vertex3(V.x, V.y, V.z);
             V = (pt.a + right + up);
-            GL.Vertex3((float)V.x, (float)V.y, (float)V.z);
+            GL.Vertex3(V.x, V.y, V.z);
             V = (pt.a + right - up);
-            GL.Vertex3((float)V.x, (float)V.y, (float)V.z);
+            GL.Vertex3(V.x, V.y, V.z);
             V = (pt.a - right - up);
-            GL.Vertex3((float)V.x, (float)V.y, (float)V.z);
+            GL.Vertex3(V.x, V.y, V.z);
         }
 
         GL.End();
