@@ -237,12 +237,11 @@ public class DebugRenderer : MonoBehaviour
         
         GL.Begin(GL.QUADS);
 
-        float fPtHalfSz = m_fPtsSz;
         Transform trans = Camera.main.gameObject.transform;
         // Camera axes make each point a square facing the viewer; m_fPtsSz 0.02 gives offsets of
         // 0.01, so the square is 0.02 units wide.
-        Vector3 up = trans.up * 0.5f * fPtHalfSz;
-        Vector3 right = trans.right * 0.5f * fPtHalfSz;
+        Vector3 up = trans.up * 0.5f * m_fPtsSz;
+        Vector3 right = trans.right * 0.5f * m_fPtsSz;
 
         Vector3 V;
         foreach (Point pt in m_Points)
