@@ -192,11 +192,11 @@ public class DebugRenderer : MonoBehaviour
             // Offset is perpendicular within the XY plane: iThickness 4 gives half width 2.001, a
             // quad 4.002 wide. Lines along Z, or with a equal to b, get a zero offset and an
             // invisible quad.
-            Vector3 ret = Vector3.Cross(dir, new Vector3(0, 0, 1)) * (line.iThickness * 0.5f + 0.001f);
-            Vector3 _a = (line.a - ret);
-            Vector3 _b = (line.b - ret);
-            Vector3 _c = (line.b + ret);
-            Vector3 _d = (line.a + ret);
+            Vector3 offset = Vector3.Cross(dir, new Vector3(0, 0, 1)) * (line.iThickness * 0.5f + 0.001f);
+            Vector3 _a = (line.a - offset);
+            Vector3 _b = (line.b - offset);
+            Vector3 _c = (line.b + offset);
+            Vector3 _d = (line.a + offset);
             GL.Vertex3(_a.x, _a.y, _a.z);
             GL.Vertex3(_b.x, _b.y, _b.z);
             GL.Vertex3(_c.x, _c.y, _c.z);
@@ -223,11 +223,11 @@ public class DebugRenderer : MonoBehaviour
             GL.Color(line.c);
             
             Vector3 dir = (line.a - line.b).normalized;
-            Vector3 ret = Vector3.Cross(dir, new Vector3(0, 0, 1)) * (line.iThickness * 0.5f + 0.001f);
-            Vector3 _a = (line.a - ret);
-            Vector3 _b = (line.b - ret);
-            Vector3 _c = (line.b + ret);
-            Vector3 _d = (line.a + ret);
+            Vector3 offset = Vector3.Cross(dir, new Vector3(0, 0, 1)) * (line.iThickness * 0.5f + 0.001f);
+            Vector3 _a = (line.a - offset);
+            Vector3 _b = (line.b - offset);
+            Vector3 _c = (line.b + offset);
+            Vector3 _d = (line.a + offset);
             GL.Vertex3(_a.x, _a.y, _a.z);
             GL.Vertex3(_b.x, _b.y, _b.z);
             GL.Vertex3(_c.x, _c.y, _c.z);
