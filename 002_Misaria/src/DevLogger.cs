@@ -173,7 +173,7 @@ public class DevLogger
         string logfile = (string)req.UserData;
         if (Application.isEditor)
         {
-            string sRet = (string)req.ResponeValue;
+            string sRet = req.ResponeValue;
 
             // Editor only: the server response goes to out.html in the working directory,
             // overwritten by each finished upload.
