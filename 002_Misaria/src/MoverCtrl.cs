@@ -338,9 +338,8 @@ public class MoverCtrl : MonoBehaviour
 	{
 		if( GBJ_START != null )
 		{
-			GameObject		gbj = gameObject;
-			gbj.transform.position = GBJ_START.transform.position;
-			gbj.transform.rotation = GBJ_START.transform.rotation;
+			gameObject.transform.position = GBJ_START.transform.position;
+			gameObject.transform.rotation = GBJ_START.transform.rotation;
 			if( m_Ctrl != null )
 			{
 				Debug.Log( "place charcontroller" );
