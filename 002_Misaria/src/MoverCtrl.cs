@@ -480,10 +480,8 @@ public class MoverCtrl : MonoBehaviour
 			m_Cam.transform.rotation = Quaternion.Slerp( m_Cam.transform.rotation, Quaternion.Euler( 0, vcCamRot.y, vcCamRot.z ), PAD_CAM_UP_AUTORETURN_SMOOTHVAL );
 		}
 		
-		float	fSensibilitySum = m_fSensibility;
-		
-		float	fIncll = ( fRotV * m_MouseSpeedIncl ) * fSensibilitySum * PAD_CAM_ROT_SPEED_MODIF * PAD_CAM_UP_MODIF;
-		float	fRot = ( fRotH * m_MouseSpeedRot  * -1.0f ) * fSensibilitySum * ( m_bFlipLR ? -1 : 1 ) * PAD_CAM_ROT_SPEED_MODIF;
+		float	fIncll = ( fRotV * m_MouseSpeedIncl ) * m_fSensibility * PAD_CAM_ROT_SPEED_MODIF * PAD_CAM_UP_MODIF;
+		float	fRot = ( fRotH * m_MouseSpeedRot  * -1.0f ) * m_fSensibility * ( m_bFlipLR ? -1 : 1 ) * PAD_CAM_ROT_SPEED_MODIF;
 		
 		m_Cam.transform.rotation = Quaternion.AngleAxis( -fRot * fTimeDelta, Vector3.up ) * m_Cam.transform.rotation;			
 		m_Cam.transform.rotation = Quaternion.AngleAxis( fIncll * fTimeDelta, m_Cam.transform.right ) * m_Cam.transform.rotation;
