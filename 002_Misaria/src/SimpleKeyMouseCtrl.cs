@@ -92,11 +92,11 @@ public class SimpleKeyMouseCtrl:MonoBehaviour
 		
 		if (Input.GetMouseButton(2))
 		{
-			float fInclX = -moX*fTimeDelta*7;
-			float fRotY	 = -moY*fTimeDelta*7*(m_bFlipLR ? -1 : 1);
+			float fMoveV = -moX*fTimeDelta*7;
+			float fMoveH = -moY*fTimeDelta*7*(m_bFlipLR ? -1 : 1);
 			
-			transform.localPosition+=transform.right*fRotY*m_fSensibility;
-			transform.localPosition+=transform.up*fInclX*m_fSensibility;
+			transform.localPosition+=transform.right*fMoveH*m_fSensibility;
+			transform.localPosition+=transform.up*fMoveV*m_fSensibility;
 		}
 	}
 
