@@ -67,9 +67,9 @@ private static string[] ReadNames()
 
 private int getSelectedLevelIndex()
 {
-    List<string> temp = new List<string>(RyGUIbuttonLogicLoadLevel.ReadNames());
+    List<string> levelNames = new List<string>(RyGUIbuttonLogicLoadLevel.ReadNames());
 
-    int selectedIndex = temp.IndexOf(m_LevelName);
+    int selectedIndex = levelNames.IndexOf(m_LevelName);
     selectedIndex = (selectedIndex < 0) ? 0 : selectedIndex;
 
     return selectedIndex;
