@@ -494,7 +494,7 @@ public static class Helper
       }
     }
 
-    public static void RGBtoHSL(float r, float g, float b, ref float h, ref float s, ref float v)
+    public static void RGBtoHSV(float r, float g, float b, ref float h, ref float s, ref float v)
     {
       float min, max, delta, tmp;
       
@@ -551,7 +551,7 @@ public static class Helper
       v = tmp;
     }
 
-    public static void HSLtoRGB(float h, float s, float v, ref float r, ref float g, ref float b)
+    public static void HSVtoRGB(float h, float s, float v, ref float r, ref float g, ref float b)
     {
       h *= 360;
       h = Mathf.Clamp(h, 0, 359.9999f);
@@ -1205,12 +1205,12 @@ public static class Helper
     {
       float hue = 0f, saturation = 0f, brightness = 0f, r1 = 0f, g1 = 0f, b1 = 0f;
 
-      Helper.RGBtoHSL(srcCol.r, srcCol.g, srcCol.b, ref hue, ref saturation, ref brightness);
+      Helper.RGBtoHSV(srcCol.r, srcCol.g, srcCol.b, ref hue, ref saturation, ref brightness);
 
       if (brightness < fMin)
       {
         brightness = fMin;
-        Helper.HSLtoRGB(hue, saturation, brightness, ref r1, ref g1, ref b1);
+        Helper.HSVtoRGB(hue, saturation, brightness, ref r1, ref g1, ref b1);
         srcCol.r = r1;
         srcCol.g = g1;
         srcCol.b = b1;
