@@ -87,8 +87,8 @@ public class ToolGUI_Logic : MonoBehaviour {
 		yield return new WaitForFixedUpdate();
 
 		Debug.Log("------- Open File --------");
-		ViewerToolGuiAdds.Wrapper		ww			= new ViewerToolGuiAdds.Wrapper();
-		string							strFile		= ww.OpenWindowsFileDialog("Select a .play file", "Play File", "play");
+		ViewerToolGuiAdds.Wrapper		wrapper		= new ViewerToolGuiAdds.Wrapper();
+		string							strFile		= wrapper.OpenWindowsFileDialog("Select a .play file", "Play File", "play");
 		Debug.Log(strFile);
 		
 		// An empty result means no file was chosen, so nothing is loaded.
