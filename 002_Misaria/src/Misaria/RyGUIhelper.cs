@@ -17,12 +17,12 @@ public static class RyGUIhelper {
 	
 		norm.x = (displayRect.x + safeFrame) / RyGUImanager.Instance.ScreenSize.x;
 		// This reduces to (width - 2*safeFrame) / screen width.
-		norm.width = 1 - (RyGUImanager.Instance.ScreenSize.x - (displayRect.width - safeFrame*(float)2))  / RyGUImanager.Instance.ScreenSize.x;
+		norm.width = 1 - (RyGUImanager.Instance.ScreenSize.x - (displayRect.width - safeFrame*2f))  / RyGUImanager.Instance.ScreenSize.x;
 
 	 	// y is flipped: the rect's bottom edge, moved up by safeFrame, becomes the distance from
 	 	// the top of the 0..1 range.
 	 	norm.y = 1 - (displayRect.y + displayRect.height - safeFrame) / RyGUImanager.Instance.ScreenSize.y;
-		norm.height = (displayRect.height - safeFrame*(float)2) / RyGUImanager.Instance.ScreenSize.y;
+		norm.height = (displayRect.height - safeFrame*2f) / RyGUImanager.Instance.ScreenSize.y;
 		
 		return norm;
 	}
